@@ -1,0 +1,11 @@
+using CalveDex.Managers;
+using MoreLinq;
+using UnityEngine;
+
+public class ContinueGameButton : MonoBehaviour
+{
+    public void OnButtonClicked()
+    {
+
+    }
+}

@@ -1,0 +1,13 @@
+using CalveDex.Engine.Systems.LocalizationHandler.Runtime;
+using TMPro;
+using UnityEngine;
+
+public class CompendiumPowerupStats : MonoBehaviour
+{
+    public TMP_Text compendiumDescription;
+
+    public void UpdateDescriptionBox(PowerUps powerups)
+    {
+        compendiumDescription.SetText(powerups._compendiumStatText);
+    }
+}

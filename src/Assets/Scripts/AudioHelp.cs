@@ -1,0 +1,10 @@
+using DG.Tweening;
+using CalveDex.Managers;
+using CalveDex.MegaWeapons;
+using UnityEditor;
+using UnityEngine;
+using UnityEngine.Serialization;
+
+public class BlasDebug : MonoBehaviour
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ShowAchievementsMenuButton : MonoBehaviour
+{
+    public void OnButtonClicked()
+    {
+    }
+}

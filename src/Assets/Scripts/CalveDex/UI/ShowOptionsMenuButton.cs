@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ShowOptionsMenuButton : MonoBehaviour
+{
+    public void OnButtonClicked()
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ShowShopMenuButton : MonoBehaviour
+{
+    public void OnButtonClicked()
+    {
+    }
+}

@@ -1,0 +1,75 @@
+using CalveDex.Managers;
+using UnityEngine;
+
+public class CorruptCopEnemy : Enemy
+{
+    [SerializeField] private float _attackRateMultiplier = 0.5f;
+    [SerializeField] private ShotgunWeapon _shotgun;
+    [SerializeField] private float _attacksInterval;
+    [SerializeField] private float _attackDistance;
+
+    private float _attacksIntervalCountdown;
+
+    protected override void OnEnable()
+    {
+        _attacksIntervalCountdown = Random.Range(0, _data.CalcCooldown());
+        base.OnEnable();
+    }
+
+    protected override void Update()
+    {
+        if (GameplayManager.Services.GameState != GameplayManager.GameplayState.Playing)
+        {
+            return;
+        }
+
+        if (_isDead)
+        {
+            Animator.SetTrigger("takeDamage");
+            return;
+        }
+
+        base.Update();
+
+        bool isRunning = !IsIdle;
+        Animator.SetBool("isRunning", isRunning);
+
+        if (PlayerRef.GetPlayerPosition().x > transform.position.x)
+        {
+            SpriteRenderer.flipX = true;
+        }
+        else if (PlayerRef.GetPlayerPosition().x < transform.position.x)
+        {
+            SpriteRenderer.flipX = false;
+        }
+    }
+
+    public override void Attack()
+    {
+        base.Attack();
+
+        Animator.SetTrigger("attack");
+        StopRunning();
+
+        _attacksIntervalCountdown = 0;
+    }
+
+    protected override bool CanAttack()
+    {
+        _attacksIntervalCountdown += Time.deltaTime * _attackRateMultiplier;
+        return !_isDead
+            && _attacksIntervalCountdown >= Data.CalcCooldown()
+            && Vector2.Distance(transform.position, PlayerRef.GetPlayerPosition()) < _attackDistance;
+    }
+
+    public void FireShotgunA()
+    {
+        Vector2 aim = PlayerRef.GetPlayerPosition() - CenterPosition;
+        _shotgun.SetAim(aim.x >= 0 ? Vector2.right : Vector2.left);
+        _shotgun.Fire(_data);
+    }
+
+    public void FireShotgunB()
+    {
+    }
+}

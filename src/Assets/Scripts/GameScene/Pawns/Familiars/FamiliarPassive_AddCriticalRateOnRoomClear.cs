@@ -1,0 +1,48 @@
+using System;
+using CalveDex.Managers;
+using NoxDev.UI;
+using UnityEngine;
+
+namespace CalveDex.Pawns
+{
+    [DisallowMultipleComponent]
+    public class FamiliarPassive_AddCriticalRateOnRoomClear : FamiliarPassive
+    {
+        [Header("Settings")]
+        [SerializeField] float _valueIncreasePerRoomClear = 0.05f;
+        [SerializeField] bool _startCounterAt1 = true;
+        
+        private int _counter;
+
+        protected override void OnApply()
+        {
+            _counter = _startCounterAt1 ? 1 : 0;
+            GameplayManager.Services.GetStatModifierData(CharacterDataType.StatModifierFamiliarPassive).CriticalRate += _counter * _valueIncreasePerRoomClear;
+            LevelManager.Services.onRoomStatusChanged.AddListener(OnRoomStatusChanged);
+        }
+
+        void OnRoomStatusChanged(LevelManager.RoomStatus roomStatus)
+        {
+            if (roomStatus != LevelManager.RoomStatus.Cleared) return;
+            GameplayManager.Services.GetStatModifierData(CharacterDataType.StatModifierFamiliarPassive).CriticalRate += _valueIncreasePerRoomClear;
+            _counter ++;
+        }
+        
+        protected override void OnUnapply()
+        {
+            var gameplayManager = GameplayManager.Services;
+            if (gameplayManager == null) return;
+            var levelManager = LevelManager.Services;
+            if (levelManager == null) return;
+            
+            gameplayManager.GetStatModifierData(CharacterDataType.StatModifierFamiliarPassive).CriticalRate -= _counter * _valueIncreasePerRoomClear;
+            levelManager.onRoomStatusChanged.RemoveListener(OnRoomStatusChanged);
+        }
+
+        public override string GetCompendiumDescription()
+        {
+            float p1 = _valueIncreasePerRoomClear * 100;
+            return "Increases player's Crit by <#>%.".Localize().Replace("<#>", p1.ToString("0.##"));
+        }
+    }
+}

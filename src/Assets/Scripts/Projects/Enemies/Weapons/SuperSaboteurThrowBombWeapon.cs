@@ -1,0 +1,68 @@
+using CalveDex.Managers;
+using UnityEngine;
+using UnityEngine.Events;
+
+public class SuperSaboteurThrowBombWeapon : Weapon
+{
+    [SerializeField] protected Enemy _owner;
+    [SerializeField] protected ThrowBombAttack _projectilePrefab;
+    [SerializeField][Min(0.01f)] protected float _projectileSpeed = 1;
+    [Header("Events")][SerializeField] private UnityEvent _onFire;
+
+    protected Vector2 _targetPosition;
+    protected Vector3 _firePosOffset;
+
+    protected readonly System.Collections.Generic.List<ThrowBombAttack> _shotBullets = new();
+
+    private void OnDisable()
+    {
+        for (int i = _shotBullets.Count - 1; i >= 0; i--)
+        {
+            if (_shotBullets[i] != null && _shotBullets[i].gameObject != null)
+            {
+                Destroy(_shotBullets[i].gameObject);
+            }
+        }
+
+        _shotBullets.Clear();
+    }
+
+    
+    
+    public virtual void Fire(EnemyData data)
+    {
+        SpawnProjectile(data.Damage);
+    }
+    
+    public void SetTargetPosition(Vector2 targetPosition)
+    {
+        _targetPosition = targetPosition;
+    }
+
+    public void SetFirePosOffset(Vector3 offset)
+    {
+        _firePosOffset = offset;
+        _firePosOffset.z = 10f;
+    }
+
+    private void SpawnProjectile(float damage)
+    {
+        var spawnPosition = _owner.CenterPosition + _firePosOffset;
+        var direction = (_targetPosition - (Vector2)spawnPosition).normalized;
+        var angle = Quaternion.LookRotation(Vector3.forward, direction);
+        var projectile = Instantiate(_projectilePrefab, spawnPosition, angle);
+
+
+        projectile.gameObject.SetActive(true);
+        projectile.weaponGun = this;
+        projectile.Launch(_targetPosition, _projectileSpeed, damage);
+
+        _shotBullets.Add(projectile);
+        _onFire?.Invoke();
+    }
+
+    public void RemoveBullet(ThrowBombAttack bullet)
+    {
+        _shotBullets.Remove(bullet);
+    }
+}

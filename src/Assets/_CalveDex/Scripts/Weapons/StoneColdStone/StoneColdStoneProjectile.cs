@@ -1,0 +1,29 @@
+using Unity.Mathematics;
+using UnityEngine;
+
+namespace CalveDex.Weapons
+{
+    public class StoneColdStoneProjectile : Weapon
+    {
+        [SerializeField] private GameObject _whirlWindProjectile;
+        
+        private Rigidbody2D _rigidbody2D;
+        private Vector3 _direction;
+
+        private void Awake()
+        {
+            _rigidbody2D = GetComponent<Rigidbody2D>();
+        }
+
+        public void Initialize(Vector2 shootDir)
+        {
+            _rigidbody2D.velocity = shootDir * ProjectileSpeed;
+        }
+
+        public void OnPreHit()
+        {
+            Instantiate(_whirlWindProjectile, transform.position, quaternion.identity);
+            Destroy(gameObject);
+        }
+    }
+}

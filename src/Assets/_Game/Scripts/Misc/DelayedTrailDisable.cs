@@ -1,0 +1,20 @@
+using System.Collections;
+using UnityEngine;
+
+public class DelayedTrailDisable : MonoBehaviour
+{
+    public float delay = 1f;
+
+    private void OnEnable()
+    {
+        StartCoroutine(DelayedDisableRoutine());
+    }
+
+    private IEnumerator DelayedDisableRoutine()
+    {
+        yield return new WaitForSeconds(delay);
+        gameObject.GetComponent<TrailRenderer>().emitting = false;
+        yield return new WaitForSeconds(delay);
+        gameObject.SetActive(false);
+    }
+}

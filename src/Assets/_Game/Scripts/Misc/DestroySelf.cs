@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DestroySelf : MonoBehaviour
+{
+    public void Destroy()
+    {
+        Destroy(gameObject);
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+
+namespace CalveDex.Pawns
+{
+    using UnityEngine;
+
+    [Serializable]
+    public class TransformProvider_FamiliarSelf : ITransformProvider
+    {
+        [SerializeField]
+        private FamiliarAction _familiarAction;
+        
+        public void Initialize() { }
+        public Transform GetTransform() => _familiarAction.transform;
+        
+        public void OnValidate(MonoBehaviour monoBehaviour)
+        {
+            if (_familiarAction == null)
+                _familiarAction = monoBehaviour.GetComponent<FamiliarAction>();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class SwitchScene : MonoBehaviour
+{
+	public void GoToScene(string scene)
+	{
+		Application.LoadLevel(scene);
+	}
+}

@@ -1,0 +1,34 @@
+using CalveDex.StateMachine;
+using UnityEngine;
+
+public class LoboBodyguardDeathState : IBossState
+{
+    private readonly LoboBodyguard _loboBodyguard;
+    private readonly Animator _animator;
+    private readonly Rigidbody2D _rigidbody2D;
+
+    #region Constructor
+
+    public LoboBodyguardDeathState(LoboBodyguard loboBodyguard)
+    {
+        _loboBodyguard = loboBodyguard;
+        _rigidbody2D = loboBodyguard.Rigidbody2D;
+        _animator = loboBodyguard.Animator;
+    }
+    #endregion
+
+    #region State Methods
+
+    public void Enter()
+    {
+    }
+
+    public void Execute()
+    {
+    }
+
+    public void Exit() { }
+
+    public void OnAnimationFinished() { }
+    #endregion
+}

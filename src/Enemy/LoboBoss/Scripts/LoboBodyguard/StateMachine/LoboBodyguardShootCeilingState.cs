@@ -1,0 +1,40 @@
+using CalveDex.StateMachine;
+using UnityEngine;
+
+public class LoboBodyguardShootCeilingState : IBossState
+{
+    private readonly LoboBodyguard _loboBodyguard;
+    private readonly Animator _animator;
+    private readonly Rigidbody2D _rigidbody2D;
+
+    #region Constructor
+
+    public LoboBodyguardShootCeilingState(LoboBodyguard loboBodyguard)
+    {
+        _loboBodyguard = loboBodyguard;
+        _rigidbody2D = loboBodyguard.Rigidbody2D;
+        _animator = loboBodyguard.Animator;
+    }
+    #endregion
+
+    #region State Methods
+
+    public void Enter()
+    {
+        _loboBodyguard.FaceTowardsPlayer = true;
+
+        _animator.Play("LoboBodyguard_ShootCeiling");
+    }
+
+    public void Execute()
+    {
+    }
+
+    public void Exit() { }
+
+    public void OnAnimationFinished()
+    {
+        _loboBodyguard.ChangeStateToInFormation();
+    }
+    #endregion
+}

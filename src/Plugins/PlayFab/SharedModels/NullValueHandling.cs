@@ -1,0 +1,8 @@
+namespace PlayFab.Json
+{
+    public enum NullValueHandling
+    {
+        Include,
+        Ignore
+    }
+}

@@ -1,0 +1,48 @@
+using System;
+using CalveDex.Managers;
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "Scriptable Condition/Damage Dealt")]
+public class ScriptableCondition_DamageDealt : ScriptableCondition
+{
+    [SerializeField] int _value;
+
+    public override void AddSubscriberToOnProgressChanged(System.Action subscriber)
+    {
+        CurrentRunTransientData.Get().damageDealt.ValueChanged += OnProgressValueChanged(subscriber);
+    }
+    public override void RemoveSubscriberToOnProgressChanged(System.Action subscriber)
+    {
+        CurrentRunTransientData.Get().damageDealt.ValueChanged -= OnProgressValueChanged(subscriber);
+    }
+    private Observable<float>.OnValueChanged OnProgressValueChanged(System.Action subscriber)
+    {
+        return (previousValue, value) => subscriber?.Invoke();
+    }
+    public override bool IsFulfilled()
+    {
+        return GetProgressAsInteger() >= GetRequirementAsInteger();
+    }
+    public override string GetDescription()
+    {
+        return "Deal <#> total damage using weapons".Localize().Replace("<#>", _value.ToString());
+    }
+    public override int GetProgressAsInteger()
+    {
+        float sessionDamageDealt = CurrentRunTransientData.Get().damageDealt.Value;
+        float totalDamageDealt = GameplayManager.GetPlayerPersistenceStats().totalDamageDealt;
+        return (int)Mathf.Min(sessionDamageDealt + totalDamageDealt, _value);
+    }
+    public override int GetRequirementAsInteger()
+    {
+        return _value;
+    }
+    public override void Debug_ResetProgress()
+    {
+        GameplayManager.GetPlayerPersistenceStats().totalDamageDealt = 0;
+    }
+    public override void Debug_SetProgressToFulfilled()
+    {
+        GameplayManager.GetPlayerPersistenceStats().totalDamageDealt = GetRequirementAsInteger();
+    }
+}

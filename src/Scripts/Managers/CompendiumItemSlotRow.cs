@@ -1,0 +1,31 @@
+using UnityEngine;
+using UnityEngine.UI;
+using CalveDex.Managers;
+using System;
+using CalveDex.Pawns;
+using static CalveDex.Utility.CustomMath;
+using static CalveDex.Pawns.RareBugData;
+using CalveDex.Pawns.Player.Weapons;
+using Random = UnityEngine.Random;
+using static CalveDex.Utility.ExtractDataUtils;
+
+public class CompendiumItemSlotRow : MonoBehaviour
+{
+    // data
+    public ScriptableObject itemData;
+    public Image itemImage;
+    public GameObject border;
+    public GameObject lockEnable;
+    public Button btn;
+    public bool hasCurrentlyEquipped = false;
+
+    public void UpdateDescription(Sprite image)
+    {
+        itemImage.sprite = image;
+    }
+    
+    public void PlayOnHoverSFX()
+    {
+        AudioManager.Services.PlaySfx("OnHover", AudioManager.Services.UISoundEffectsList);
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class ChallengeRoomReward : ScriptableObject
+{
+    public virtual void ApplyReward()
+    {
+    }
+
+    public virtual void ResetReward()
+    {
+    }
+}

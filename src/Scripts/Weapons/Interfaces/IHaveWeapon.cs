@@ -1,0 +1,4 @@
+namespace CalveDex.Weapons
+{
+    public interface IHaveWeapon { Weapon Weapon { set; } }
+}

@@ -1,0 +1,8 @@
+using TMPro;
+
+public class LocalizedTextComponent : TextMeshProUGUI
+{
+    public void SetTextLocalized(string text) {
+        SetText(LocalizationProvider.GetLocalizationFor(text));
+    }
+}
