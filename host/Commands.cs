@@ -1,0 +1,69 @@
+// The player's input as typed commands (shared/DESIGN.md): wait, frames, press, move, click, screen, quit.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static class Commands
+    {
+        /// <summary>Runs one command line; false when the program should stop (quit, or the game quit).</summary>
+        public static bool Run(string line, TextWriter output)
+        {
+            string[] parts = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0 || parts[0].StartsWith("#")) return true;
+            string arg = parts.Length > 1 ? string.Join(" ", parts.Skip(1)) : "";
+            switch (parts[0].ToLowerInvariant())
+            {
+                case "wait":
+                    StandIn.Player.Seconds(ParseFloat(arg, 1f));
+                    break;
+                case "frames":
+                    StandIn.Player.Frames((int)ParseFloat(arg, 1f));
+                    break;
+                case "press":
+                    if (!StandIn.InputDriver.Press(arg)) output.WriteLine($"nothing takes '{arg}' now");
+                    StandIn.Player.Frames(2);
+                    break;
+                case "move":
+                    if (parts.Length < 3) { output.WriteLine("usage: move <x> <y>"); break; }
+                    StandIn.InputDriver.Move(new Vector2(ParseFloat(parts[1], 0f), ParseFloat(parts[2], 0f)));
+                    StandIn.Player.Frames(1);
+                    break;
+                case "click":
+                    Click(arg, output);
+                    StandIn.Player.Frames(1);
+                    break;
+                case "screen":
+                    ScreenPrinter.Print(output);
+                    break;
+                case "quit":
+                    return false;
+                default:
+                    output.WriteLine($"unknown command '{parts[0]}' (wait, frames, press, move, click, screen, quit)");
+                    break;
+            }
+            return !StandIn.Player.QuitRequested;
+        }
+
+        static float ParseFloat(string s, float fallback) =>
+            float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : fallback;
+
+        /// <summary>A pointer click on the active Button whose GameObject has that name.</summary>
+        static void Click(string name, TextWriter output)
+        {
+            var button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name && b.isActiveAndEnabled);
+            if (button == null)
+            {
+                output.WriteLine($"no active button named '{name}'");
+                return;
+            }
+            var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+            ExecuteEvents.Execute(button.gameObject, data, ExecuteEvents.pointerClickHandler);
+        }
+    }
+}

@@ -1,0 +1,50 @@
+// The "screen" command: the active objects that show something, with their texts, buttons, toggles, sliders and dropdowns.
+using System.IO;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static class ScreenPrinter
+    {
+        public static void Print(TextWriter output)
+        {
+            output.WriteLine($"== scene {SceneManager.GetActiveScene().name} · {Time.time:F2}s ==");
+            GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
+            foreach (var root in StandIn.Player.Roots())
+                Walk(root.transform, 0, selected, output);
+        }
+
+        static void Walk(Transform t, int depth, GameObject selected, TextWriter output)
+        {
+            if (!t.gameObject.activeInHierarchy) return;
+            string line = Describe(t.gameObject, selected);
+            if (line != null) output.WriteLine(new string(' ', depth * 2) + line);
+            foreach (Transform child in t) Walk(child, line != null ? depth + 1 : depth, selected, output);
+        }
+
+        static string Describe(GameObject go, GameObject selected)
+        {
+            string mark = go == selected ? " <selected>" : "";
+            if (go.GetComponent<Button>() is Button b && b.enabled)
+                return $"[button {go.name}]{(b.IsInteractable() ? "" : " (disabled)")}{mark}";
+            if (go.GetComponent<Toggle>() is Toggle tg && tg.enabled)
+                return $"[toggle {go.name} = {(tg.isOn ? "on" : "off")}]{mark}";
+            if (go.GetComponent<Slider>() is Slider s && s.enabled)
+                return $"[slider {go.name} = {s.value:0.##}]{mark}";
+            if (go.GetComponent<TMP_Dropdown>() is TMP_Dropdown d && d.enabled)
+                return $"[dropdown {go.name} = {(d.options.Count > d.value ? d.options[d.value].text : "")}]{mark}";
+            if (go.GetComponent<TMP_Text>() is TMP_Text text && text.enabled && !string.IsNullOrWhiteSpace(text.text))
+                return $"\"{text.GetParsedText().Replace("\n", " / ")}\"{mark}";
+            if (go.GetComponent<Text>() is Text legacy && legacy.enabled && !string.IsNullOrWhiteSpace(legacy.text))
+                return $"\"{legacy.text.Replace("\n", " / ")}\"{mark}";
+            if (go.GetComponent<Canvas>() is Canvas c && c.enabled)
+                return $"<{go.name}>";
+            return null;
+        }
+    }
+}
