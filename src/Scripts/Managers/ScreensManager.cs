@@ -5,7 +5,19 @@ public enum ScreenID
 {
     LOADINGSCREEN = 0,
     EXTRASSCREEN,
-    CROSSWORDSCREEN
+    CROSSWORDSCREEN,
+    TitleScreen,
+    CharacterSelect,
+    LevelSelect,
+    ShopScreen,
+    Achievements,
+    OptionsScreen,
+    CreditsScreen,
+    CompendiumScreen,
+    Tutorial,
+    LanguageSelectScreen,
+    NightmareModeScreen,
+    PartnerScreen
 }
 
 public class ScreensManager : MonoBehaviour

@@ -77,6 +77,7 @@ namespace CalveDex.Managers
         {
             Cleared,
             NotCleared,
+            Clear = Cleared,
         }
         
         public enum RoomType
@@ -113,7 +114,10 @@ namespace CalveDex.Managers
             None,
             VictimArea,
             Save,
-            Kill
+            Kill,
+            Regular = None,
+            PhaseOne,
+            LimitBreak
         }
         [Header("Extraction Settings")]
         [SerializeField] private int _extractionTimerOverDamage = 5;

@@ -1,0 +1,6 @@
+public enum DamageType
+{
+    Contact,
+    Projectile,
+    Lasting
+}

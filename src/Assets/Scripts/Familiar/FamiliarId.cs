@@ -1,0 +1,12 @@
+namespace CalveDex.Pawns
+{
+    public enum FamiliarId
+    {
+        Hellhound,
+        MystiChameleon,
+        Shadowcat,
+        SpiritOwl,
+        WitchyToad,
+        RichardTheWereloboSpecialAttack
+    }
+}

@@ -1,0 +1,12 @@
+namespace CalveDex.Pawns
+{
+    public enum FamiliarStatUpgradeType
+    {
+        MAXHP,
+        ARMOR,
+        ATTACKSPEED,
+        CRITRATE,
+        POWER,
+        RADIUS
+    }
+}

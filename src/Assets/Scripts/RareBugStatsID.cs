@@ -1,0 +1,12 @@
+public enum RareBugStatsID
+{
+    POWER,
+    ARMOR,
+    MAXHEALTH,
+    COOLDOWN,
+    CRITRATE,
+    CRITDAMAGE,
+    MOVEMENTSPEED,
+    RANGE,
+    RADIUS
+}

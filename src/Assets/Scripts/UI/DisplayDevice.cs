@@ -1,0 +1,6 @@
+public enum DisplayDevice
+{
+    BOTH,
+    KEYBOARD_AND_MOUSE,
+    CONTROLLER
+}

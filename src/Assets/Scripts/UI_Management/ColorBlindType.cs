@@ -1,0 +1,7 @@
+public enum ColorBlindType
+{
+    None,
+    Protanopia,
+    Deuteranopia,
+    Tritanopia
+}

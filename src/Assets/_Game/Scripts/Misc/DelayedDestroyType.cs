@@ -1,0 +1,8 @@
+public enum DelayedDestroyType
+{
+    None,
+    OnStart,
+    OnAttachedWeaponDurationPrimary,
+    OnAttachedWeaponDurationSecondary,
+    OnAttachedWeaponDurationTertiary
+}

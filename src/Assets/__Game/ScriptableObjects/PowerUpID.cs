@@ -1,0 +1,11 @@
+public enum PowerUpID
+{
+    FIREFLY,
+    EGGHEAD,
+    BLOODSUCKER,
+    GRASSHOPPER,
+    BLACKBUTTERFLY,
+    LADYBUG,
+    KISSINGBUG,
+    RAREBUG
+}

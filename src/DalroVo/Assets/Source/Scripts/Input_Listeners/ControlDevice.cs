@@ -1,0 +1,6 @@
+public enum ControlDevice
+{
+    Keyboard,
+    Mouse,
+    Controller
+}

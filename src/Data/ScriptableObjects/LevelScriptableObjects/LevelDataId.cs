@@ -1,0 +1,4 @@
+public enum LevelDataId
+{
+    Deprecated_1RoomMainMenu
+}

@@ -1,0 +1,15 @@
+public enum NightmareModeSettingsId
+{
+    BADHEALDEAL,
+    EXTERMINATED,
+    IONLYNEEDONE,
+    TALENTLESS,
+    TICKTOCK,
+    HOTSHOT,
+    CAPPED,
+    ZOMBIERUN,
+    BASICWITCH,
+    SMALLSPLOSION,
+    SUBSONICROUNDS,
+    POWERGOONS
+}

@@ -1,0 +1,14 @@
+public enum VictimId
+{
+    APARTMENTRESIDENT,
+    CHEERLEADER,
+    DOLLYMOP,
+    ESCAPEE,
+    FOODIE,
+    GROUPTHERAPYLEADER,
+    KATEQUINCY,
+    NOBLEWOMAN,
+    TOURIST,
+    REBECCA,
+    ROBERT
+}

@@ -1,0 +1,5 @@
+public enum UnlockItemDropSource
+{
+    Level,
+    EliteEnemy
+}

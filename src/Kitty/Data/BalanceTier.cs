@@ -1,0 +1,7 @@
+public enum BalanceTier
+{
+    STier,
+    ATier,
+    BTier,
+    CTier
+}

@@ -1,0 +1,5 @@
+public enum BatDirection
+{
+    Left,
+    Right
+}

@@ -1,0 +1,7 @@
+public enum Direction
+{
+    RIGHT,
+    LEFT,
+    UP,
+    DOWN
+}

@@ -1,0 +1,6 @@
+public enum BossDefeatedType
+{
+    SaveVictim,
+    KillVictim,
+    Endless
+}

@@ -1,0 +1,13 @@
+public enum StatType
+{
+    MAXHP,
+    POWER,
+    ARMOR,
+    MOVEMENTSPEED,
+    ATTACKSPEED,
+    CRIT,
+    RADIUS,
+    RANGE,
+    REROLLS,
+    FAVOR
+}

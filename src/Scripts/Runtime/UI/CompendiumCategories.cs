@@ -1,0 +1,14 @@
+public enum CompendiumCategories
+{
+    Weapons,
+    Talents,
+    Powerups,
+    Familiars,
+    Enemies,
+    Bosses,
+    Victims,
+    Characters,
+    Stages,
+    Nightmare,
+    Coffin
+}

@@ -1,0 +1,8 @@
+public enum WeaponRange
+{
+    MELEE,
+    SHORT,
+    NORMAL,
+    LONG,
+    ENTIRE_SCREEN
+}

@@ -1,0 +1,7 @@
+public enum LocalizationLoadType
+{
+    resources,
+    resourcesLoad,
+    streamingAssets,
+    addressables
+}
