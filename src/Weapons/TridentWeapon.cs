@@ -146,7 +146,7 @@ namespace CalveDex.Weapons
 
         private bool TryGetEnemy()
         {
-            _targetEnemy = DamageableHelper.FindHighestHpEnemyInCircle(transform.position, Radius);
+            _targetEnemy = DamageableHelper.FindHighestHpEnemyInCircle(transform.position, Radius, null);
 
             return _targetEnemy != null;
         }

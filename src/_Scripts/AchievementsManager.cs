@@ -159,7 +159,7 @@ public class AchievementsManager : MonoBehaviour, IPopupDisplay
 
     public void TrySaveAchievements_Online()
     {
-        if (!CalveDex.Services.Game.IsReleaseBuild)
+        if (!CalveDex.Services.Game.Services.IsReleaseBuild)
             return;
         if (!SteamManager.Initialized)
             return;        

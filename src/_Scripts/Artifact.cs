@@ -28,7 +28,7 @@ public class Artifact : MonoBehaviour
     private void OnEnable() {
         _isMovingTowardsPlayer = false;
         _onSpawned?.Invoke();
-        if (LevelManager.Services.RoomClearStatus == LevelManager.Status.WAITING_FOR_PLAYER) {
+        if (LevelManager.Services.RoomClearStatus == LevelManager.RoomStatus.Cleared) {
             MoveTowardsPlayer(CharacterController.Services.transform);
         }
     }

@@ -452,7 +452,7 @@ public class RoomSegments : MonoBehaviour
         PlayerHasEntered = true;
         LevelManager.Services.Data.ChallengeRoomModifierContainer.ApplyModifiers(Type);
         LoadAStarPathNavMeshData();
-        EnemyManager.Services.ToggleSpawning(enableSpawning: true);
+        EnemyManager.Services.ToggleSpawning(true);
         AdjustTopWallLayering();
     }
 

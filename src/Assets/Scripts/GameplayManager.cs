@@ -949,7 +949,7 @@ namespace CalveDex.Managers
             runtimeData.roomsCleared += 1;
             OnRoomCleared?.Invoke();
             LevelManager.Services.CurrentRoom.OnRoomClear();
-            if(LevelManager.Services.CurrentRoom.Type != LevelManager.LevelType.Normal)
+            if(LevelManager.Services.CurrentRoom.Type != RoomSegments.RoomType.Normal)
                 CurrentRunTransientData.Get().challengeRoomsCompleted.Value += 1;
 
             if (LevelManager.Services.ExtractionPhaseSelection != LevelManager.ExtractionPhase.None && !LevelManager.Services.TimerHasElapsed)

@@ -6,6 +6,18 @@ public class ScriptableCondition_HasOwnedTalent : ScriptableCondition
 {
     [SerializeField] private TalentData _talentData;
 
+    public override void AddSubscriberToOnProgressChanged(System.Action subscriber)
+    {
+        CurrentRunTransientData data = CurrentRunTransientData.Get();
+        data.HighestOwnedTalentLevelChanged += subscriber;
+    }
+
+    public override void RemoveSubscriberToOnProgressChanged(System.Action subscriber)
+    {
+        CurrentRunTransientData data = CurrentRunTransientData.Get();
+        data.HighestOwnedTalentLevelChanged -= subscriber;
+    }
+
     public override bool IsFulfilled()
     {
         return GameplayManager.GetPlayerPersistenceStats().GetTalentHasOwned(_talentData.talentId);

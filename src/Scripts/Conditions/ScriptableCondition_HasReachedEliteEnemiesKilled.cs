@@ -6,6 +6,14 @@ public class ScriptableCondition_HasReachedEliteEnemiesKilled : ScriptableCondit
 {
     [SerializeField] private int _value;
 
+    public override void AddSubscriberToOnProgressChanged(System.Action subscriber)
+    {
+    }
+
+    public override void RemoveSubscriberToOnProgressChanged(System.Action subscriber)
+    {
+    }
+
     public override bool IsFulfilled() => GameplayManager.GetPlayerPersistenceStats().GetTotalEliteEnemiesDefeated() >= _value;
 
     public override string GetDescription() => $"Defeat {_value} Elite Enemies";

@@ -18,6 +18,18 @@ public class ScriptableCondition_HasSaveVictimOnLevel : ScriptableCondition
         SisterCharlotte
     }
 
+    public override void AddSubscriberToOnProgressChanged(Action subscriber)
+    {
+        CurrentRunTransientData data = CurrentRunTransientData.Get();
+        data.VictimsSavedChanged += subscriber;
+    }
+
+    public override void RemoveSubscriberToOnProgressChanged(Action subscriber)
+    {
+        CurrentRunTransientData data = CurrentRunTransientData.Get();
+        data.VictimsSavedChanged -= subscriber;
+    }
+
     public override bool IsFulfilled()
     {
         PlayerPersistentProgressionStats persistentStats = GameplayManager.GetPlayerPersistenceStats();

@@ -4,6 +4,14 @@ using UnityEngine;
 [CreateAssetMenu(menuName = "Scriptable Condition/Is Unlock Rare Bugs")]
 public class ScriptableCondition_HasUnlockRareBugs : ScriptableCondition
 {
+    public override void AddSubscriberToOnProgressChanged(System.Action subscriber)
+    {
+    }
+
+    public override void RemoveSubscriberToOnProgressChanged(System.Action subscriber)
+    {
+    }
+
     public override bool IsFulfilled()
     {
         int maxProgress = WeaponDataContainer.TotalWeaponsOnShop + StatUpgradeDataContainer.TotalStatUpgradeInShop;

@@ -7,6 +7,18 @@ public class ScriptableCondition_HighestSaveVictim : ScriptableCondition
     [SerializeField] private VictimData _victimData;
     [SerializeField] private int _minimumValue = 1;
 
+    public override void AddSubscriberToOnProgressChanged(System.Action subscriber)
+    {
+        CurrentRunTransientData data = CurrentRunTransientData.Get();
+        data.VictimsSavedChanged += subscriber;
+    }
+
+    public override void RemoveSubscriberToOnProgressChanged(System.Action subscriber)
+    {
+        CurrentRunTransientData data = CurrentRunTransientData.Get();
+        data.VictimsSavedChanged -= subscriber;
+    }
+
     public override bool IsFulfilled() => GameplayManager.GetPlayerPersistenceStats().GetVictimSavedCounter(_victimData.victimId) >= _minimumValue;
 
     public override string GetDescription() => "Save the " + _victimData.victimName + " in St. Louis Cemetery " + _minimumValue + " times.";

@@ -6,6 +6,14 @@ public class ScriptableCondition_IsAcquiredLevelUnlockItem : ScriptableCondition
 {
     [field: SerializeField] public LevelUnlockItemInfo LevelUnlockItemInfo { get; private set; }
 
+    public override void AddSubscriberToOnProgressChanged(System.Action subscriber)
+    {
+    }
+
+    public override void RemoveSubscriberToOnProgressChanged(System.Action subscriber)
+    {
+    }
+
     public override bool IsFulfilled()
     {
         return GameplayManager.GetPlayerPersistenceStats().GetHasAcquiredLevelUnlockItem(LevelUnlockItemInfo.LevelUnlock.LevelId);

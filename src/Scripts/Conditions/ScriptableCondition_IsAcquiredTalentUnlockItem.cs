@@ -6,6 +6,14 @@ public class ScriptableCondition_IsAcquiredTalentUnlockItem : ScriptableConditio
 {
     [field: SerializeField] public TalentUnlockItemInfo TalentUnlockItemInfo { get; private set; }
 
+    public override void AddSubscriberToOnProgressChanged(System.Action subscriber)
+    {
+    }
+
+    public override void RemoveSubscriberToOnProgressChanged(System.Action subscriber)
+    {
+    }
+
     public override bool IsFulfilled() => GameplayManager.GetPlayerPersistenceStats().GetHasAcquiredTalentUnlockItem(TalentUnlockItemInfo.TalentUnlock.talentId);
 
     public override string GetDescription()

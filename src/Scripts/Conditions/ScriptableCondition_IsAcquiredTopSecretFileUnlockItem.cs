@@ -6,6 +6,14 @@ public class ScriptableCondition_IsAcquiredTopSecretFileUnlockItem : ScriptableC
 {
     [field: SerializeField] public TopSecretFileUnlockItemInfo TopSecretFileUnlockItem { get; private set; }
 
+    public override void AddSubscriberToOnProgressChanged(System.Action subscriber)
+    {
+    }
+
+    public override void RemoveSubscriberToOnProgressChanged(System.Action subscriber)
+    {
+    }
+
     public override bool IsFulfilled() => GameplayManager.GetPlayerPersistenceStats().GetTopSecretFile();
 
     public override string GetDescription()

@@ -6,6 +6,18 @@ public class ScriptableCondition_IsPlayingCharacter : ScriptableCondition
 {
     [SerializeField] private CharacterData _characterData;
 
+    public override void AddSubscriberToOnProgressChanged(System.Action subscriber)
+    {
+        CurrentRunTransientData data = CurrentRunTransientData.Get();
+        data.CurrentlyUsedCharacterCountChanged += subscriber;
+    }
+
+    public override void RemoveSubscriberToOnProgressChanged(System.Action subscriber)
+    {
+        CurrentRunTransientData data = CurrentRunTransientData.Get();
+        data.CurrentlyUsedCharacterCountChanged -= subscriber;
+    }
+
     public override bool IsFulfilled()
     {
         if (GameplayManager.CurrentCharacterData != null)

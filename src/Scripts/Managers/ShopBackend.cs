@@ -29,7 +29,7 @@ public class ShopBackend
             GameplayManager.playerStats.RemoveStatUpgrade((itemData as StatUpgradeData).statType);
         } else if (itemData is CharacterData)
         {
-            if ((itemData as CharacterData).CharacterID != CharacterID.REBECCA) GameplayManager.playerStats.RemoveUnlockCharacter((itemData as CharacterData).CharacterID);
+            if ((itemData as CharacterData).CharacterID != PlayableCharacter.REBECCAQ) GameplayManager.playerStats.RemoveUnlockCharacter((itemData as CharacterData).CharacterID);
             else GameplayManager.playerStats.UnlockCharacter((itemData as CharacterData).CharacterID);
         } else if(itemData is WeaponData)
         {

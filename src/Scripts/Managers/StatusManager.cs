@@ -1,3 +1,5 @@
+using CalveDex.FlowChart;
+using CalveDex.Weapons;
 using UnityEngine;
 
 namespace CalveDex.Managers{

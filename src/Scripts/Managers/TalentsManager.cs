@@ -106,6 +106,14 @@ namespace CalveDex.Managers{
         void UnapplyEntomophilia(TalentData talent) {
             GameplayManager.Services.GetStatModifierData(CharacterDataType.StatModifierTalent).PowerupBonusDropChance -= GetCalculatedStatModifierValue(talent);
         }
+
+        void UnapplyITakeFullCharge(TalentData talent) {
+            var existingTalent = GameplayManager.Services.GetStatModifierData(CharacterDataType.StatModifierTalent);
+            existingTalent.ExpGain -= GetCalculatedStatModifierValue(talent);
+            
+            var bonusPerLevelCleared = talent.GrowthPerLevel2;
+            existingTalent.HealthRegenOnLevelUp -= bonusPerLevelCleared;
+        }
         
         void UnapplyPlutocrat(TalentData talent) {
             GameplayManager.Services.GetStatModifierData(CharacterDataType.StatModifierTalent).MoneyGain -= GetCalculatedStatModifierValue(talent);

@@ -49,7 +49,7 @@ public class CorruptCopEnemy : Enemy
         base.Attack();
 
         Animator.SetTrigger("attack");
-        StopRunning();
+        StopRunning(1f);
 
         _attacksIntervalCountdown = 0;
     }

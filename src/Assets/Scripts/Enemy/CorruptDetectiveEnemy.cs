@@ -59,7 +59,7 @@ public class CorruptDetective : Enemy
         base.Attack();
 
         Animator.SetTrigger("attack");
-        StopRunning();
+        StopRunning(1f);
 
         _attacksIntervalCountdown = 0;
     }

@@ -40,10 +40,10 @@ public class RoomConnectors : MonoBehaviour {
             col.gameObject.tag.Equals("Player")) {
             _roomGenerated = true;
 
-            LevelManager.Services.ChangeCurrentRoom(_room);
+            LevelManager.Services.ChangeCurrentRoom(_room, false);
             LevelManager.Services.Confiner.m_BoundingShape2D = LevelManager.Services.CurrentRoom.CameraBoundCollider;
             LevelManager.Services.RoomCount++;
-            LevelManager.Services.CurrentRoom.PlaceRoomGate();
+            LevelManager.Services.CurrentRoom.PlaceRoomGate("");
             LevelManager.Services.CurrentRoom.OnPlayerEnteredRoom();
             EnemyManager.Services.ToggleSpawning(true);
 

@@ -82,7 +82,7 @@ public class ThornedTempestProjectile : MonoBehaviour
             if (!enemyInProximity._isDead)
             {
                 Vector2 _dirKnockback = ((Vector2)(enemyInProximity.CenterPosition - transform.position)).normalized * 96;
-                enemyInProximity.Knockback(in _dirKnockback);
+                enemyInProximity.Knockback(in _dirKnockback, 1);
             }
         }
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using CalveDex.StateMachine;
 using CalveDex.Managers;
+using CalveDex.Weapons;
 
 public class VanHelsingDeathState : IBossState
 {

@@ -100,7 +100,7 @@ namespace CalveDex.Weapons
             Vector2 direction = transform.right * projectileSpeed;
             _isDashAttacking = true;
             _dashDamageDealingCollider.enabled = true;
-            CharacterController.Services.EnableOverrideMovement(direction);
+            CharacterController.Services.EnableOverrideMovement(direction, false);
             GameplayManager.Services.IncrementInvincibilityCounter();
             _onDashAttack?.Invoke();
         }

@@ -41,7 +41,7 @@ namespace CalveDex.Weapons
             if (GameplayManager.Services.GameState != GameplayManager.GameplayState.Playing) return;
 
             float theta = Mathf.PI * _projectileSpeedTimer % TAU;
-            if (LevelManager.Services.RoomClearStatus == RoomClearStatus.RoomComplete)
+            if (LevelManager.Services.RoomClearStatus == LevelManager.RoomStatus.Cleared)
             {
                 {
                     for (int i = 0; i < _activeBats.Count; i++)

@@ -12,7 +12,7 @@ using CalveDex.Talents;
 using CalveDex.UI;
 using CalveDex.UI.Settings;
 using CalveDex.Weapons;
-using CalveDex.Weapons.WeaponDataContainer;
+using static WeaponDataContainer;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Serialization;

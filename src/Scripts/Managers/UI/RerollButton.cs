@@ -2,7 +2,6 @@ using CalveDex.Managers;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using LocalizationExtensions = CalveDex.Managers.LocalizationExtensions;
 
 public class RerollButton : MonoBehaviour
 {

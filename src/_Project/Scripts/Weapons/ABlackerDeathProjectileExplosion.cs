@@ -20,7 +20,7 @@ namespace CalveDex.Weapons
 
         private void Start()
         {
-            List<IDamageable> damageablesInCircle = DamageableHelper.FindAllDamageablesInCircle(transform.position, RadiusSecondary);
+            IEnumerable<IDamageable> damageablesInCircle = DamageableHelper.FindAllDamageablesInCircle(transform.position, RadiusSecondary);
             foreach (IDamageable damageable in damageablesInCircle)
             {
                 _playerWeapon.HitDamageable(damageable);

@@ -31,12 +31,12 @@ public class PlantBombAttack : EnemyWeapon
         if (CalveDex.Managers.LevelManager.Services == null)
             return;
 
-        if (CalveDex.Managers.LevelManager.Services.RoomClearStatus == RoomClearStatus.Cleared || _hitPlayer)
+        if (CalveDex.Managers.LevelManager.Services.RoomClearStatus == CalveDex.Managers.LevelManager.RoomStatus.Cleared || _hitPlayer)
             return;
 
         if (TryGetPlayerDamageableWithinRadius(out var damageable))
         {
-            damageable.TakeDamage(_enemy, _damage, isContact: true, ignoreArmor: _ignoreArmor, damageType: DamageType.Contact);
+            damageable.TakeDamage(_enemy, _damage, true, ignoreArmor: _ignoreArmor, damageType: DamageType.Contact);
             
             if (damageable is IPlayerStatusReceiver statusReceiver)
             {

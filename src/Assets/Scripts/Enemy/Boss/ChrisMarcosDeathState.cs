@@ -1,5 +1,6 @@
 using CalveDex.StateMachine;
 using UnityEngine;
+using CalveDex.Weapons;
 
 public class ChrisMarcosDeathState : IBossState
 {

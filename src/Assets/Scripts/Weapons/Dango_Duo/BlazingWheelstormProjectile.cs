@@ -29,13 +29,13 @@ public class BlazingWheelstormProjectile : MonoBehaviour
         {
             DamageEnemyInfo info = new DamageEnemyInfo(
                    enemies,
-                   damage: damage,
+                   damageAmount: damage,
                    position: enemies.transform.position,
                    rotation: enemies.transform.rotation,
-                   applySpecialCases: false,
-                   bulletDamageInformation: null,
+                   wasCrit: false,
+                   weapon: null,
                    specialAttack: sAtk,
-                   dotkBuffSpecialAttack: null
+                   familiar: null
                 );
 
             enemies.TakeDamage(damage, info);

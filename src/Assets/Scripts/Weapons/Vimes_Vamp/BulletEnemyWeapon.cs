@@ -42,7 +42,7 @@ public class BulletEnemyWeapon : EnemyWeapon
 
     protected override void OnTriggerEnter2D(Collider2D other)
     {
-        if (LevelManager.Services.RoomClearStatus == RoomClearStatus.Cleared ||
+        if (LevelManager.Services.RoomClearStatus == LevelManager.RoomStatus.Cleared ||
             _hitPlayer)
         {
             return;
@@ -50,7 +50,7 @@ public class BulletEnemyWeapon : EnemyWeapon
 
         if (!other.TryGetComponent<IPlayerDamageable>(out var damageable)) return;
         
-        damageable.TakeDamage(_enemy, _damage, killedByCombo:true, damageType: damageType);               
+        damageable.TakeDamage(_enemy, _damage, true, damageType: damageType);               
         
         if (other.TryGetComponent<IPlayerStatusReceiver>(out var receiver))
         {

@@ -47,7 +47,7 @@ public class BatFrenzyCollision : MonoBehaviour
             Transform enemyTransform = enemy.transform;
             _specialAttack = SpecialAttackManager.Services.currentSpecialAttack;
             _specialAttack.IsActive = true;
-            DamageEnemyInfo damageEnemyInfo = new DamageEnemyInfo(enemy, _damage, enemyTransform.position, enemyTransform.rotation, false, excludedCauses: _specialAttack);
+            DamageEnemyInfo damageEnemyInfo = new DamageEnemyInfo(enemy, _damage, enemyTransform.position, enemyTransform.rotation, false, null, _specialAttack);
             enemy.TakeDamage(_damage, damageEnemyInfo);
             _specialAttack.IsActive = false;
         }

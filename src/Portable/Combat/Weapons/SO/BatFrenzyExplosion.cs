@@ -16,7 +16,7 @@ public class BatFrenzyExplosion : MonoBehaviour
         if (collision.TryGetComponent<Enemy>(out var enemy))
         {
             Transform enemyTransform = enemy.transform;
-            DamageEnemyInfo damageEnemyInfo = new DamageEnemyInfo(enemy, _damage, enemyTransform.position, enemyTransform.rotation, false, excludedCauses: BatFrenzy);
+            DamageEnemyInfo damageEnemyInfo = new DamageEnemyInfo(enemy, _damage, enemyTransform.position, enemyTransform.rotation, false, null, BatFrenzy);
             BatFrenzy.IsActive = true;
             enemy.TakeDamage(_damage, damageEnemyInfo);
             BatFrenzy.IsActive = false;

@@ -50,7 +50,7 @@ public class PositiveOutBurstProjectile : MonoBehaviour
             }
 
             Transform enemyTransform = enemy.transform;
-            DamageEnemyInfo damageEnemyInfo = new DamageEnemyInfo(enemy, _damage, enemyTransform.position, enemyTransform.rotation, false, excludedCauses: _specialAttack);
+            DamageEnemyInfo damageEnemyInfo = new DamageEnemyInfo(enemy, _damage, enemyTransform.position, enemyTransform.rotation, false, null, _specialAttack);
             enemy.TakeDamage(_damage, damageEnemyInfo);    
         }
     }

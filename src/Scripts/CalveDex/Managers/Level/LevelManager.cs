@@ -645,7 +645,7 @@ namespace CalveDex.Managers
             int randomSpawnPoint = UnityEngine.Random.Range(0, newRoom.SpawnPoints.Count);
             CharacterController.Services.transform.position = newRoom.SpawnPoints[randomSpawnPoint].position;
            
-            EnemyManager.Services. KillAllEnemies(0f, ignoreDeathType: true);
+            EnemyManager.Services. KillAllEnemies(0f, true);
             EnemyManager.Services. BeginNewEnemyWaveFromRoomChange();
 
             GameplayUIManager.Services. RoomProgressGauge_SetActive(true);
@@ -996,7 +996,7 @@ namespace CalveDex.Managers
             if (bossUI)
                 bossUI.gameObject.SetActive(false); 
             
-            GameplayManager.Services.SetGameStateAsGameOver(player: true);
+            GameplayManager.Services.SetGameStateAsGameOver(true);
             UtilityManager.Services.SpawnWinScreen();
             AudioManager.Services.PlaySfx("LevelUp", AudioManager.Services.OtherSoundEffectsList, null, 0);
         }

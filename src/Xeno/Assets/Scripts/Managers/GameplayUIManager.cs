@@ -62,7 +62,7 @@ namespace CalveDex.Managers
         [FormerlySerializedAs("_enemiesRemainingText")] [SerializeField] private TextMeshProUGUI _enemiesKilledText;
 
         // Horde Progress Gauge
-        [SerializeField] private RoomProgressGauge _roomProgressGauge;
+        [SerializeField] private Pawns.Player.UI.RoomProgressGauge _roomProgressGauge;
         
         [Header("Room Timer")]
         [SerializeField] private Animator _extractionTimerAnim;

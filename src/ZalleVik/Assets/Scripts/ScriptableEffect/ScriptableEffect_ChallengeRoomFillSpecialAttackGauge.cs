@@ -19,7 +19,7 @@ public class ScriptableEffect_ChallengeRoomFillSpecialAttackGauge : ScriptableEf
     
     private void OnRoomChanged()
     {
-        if (LevelManager.Services.CurrentRoom.Type == default(RoomType))
+        if (LevelManager.Services.CurrentRoom.Type == default(RoomSegments.RoomType))
             return;
 
         var fillValue = _value / 100f * GameplayManager.Services.SpecialAttackCeil;

@@ -1,5 +1,5 @@
 using System.Collections;
-using CalveDex.Managers.GameplayManager;
+using CalveDex.Managers;
 using Pathfinding;
 using UnityEngine;
 

@@ -8,6 +8,7 @@ using Pathfinding;
 using Pathfinding.RVO;
 using UnityEngine;
 using UnityEngine.Events;
+using CalveDex.Weapons;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
 

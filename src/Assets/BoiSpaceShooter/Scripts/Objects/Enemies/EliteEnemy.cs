@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.AddressableAssets;
 using System.Linq;
+using CalveDex.Weapons;
 
 public class EliteEnemy : MonoBehaviour {
 

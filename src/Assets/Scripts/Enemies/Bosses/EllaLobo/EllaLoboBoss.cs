@@ -4,7 +4,7 @@ using CalveDex.Managers;
 using CalveDex.StateMachine;
 using MoreLinq;
 using Pathfinding;
-using RoomSegments;
+using static RoomSegments;
 using UnityEngine;
 
 /**

@@ -3,6 +3,7 @@ using CalveDex.Weapons;
 using CalveDex.Weapons.Interfaces;
 using System.Collections;
 using UnityEngine;
+using CalveDex.Pawns;
 
 /// <summary>
 /// A general weapon projectile that sweeps along a weapon's arc angle.

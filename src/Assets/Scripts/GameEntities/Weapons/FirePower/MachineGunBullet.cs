@@ -64,7 +64,7 @@ public class MachineGunBullet : MonoBehaviour
             enemy.TakeDamage(finalDamage, damageEnemyInfo);
             var impactVFX = Instantiate(impactVfx, enemy.transform);
             Vector2 knockBackForceSize = ((Vector2)(enemy.CenterPosition - CharacterController.Services.transform.position)).normalized * knockBackForce;
-            enemy.Knockback(knockBackForceSize);
+            enemy.Knockback(knockBackForceSize, 1);
 
             Destroy(impactVFX, 0.3f);
         }

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using CalveDex.Managers.GameplayManager;
+using static CalveDex.Managers.GameplayManager;
 using UnityEngine;
 using UnityEngine.Events;
 using Random = UnityEngine.Random;

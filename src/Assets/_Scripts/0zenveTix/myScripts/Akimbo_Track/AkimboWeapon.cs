@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using CalveDex.Managers.GameplayManager;
+using static CalveDex.Managers.GameplayManager;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -33,7 +33,7 @@ namespace CalveDex.Weapons
         
         private void Update()
         {
-            if (Services.GameState != GameplayState.Playing)
+            if (Managers.GameplayManager.Services.GameState != GameplayState.Playing)
             {
                 return;
             }

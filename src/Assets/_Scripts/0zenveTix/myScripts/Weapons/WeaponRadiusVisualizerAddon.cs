@@ -32,6 +32,12 @@ namespace CalveDex.Weapons
         {
         }
 
+        public void SetVisualsIsActive(bool isActive)
+        {
+            _radiusVisualizerTransform.gameObject.SetActive(isActive);
+            _radiusText.gameObject.SetActive(isActive);
+        }
+
         public void Show(bool isShow)
         {
         }

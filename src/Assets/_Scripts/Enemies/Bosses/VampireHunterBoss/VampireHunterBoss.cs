@@ -192,7 +192,7 @@ public class VampireHunterBoss : Enemy, IHaveBgmMusic
     {
         base.Die(directKill);
 
-        _saltCirclePrefabReference?.Destroy();
+        Destroy(_saltCirclePrefabReference);
 
         _stateMachine.ChangeState(_deathState);
     }

@@ -1,6 +1,7 @@
 using UnityEngine;
 using CalveDex;
 using CalveDex.StateMachine;
+using CalveDex.Weapons;
 
 public class DraculaDeathState : IBossState {
 

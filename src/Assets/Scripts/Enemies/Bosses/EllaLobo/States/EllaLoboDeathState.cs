@@ -1,5 +1,6 @@
 using CalveDex.StateMachine;
 using UnityEngine;
+using CalveDex.Weapons;
 
 /// <summary>
 /// The state handles the boss behaviors whenever it has been defeated.

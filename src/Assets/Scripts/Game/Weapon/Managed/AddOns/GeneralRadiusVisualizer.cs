@@ -38,6 +38,12 @@ public class GeneralRadiusVisualizer : MonoBehaviour, IHaveName, IHaveRadius
 
     }
 
+    public void SetVisualsIsActive(bool isActive)
+    {
+        _radiusVisualizerTransform.gameObject.SetActive(isActive);
+        _radiusText.gameObject.SetActive(isActive);
+    }
+
     public void Show(bool isShow)
     {
 

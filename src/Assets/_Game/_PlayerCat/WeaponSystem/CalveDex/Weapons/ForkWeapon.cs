@@ -50,7 +50,7 @@ namespace CalveDex.Weapons
         private bool Attack()
         {
             // Attempt to find a target to attack
-            Enemy targetEnemy = DamageableHelper.FindHighestHpEnemyInCircle((Vector2) transform.position, Radius);
+            Enemy targetEnemy = DamageableHelper.FindHighestHpEnemyInCircle((Vector2) transform.position, Radius, null);
             if (targetEnemy == null)
             {
                 return false;

@@ -53,7 +53,7 @@ public class GeneralDamageDealer : MonoBehaviour, IHaveDamage, IHaveCriticalChan
 
             var damageEnemyInfo = new DamageEnemyInfo(enemy, finalDamage,
                 position ?? enemyTransform.position, rotation ?? enemyTransform.rotation,
-                isCriticalHit: isCriticalHit, null,
+                wasCrit: isCriticalHit, null,
                 _specialAttack, Familiar);
 
             BeforeEnemyDamaged?.Invoke(enemy);

@@ -1,4 +1,5 @@
 using UnityEngine;
+using CalveDex.Weapons;
 
 public class ApacheJoeDeathState : IBossState
 {

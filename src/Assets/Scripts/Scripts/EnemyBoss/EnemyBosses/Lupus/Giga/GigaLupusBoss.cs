@@ -296,7 +296,7 @@ public partial class GigaLupusBoss
         base.Die(directKill);
         _stateMachine.ChangeState(_deathState);
 
-        ProgressionManager.Services.UpdateProgression(GlobalKeys.UNLOCKABLES.DRACULA);
+        ProgressionManager.Services.UpdateProgression(GlobalKeys.UNLOCKABLES.DRACULA, 1);
     }
 
     public void UpdateIsRunning()

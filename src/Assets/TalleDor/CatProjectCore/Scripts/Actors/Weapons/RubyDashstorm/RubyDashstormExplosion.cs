@@ -43,7 +43,7 @@ namespace CalveDex.Weapons
                 DestructibleObject interactive = damageable as DestructibleObject;
                 if (damageable == targetEnemy)
                 {
-                    _playerWeapon.HitDamageable(targetEnemy, damageMultiplier: damageMultiplier);
+                    _playerWeapon.HitDamageable(targetEnemy, customDamageMultiplier: damageMultiplier);
                 }
                 else if (interactive != null)
                 {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using CalveDex.Weapons;
 
 public class GigaLupusDeathState : IBossState
 {

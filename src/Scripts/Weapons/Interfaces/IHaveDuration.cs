@@ -1,0 +1,8 @@
+namespace CalveDex.Weapons.Interfaces
+{
+    public interface IHaveDuration
+    {
+        WeaponType DurationType { get; }
+        float Duration { set; }
+    }
+}
