@@ -69,7 +69,7 @@ public class ThrowBombAttack : BulletEnemyWeapon
         LevelManager levelManager = LevelManager.Services;
         if (levelManager == null) { return; }
 
-        if (levelManager.RoomClearStatus == RoomClearType.CLEARED
+        if (levelManager.RoomClearStatus == LevelManager.RoomStatus.Cleared
             || _hitPlayer) { return; }
 
         if(!TryGetPlayerDamageableWithinRadius(out IPlayerDamageable playerDamageable)) { return; }

@@ -136,6 +136,7 @@ namespace StandIn
             obj.name = e.Name;
             e.Loaded = obj;
             var json = JObject.Parse(File.ReadAllText(e.Path));
+            UnitySerialization.FillDefaults(obj);
             Populate(obj, json, 0);
             if (obj is ScriptableObject so)
             {

@@ -33,6 +33,30 @@ namespace UnityEngine
             return s_Fields[type] = list.ToArray();
         }
 
+        /// <summary>As Unity's serializer does for a new object: serialized strings, arrays, lists and [Serializable] class
+        /// fields that are null get an empty value, so none of them is ever null.</summary>
+        internal static void FillDefaults(object target, int depth = 0)
+        {
+            if (depth > 7) return;
+            foreach (var f in SerializedFields(target.GetType()))
+            {
+                if (f.GetValue(target) != null) continue;
+                Type t = f.FieldType;
+                object value = null;
+                if (t == typeof(string)) value = "";
+                else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(t);
+                else if (t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+                         && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                         && !f.IsDefined(typeof(SerializeReference), true))
+                {
+                    value = Activator.CreateInstance(t, true);
+                    FillDefaults(value, depth + 1);
+                }
+                if (value != null) f.SetValue(target, value);
+            }
+        }
+
         internal static bool IsPlainSerializable(Type t) =>
             t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal);
     }

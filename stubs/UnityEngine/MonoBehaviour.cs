@@ -82,6 +82,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            UnitySerialization.FillDefaults(so);
             Messages.Call(so, "Awake");
             Messages.Call(so, "OnEnable");
             return so;

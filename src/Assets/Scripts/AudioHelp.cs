@@ -1,6 +1,5 @@
 using DG.Tweening;
 using CalveDex.Managers;
-using CalveDex.MegaWeapons;
 using UnityEditor;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -1,5 +1,4 @@
 using System.Collections;
-using CalveDex.Components;
 using UnityEngine;
 using UnityEngine.Rendering;
 

@@ -6,7 +6,6 @@ using UnityEngine.Events;
 using UnityEngine.InputSystem;
 using UnityEngine.Rendering;
 using UnityEngine.UI;
-using CalveDex.Data;
 
 [DisallowMultipleComponent]
 public class PauseMenu : MonoBehaviour

@@ -3,11 +3,7 @@ using UnityEngine.UI;
 using CalveDex.Managers;
 using System;
 using CalveDex.Pawns;
-using static CalveDex.Utility.CustomMath;
-using static CalveDex.Pawns.RareBugData;
-using CalveDex.Pawns.Player.Weapons;
 using Random = UnityEngine.Random;
-using static CalveDex.Utility.ExtractDataUtils;
 
 public class CompendiumItemSlotRow : MonoBehaviour
 {

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using TMPro;
 using CalveDex.Managers;
 using CalveDex.Pawns;
-using static CalveDex.Utility.ExtractDataUtils;
 
 public class ShopItemSlotRow : MonoBehaviour, ISelectHandler
 {

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using CalveDex.Presentation.UI.HUD;
 using CalveDex.Services;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,8 +1,6 @@
 using System.Collections;
 using DG.Tweening;
-using CalveDex.Cameras;
 using CalveDex.Managers;
-using CalveDex.Options;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -1,4 +1,3 @@
-using CalveDex.Cameras;
 using CalveDex.Managers;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Cure;
 using CalveDex.Managers;
 using CalveDex.Services.Game;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using System.Collections;
-using CalveDex.Data;
 using CalveDex.Managers;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using CalveDex.Enemies;
-using CalveDex.Level;
 using CalveDex.Services.Game;
-using CalveDex.Talents;
 using CalveDex.Weapons;
 using MuxyGateway;
 using UnityEngine;

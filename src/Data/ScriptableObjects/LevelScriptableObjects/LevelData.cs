@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CalveDex.Managers;
-using CalveDex.Shop;
 using Tymski;
 using UnityEngine;
 using UnityEngine.Serialization;

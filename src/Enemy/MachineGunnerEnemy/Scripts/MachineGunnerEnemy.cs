@@ -1,7 +1,6 @@
 using System.Collections;
 using CalveDex.Managers;
 using CalveDex.StateMachine;
-using CalveDex.ObjPool;
 using UnityEngine;
 
 public class MachineGunnerEnemy : Enemy

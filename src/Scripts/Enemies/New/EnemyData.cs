@@ -1,5 +1,4 @@
 using UnityEngine;
-using NoxDev;
 using UnityEngine.Serialization;
 
 namespace CalveDex.Managers

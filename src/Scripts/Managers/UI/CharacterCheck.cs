@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using LocalizationExtensions = CalveDex.Managers.LocalizationExtensions;
 
 public class CharacterCheck : MonoBehaviour
 {

@@ -18,6 +18,8 @@ public class SerializableDictionary<TKey, TValue>
 
     public TValue this[TKey key] => Lookup[key];
 
+    public IEnumerable<TValue> Values => Lookup.Values;
+
     public bool TryGetValue(TKey key, out TValue value)
     {
         return Lookup.TryGetValue(key, out value);

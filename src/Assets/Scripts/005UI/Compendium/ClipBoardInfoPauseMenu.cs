@@ -5,8 +5,6 @@ using CalveDex.Managers;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using CalveDex.Talents;
-using CalveDex.Engine.Systems.LocalizationHandler.Runtime;
 
 public class ClipBoardInfoPauseMenu : MonoBehaviour
 {

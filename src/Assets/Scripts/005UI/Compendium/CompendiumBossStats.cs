@@ -1,7 +1,6 @@
 using CalveDex.Managers;
 using TMPro;
 using UnityEngine;
-using CalveDex.Engine.Systems.LocalizationHandler.Runtime;
 
 public class CompendiumBossStats : MonoBehaviour
 {

@@ -2,7 +2,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using CalveDex.Managers;
-using CalveDex.Engine.Systems.LocalizationHandler.Runtime;
 
 public class CompendiumDescription : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-using CalveDex.Engine.Systems.LocalizationHandler.Runtime;
 using CalveDex.Managers;
 using CalveDex.Pawns;
 using TMPro;

@@ -1,4 +1,3 @@
-using CalveDex.Engine.Systems.LocalizationHandler.Runtime;
 using TMPro;
 using UnityEngine;
 

@@ -3,15 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using PoolingTools;
-using StatusEffects;
 using CalveDex.Services.Game;
 using UnityEngine;
 using UnityEngine.Events;
-using CalveDex.Services.SaveAndGame;
 using Pathfinding;
-using CalveDex.Runtime.DungeonGenerator;
-using CalveDex.Services.SaveAndGame.ZoneItems;
-using SaveAndGame;
 
 namespace CalveDex.Managers
 {

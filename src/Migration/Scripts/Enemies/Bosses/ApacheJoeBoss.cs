@@ -1,7 +1,6 @@
 using System.Collections;
 using DG.Tweening;
 using MackySoft.SerializeReferenceExtensions;
-using CalveDex.Audio;
 using CalveDex.Managers;
 using CalveDex.StateMachine;
 using Pathfinding;

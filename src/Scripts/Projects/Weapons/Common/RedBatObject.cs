@@ -1,6 +1,5 @@
 using System.Collections;
 using JetBrains.Annotations;
-using CalveDex.Entities.Players;
 using CalveDex.Managers;
 using CalveDex.Weapons;
 using UnityEngine;

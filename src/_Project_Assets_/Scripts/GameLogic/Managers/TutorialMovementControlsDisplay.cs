@@ -1,4 +1,5 @@
 using System;
+using CalveDex.Managers;
 using System.Collections;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using CalveDex.AssetLoader;
 using CalveDex.Managers;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using CalveDex.Managers;
 using UnityEngine;
 

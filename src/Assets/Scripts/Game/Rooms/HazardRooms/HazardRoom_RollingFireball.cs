@@ -97,7 +97,7 @@ public class HazardRoom_RollingFireball : MonoBehaviour
       return;
     }
 
-    GameplayManager.Services.ReduceHp(_damage, playSFX: true, showDamageUI: false, DamageType.Contact);
+    GameplayManager.Services.ReduceHp(_damage, true, false, DamageType.Contact);
   }
 
   public void DestroySelf()

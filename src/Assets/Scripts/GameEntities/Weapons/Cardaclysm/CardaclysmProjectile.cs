@@ -1,7 +1,6 @@
 using UnityEngine;
 using CalveDex.Weapons;
 using CalveDex.Managers;
-using LogType = CalveDex.Debug.LogType;
 #if UNITY_EDITOR
 using LogHelper = CalveDex.Debug.LogHelper;
 using UnityEditor;

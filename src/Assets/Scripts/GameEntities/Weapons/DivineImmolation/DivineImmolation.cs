@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using CalveDex.Managers;
 using UnityEngine;
 using UnityEngine.Events;
-using DebugUtilities = CalveDex.Debug.DebugUtilities;
-using LogType = CalveDex.Debug.LogType;
 
 namespace CalveDex.Weapons
 {

@@ -1,6 +1,5 @@
 using System;
 using CalveDex.Managers;
-using NoxDev.UI;
 using UnityEngine;
 
 namespace CalveDex.Pawns

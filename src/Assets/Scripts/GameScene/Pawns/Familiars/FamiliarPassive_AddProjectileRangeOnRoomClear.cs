@@ -1,5 +1,4 @@
 using CalveDex.Managers;
-using NoxDev.UI;
 using UnityEngine;
 
 namespace CalveDex.Pawns

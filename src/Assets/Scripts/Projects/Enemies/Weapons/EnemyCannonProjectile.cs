@@ -1,4 +1,3 @@
-using CalveDex.Entities.Enemies.Common;
 using CalveDex.Managers;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Projects.Utilities.CustomAttributes;
 using UnityEngine;
 using UnityEngine.Events;
 

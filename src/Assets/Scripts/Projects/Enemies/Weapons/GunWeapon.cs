@@ -1,6 +1,4 @@
-using CalveDex.Entities.Enemies.Common;
 using CalveDex.Managers;
-using Projects.Utilities.CustomAttributes;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CalveDex.Entities.Enemies.Common;
 using CalveDex.Managers;
 using UnityEngine;
 using UnityEngine.Events;

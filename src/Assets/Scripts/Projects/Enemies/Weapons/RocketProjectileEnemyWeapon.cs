@@ -1,5 +1,4 @@
 using CalveDex.Managers;
-using Projects.Utilities.CustomAttributes;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -77,7 +76,7 @@ public class RocketProjectileEnemyWeapon : EnemyWeapon
             return;
         }
 
-        if (LevelManager.Services.RoomClearStatus == RoomManager.RoomType.Cleared || _hitPlayer)
+        if (LevelManager.Services.RoomClearStatus == LevelManager.RoomStatus.Cleared || _hitPlayer)
         {
             return;
         }
@@ -87,7 +86,7 @@ public class RocketProjectileEnemyWeapon : EnemyWeapon
             return;
         }
         
-        playerDamageable1.TakeDamage(_enemy, _damage, ignoreInvincibility: true, _ignoreArmor, DamageType.Contact);
+        playerDamageable1.TakeDamage(_enemy, _damage, true, _ignoreArmor, DamageType.Contact);
 
         if (playerDamageable1 is IPlayerStatusReceiver statusReceiver)
         {

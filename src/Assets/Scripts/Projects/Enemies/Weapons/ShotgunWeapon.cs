@@ -1,5 +1,4 @@
 using CalveDex.Managers;
-using Projects.Utilities.CustomAttributes;
 using UnityEngine;
 
 public class ShotgunWeapon : GunWeapon

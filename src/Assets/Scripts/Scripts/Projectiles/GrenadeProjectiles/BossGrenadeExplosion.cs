@@ -18,7 +18,7 @@ public class BossGrenadeExplosion : MonoBehaviour
         
         foreach (var playerDamageable in playerDamageables)
         {
-            playerDamageable.TakeDamage(enemy, damage, damageVignette: true);
+            playerDamageable.TakeDamage(enemy, damage, true);
         }
     }
 

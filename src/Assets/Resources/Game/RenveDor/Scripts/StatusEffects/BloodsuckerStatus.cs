@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using CalveDex.Managers;
-using CalveDex.Logs;
 
 namespace CalveDex.FlowChart
 {

@@ -1,9 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using CalveDex.Logs;
 using CalveDex.Managers;
-using CalveDex.ScriptableObjects;
 using CalveDex.Weapons;
 using UnityEngine;
 using UnityEngine.PlayerLoop;

@@ -1,4 +1,3 @@
-using CalveDex.Logs;
 using CalveDex.Managers;
 using System.Collections;
 using UnityEngine;

@@ -1,6 +1,4 @@
-using CalveDex.Logs;
 using CalveDex.Managers;
-using CalveDex.ScriptableObjects;
 using MoreMountains.Feedbacks;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+[DisallowMultipleComponent]
+public class TopSecretFileUnlockItem : UnlockItem
+{
+    protected override void OnCollect()
+    {
+        CurrentRunTransientData.Get().isTopSecretFileUnlockItemFound = true;
+    }
+}
