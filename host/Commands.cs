@@ -35,6 +35,8 @@ namespace Host
                     StandIn.Player.Frames(1);
                     break;
                 case "click":
+                    StandIn.InputDriver.Press("Mouse0");
+                    StandIn.Player.Frames(1);
                     Click(arg, output);
                     StandIn.Player.Frames(1);
                     break;
@@ -62,7 +64,19 @@ namespace Host
                 output.WriteLine($"no active button named '{name}'");
                 return;
             }
+            Click(button);
+        }
+
+        /// <summary>A pointer click on a button (the mouse's left button went down in the frame before): the pointer enters it,
+        /// presses (which selects it), lets go and clicks, as the EventSystem sends them.</summary>
+        public static void Click(Button button)
+        {
             var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+            data.pointerEnter = button.gameObject;
+            ExecuteEvents.Execute(button.gameObject, data, ExecuteEvents.pointerEnterHandler);
+            data.pointerPress = button.gameObject;
+            ExecuteEvents.Execute(button.gameObject, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.Execute(button.gameObject, data, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.Execute(button.gameObject, data, ExecuteEvents.pointerClickHandler);
         }
     }

@@ -10,24 +10,21 @@ namespace Host
     {
         public const string MenuScene = "MainMenu";
 
+        /// <summary>The scenes of the build, and the prefabs the game loads from Resources by name.</summary>
         public static void Register()
         {
-            StandIn.Player.RegisterScene(0, MenuScene, BuildMenu);
+            StandIn.Assets.Register("PersistentServices", Prefabs.PersistentServices());
+            StandIn.Player.RegisterScene(0, MenuScene, Host.MenuScene.Build);
         }
 
         /// <summary>What every scene has: the main camera and the EventSystem with its input module.</summary>
-        static void BuildCommon()
+        public static void BuildCommon()
         {
             var camera = new GameObject("Main Camera", typeof(Camera));
             camera.tag = "MainCamera";
             camera.transform.position = new Vector3(0f, 0f, -10f);
             var events = new GameObject("EventSystem", typeof(EventSystem), typeof(InputSystemUIInputModule));
             events.GetComponent<InputSystemUIInputModule>().AssignDefaultActions();
-        }
-
-        static void BuildMenu()
-        {
-            BuildCommon();
         }
     }
 }

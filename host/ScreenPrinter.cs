@@ -1,4 +1,5 @@
-// The "screen" command: the active objects that show something, with their texts, buttons, toggles, sliders and dropdowns.
+// The "screen" command: the active objects that show something, with their texts, buttons, toggles, sliders and dropdowns,
+// whether the cursor shows, and the AudioSources that are playing with their clip names.
 using System.IO;
 using System.Linq;
 using TMPro;
@@ -13,10 +14,13 @@ namespace Host
     {
         public static void Print(TextWriter output)
         {
-            output.WriteLine($"== scene {SceneManager.GetActiveScene().name} · {Time.time:F2}s ==");
+            output.WriteLine($"== scene {SceneManager.GetActiveScene().name} · {Time.time.ToString("F2", System.Globalization.CultureInfo.InvariantCulture)}s · cursor {(Cursor.visible ? "shown" : "hidden")} ==");
             GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
             foreach (var root in StandIn.Player.Roots())
                 Walk(root.transform, 0, selected, output);
+            foreach (var source in Object.FindObjectsOfType<AudioSource>())
+                foreach (var clip in source.PlayingClips())
+                    output.WriteLine($"~ {source.name} plays \"{clip.name}\"{(source.loop && clip == source.clip ? " (loop)" : "")}");
         }
 
         static void Walk(Transform t, int depth, GameObject selected, TextWriter output)

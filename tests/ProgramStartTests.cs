@@ -10,7 +10,7 @@ namespace Tests
         [Fact]
         public void BootsSceneZeroRunsFramesAndQuits()
         {
-            GameHost.Boot(Path.Combine(Path.GetTempPath(), "renfield-tests", nameof(BootsSceneZeroRunsFramesAndQuits)));
+            TestGame.Start();
             var output = new StringWriter();
 
             Assert.True(Commands.Run("frames 10", output));

@@ -430,7 +430,9 @@ namespace UnityEngine.InputSystem
         internal InputControl PickControl()
         {
             var list = controls;
-            return list.FirstOrDefault(c => c.device != null && c.device.added) ?? list.FirstOrDefault();
+            var last = InputRuntime.s_LastDevice;
+            return (last != null && last.added ? list.FirstOrDefault(c => c.device == last) : null)
+                ?? list.FirstOrDefault(c => c.device != null && c.device.added) ?? list.FirstOrDefault();
         }
 
         // ---------------- values and phases ----------------

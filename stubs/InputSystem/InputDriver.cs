@@ -13,7 +13,8 @@ namespace StandIn
     {
         /// <summary>Presses every enabled action of that name ("Submit", or "UI/Submit"), case-insensitive, in the next frame: started
         /// and performed then, canceled in the frame after; actions bound to the same control react too. With no such action, a
-        /// KeyCode name presses that key (legacy Input and the Input System's keyboard or mouse). Returns whether anything reacts.</summary>
+        /// KeyCode name presses that key (legacy Input and the Input System's keyboard or mouse; JoystickButton0-9 a gamepad's
+        /// south, east, west, north, shoulders, select, start and stick buttons, plugging a gamepad in if none is). Returns whether anything reacts.</summary>
         public static bool Press(string name)
         {
             if (string.IsNullOrWhiteSpace(name)) return false;
@@ -71,6 +72,23 @@ namespace StandIn
                     case KeyCode.Mouse3: return mouse.backButton;
                     case KeyCode.Mouse4: return mouse.forwardButton;
                     default: return null;
+                }
+            }
+            if (key >= KeyCode.JoystickButton0 && key <= KeyCode.JoystickButton9)
+            {
+                var pad = Gamepad.current ?? InputSystem.AddDevice<Gamepad>();
+                switch (key - KeyCode.JoystickButton0)
+                {
+                    case 0: return pad.buttonSouth;
+                    case 1: return pad.buttonEast;
+                    case 2: return pad.buttonWest;
+                    case 3: return pad.buttonNorth;
+                    case 4: return pad.leftShoulder;
+                    case 5: return pad.rightShoulder;
+                    case 6: return pad.selectButton;
+                    case 7: return pad.startButton;
+                    case 8: return pad.leftStickButton;
+                    default: return pad.rightStickButton;
                 }
             }
             var keyboard = Keyboard.current;

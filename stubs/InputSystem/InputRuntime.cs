@@ -21,6 +21,8 @@ namespace UnityEngine.InputSystem
         static int s_NextDeviceId;
         internal static int s_BindingsVersion;
         internal static Vector2 s_Move;
+        /// <summary>The device whose control was pressed last: a move or a press by action name comes from it, as the player's hand is there.</summary>
+        internal static InputDevice s_LastDevice;
 
         static InputRuntime()
         {
@@ -47,6 +49,7 @@ namespace UnityEngine.InputSystem
             s_Rebinds.Clear();
             s_AnyButtonObservers.Clear();
             s_Move = Vector2.zero;
+            s_LastDevice = null;
             foreach (var d in Devices.ToList())
             {
                 d.m_Added = false;
@@ -183,6 +186,7 @@ namespace UnityEngine.InputSystem
                 foreach (var a in s_Enabled)
                     if (!presses.Any(p => p.action == a) && a.bindings.Any(b => !b.isComposite && InputControlPath.Matches(b.effectivePath, c)))
                         presses.Add((a, c));
+            if (extraControls.Count > 0) s_LastDevice = extraControls[0].device;
             foreach (var c in controls.OfType<ButtonControl>()) c.Press();
             var first = controls.FirstOrDefault() ?? Keyboard.current?.anyKey;
             foreach (var (a, c) in presses)

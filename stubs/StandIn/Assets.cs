@@ -236,6 +236,7 @@ namespace StandIn
                 {
                     p = (Object)Activator.CreateInstance(type, true);
                     p.name = name;
+                    if (p is AudioClip clip) clip.length = PlaceholderClipLength;
                     s_Placeholders[(name, type)] = p;
                 }
                 return p;
@@ -244,18 +245,24 @@ namespace StandIn
             return null;
         }
 
+        /// <summary>A blank sound lasts this long (seconds), so that what waits for a sound to end goes on.</summary>
+        public const float PlaceholderClipLength = 1f;
+
         static bool IsPlaceholderType(Type t) =>
             !t.IsAbstract && !typeof(ScriptableObject).IsAssignableFrom(t) && !typeof(Component).IsAssignableFrom(t) && t != typeof(GameObject)
             && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
 
         // ---------------- JSON to fields, by Unity's serialization rules ----------------
 
-        /// <summary>Sets an object's serialized fields from a JSON object (names as in the code, or a FormerlySerializedAs name).</summary>
+        /// <summary>Sets an object's serialized fields from a JSON object (names as in the code, a [field: SerializeField] property's
+        /// name, or a FormerlySerializedAs name).</summary>
         public static void Populate(object target, JObject json, int depth)
         {
             foreach (var f in UnitySerialization.SerializedFields(target.GetType()))
             {
                 JToken token = json[f.Name];
+                if (token == null && f.Name.StartsWith("<") && f.Name.EndsWith(">k__BackingField"))
+                    token = json[f.Name.Substring(1, f.Name.Length - 17)];
                 if (token == null)
                     foreach (UnityEngine.Serialization.FormerlySerializedAsAttribute old in f.GetCustomAttributes(typeof(UnityEngine.Serialization.FormerlySerializedAsAttribute), true))
                         if ((token = json[old.oldName]) != null) break;

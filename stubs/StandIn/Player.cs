@@ -91,9 +91,10 @@ namespace StandIn
         /// <summary>A prefab: an object outside every scene whose scripts never run; Instantiate makes live copies.</summary>
         public static GameObject Create(string name, params Type[] components)
         {
-            var go = new GameObject(name);
+            var go = new GameObject(name, components.Contains(typeof(RectTransform)) ? new[] { typeof(RectTransform) } : null);
             Runtime.MakePrefab(go);
-            foreach (var t in components) go.AddComponent(t);
+            foreach (var t in components)
+                if (t != typeof(RectTransform)) go.AddComponent(t);
             return go;
         }
 

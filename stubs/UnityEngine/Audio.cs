@@ -48,6 +48,7 @@ namespace UnityEngine
         bool m_Paused;
         double m_StartedAt;
         float m_PausedAt;
+        readonly List<(AudioClip clip, double end)> m_OneShots = new List<(AudioClip, double)>();
 
         public AudioClip clip { get => m_Clip; set => m_Clip = value; }
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
@@ -72,7 +73,9 @@ namespace UnityEngine
 
         float Elapsed => m_Paused ? m_PausedAt : (float)(Time.realtimeSinceStartupAsDouble - m_StartedAt) * Math.Abs(m_Pitch);
 
-        public bool isPlaying
+        public bool isPlaying => IsClipPlaying || m_OneShots.Any(s => s.end > Time.realtimeSinceStartupAsDouble);
+
+        bool IsClipPlaying
         {
             get
             {
@@ -81,6 +84,14 @@ namespace UnityEngine
                 if (m_Clip == null || Elapsed >= m_Clip.length) { m_Playing = false; return false; }
                 return true;
             }
+        }
+
+        /// <summary>The clips sounding now: the source's clip and the one-shots not yet over (what the host's screen lists).</summary>
+        public IEnumerable<AudioClip> PlayingClips()
+        {
+            if (IsClipPlaying) yield return m_Clip;
+            foreach (var (c, end) in m_OneShots)
+                if (end > Time.realtimeSinceStartupAsDouble) yield return c;
         }
 
         public float time
@@ -96,7 +107,7 @@ namespace UnityEngine
             if (m_PlayOnAwake && m_Clip != null) Play();
         }
 
-        internal override void StandInDisable() { m_Playing = false; }
+        internal override void StandInDisable() { m_Playing = false; m_OneShots.Clear(); }
 
         public void Play()
         {
@@ -108,9 +119,16 @@ namespace UnityEngine
         public void Play(ulong delay) => Play();
         public void PlayDelayed(float delay) { Play(); m_StartedAt += delay; }
         public void PlayScheduled(double time) => Play();
-        public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
-        public void Stop() { m_Playing = false; m_Paused = false; }
+        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
+
+        public void PlayOneShot(AudioClip clip, float volumeScale)
+        {
+            double now = Time.realtimeSinceStartupAsDouble;
+            m_OneShots.RemoveAll(s => s.end <= now);
+            if (clip != null && isActiveAndEnabled) m_OneShots.Add((clip, now + clip.length / Math.Max(0.0001f, Math.Abs(m_Pitch))));
+        }
+
+        public void Stop() { m_Playing = false; m_Paused = false; m_OneShots.Clear(); }
 
         public void Pause()
         {

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Debug (logs print to standard output, as the host shows them), Application, Screen, Cursor,
 // PlayerPrefs (kept in a JSON file under persistentDataPath), SystemInfo and QualitySettings.
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
@@ -41,6 +42,8 @@ namespace UnityEngine
                 _ => ""
             };
             Console.Out.WriteLine(prefix + message);
+            if (type == LogType.Exception)
+                foreach (string frame in stackTrace.Split('\n').Where(f => !f.Trim().StartsWith("at System.")).Take(2)) Console.Out.WriteLine("  " + frame.Trim());
             Application.RaiseLog(message, stackTrace, type);
         }
 
@@ -138,7 +141,15 @@ namespace UnityEngine
         public static bool runInBackground { get; set; }
         public static int targetFrameRate { get; set; } = -1;
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
-        public static SystemLanguage systemLanguage { get; internal set; } = SystemLanguage.English;
+        /// <summary>The language of the user's locale (LANG), as the player reads the OS's; English when it names none.</summary>
+        public static SystemLanguage systemLanguage { get; internal set; } = LocaleLanguage();
+
+        static SystemLanguage LocaleLanguage()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentUICulture;
+            while (!culture.IsNeutralCulture && !Equals(culture.Parent, System.Globalization.CultureInfo.InvariantCulture)) culture = culture.Parent;
+            return Enum.TryParse(culture.EnglishName, out SystemLanguage language) ? language : SystemLanguage.English;
+        }
         public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
 
         public static void Quit() => Quit(0);

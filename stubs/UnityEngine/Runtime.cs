@@ -88,7 +88,7 @@ namespace UnityEngine
         internal static void EndBuild()
         {
             if (--s_BuildDepth > 0) return;
-            var list = s_Deferred.ToList();
+            var list = s_Deferred.OrderBy(c => c is MonoBehaviour mb ? mb.m_Order : 0).ToList();
             s_Deferred.Clear();
             foreach (var c in list)
                 if (!c.m_Destroyed && c.m_GameObject != null && !c.m_GameObject.m_Destroyed && !c.m_GameObject.m_IsPrefab) Refresh(c);

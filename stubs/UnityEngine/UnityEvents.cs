@@ -55,6 +55,9 @@ namespace UnityEngine.Events
                 Debug.LogError($"UnityEvent: {target.GetType().Name} has no method {methodName}");
                 return;
             }
+            var ps = m.GetParameters();
+            for (int i = 0; i < args.Length; i++)
+                if (args[i] is int n && ps[i].ParameterType.IsEnum) args[i] = Enum.ToObject(ps[i].ParameterType, n);
             try { m.Invoke(target, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
         }
@@ -76,6 +79,21 @@ namespace UnityEngine.Events
         /// <summary>Adds a listener as the inspector would (it is kept by Instantiate), for the host's scenes and prefabs.</summary>
         public void AddPersistentCall(Object target, string methodName, PersistentListenerMode mode = PersistentListenerMode.EventDefined)
             => m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, mode = mode });
+
+        /// <summary>A persistent listener with a fixed argument (int or enum, float, string, bool or an Object), as the inspector sets it.</summary>
+        public void AddPersistentCall(Object target, string methodName, object argument)
+        {
+            var call = new PersistentCall { target = target, methodName = methodName };
+            switch (argument)
+            {
+                case bool b: call.mode = PersistentListenerMode.Bool; call.boolArgument = b; break;
+                case float f: call.mode = PersistentListenerMode.Float; call.floatArgument = f; break;
+                case string str: call.mode = PersistentListenerMode.String; call.stringArgument = str; break;
+                case Object o: call.mode = PersistentListenerMode.Object; call.objectArgument = o; break;
+                default: call.mode = PersistentListenerMode.Int; call.intArgument = Convert.ToInt32(argument); break;
+            }
+            m_PersistentCalls.Add(call);
+        }
 
         internal void AddCall(Delegate d) { if (d != null) m_Calls.Add(d); }
         internal void RemoveCall(Delegate d)

@@ -80,7 +80,7 @@ public class LocalizationLoader
         }
 
         var lineNum = 1; // start after header
-        for (int i = 0; i < lines.Length; i++)
+        for (int i = 1; i < lines.Length; i++)
         {
             try
             {

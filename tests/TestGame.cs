@@ -1,0 +1,35 @@
+using System.IO;
+using Host;
+
+namespace Tests
+{
+    /// <summary>
+    /// Starts the program as a new process would, through the host. Every start uses one save folder (SaveSystem keeps the
+    /// path of old saves from the first start of the process), emptied unless the test keeps the previous start's save;
+    /// the game's statics that a new process holds fresh (the loaded save, the device last used) are cleared first.
+    /// </summary>
+    static class TestGame
+    {
+        public static readonly string PersistentRoot = Path.Combine(Path.GetTempPath(), "renfield-tests", "persistent");
+        public static string SaveFolder => Path.Combine(PersistentRoot, "0");
+
+        public static void Start(bool keepSave = false)
+        {
+            if (!keepSave && Directory.Exists(PersistentRoot)) Directory.Delete(PersistentRoot, true);
+            SaveSystem.ClearAll();
+            InputManager.Instance.CurrentDevice = ControlDevice.Keyboard;
+            GameHost.Boot(PersistentRoot);
+        }
+
+        /// <summary>Runs host commands; returns what they printed.</summary>
+        public static string Run(params string[] commands)
+        {
+            var output = new StringWriter();
+            foreach (string command in commands) Commands.Run(command, output);
+            return output.ToString();
+        }
+
+        /// <summary>From the start to the title, past the splash.</summary>
+        public static string ToTitle() => Run("wait 3", "press Submit", "screen");
+    }
+}
