@@ -58,7 +58,7 @@ namespace Host
         /// <summary>A pointer click on the active Button whose GameObject has that name.</summary>
         static void Click(string name, TextWriter output)
         {
-            var button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name && b.isActiveAndEnabled);
+            var button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name.Replace("(Clone)", "") == name && b.isActiveAndEnabled);
             if (button == null)
             {
                 output.WriteLine($"no active button named '{name}'");

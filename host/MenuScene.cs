@@ -13,7 +13,7 @@ using static Host.SceneKit;
 
 namespace Host
 {
-    public static class MenuScene
+    public static partial class MenuScene
     {
         /// <summary>The screens in ScreenID order, as ScreensManager maps them (its array index is the enum value).</summary>
         static readonly string[] ScreenNames =
@@ -38,6 +38,10 @@ namespace Host
             BuildTitle(screens[(int)ScreenID.TitleScreen], screensManager, sfxSource);
             BuildCredits(screens[(int)ScreenID.CreditsScreen], screensManager);
             BuildLanguageSelect(screens[(int)ScreenID.LanguageSelectScreen], screensManager);
+            BuildCharacterSelect(screens[(int)ScreenID.CharacterSelect], screensManager);
+            BuildLevelSelect(screens[(int)ScreenID.LevelSelect], screensManager);
+            BuildNightmareMode(screens[(int)ScreenID.NightmareModeScreen], screensManager);
+            BuildPartners(screens[(int)ScreenID.PartnerScreen], screensManager);
         }
 
         /// <summary>The managers of the menu scene; returns the SFX source the title waits on.</summary>

@@ -47,5 +47,84 @@ namespace Host
             language.txt = StandIn.Prefabs.Child(go, "Label", typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
             return go;
         }
+
+        /// <summary>A character of the character select: its button, animated portrait and name.</summary>
+        public static GameObject CharacterItem()
+        {
+            var go = StandIn.Prefabs.Create("Character", typeof(RectTransform), typeof(Image), typeof(Button), typeof(Animator));
+            var item = go.AddComponent<CharacterPanelItem>();
+            item.btn = go.GetComponent<Button>();
+            item.btn.targetGraphic = go.GetComponent<Image>();
+            item.animator = go.GetComponent<Animator>();
+            item.name = StandIn.Prefabs.Child(go, "Name", typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+            return go;
+        }
+
+        /// <summary>A line of an unlock prompt: a name (localized) and the mark shown once it is done.</summary>
+        public static T Checkbox<T>(string nameField) where T : MonoBehaviour
+        {
+            var go = StandIn.Prefabs.Create(typeof(T).Name, typeof(RectTransform));
+            var text = StandIn.Prefabs.Child(go, "Name", typeof(RectTransform), typeof(TextMeshProUGUI));
+            var localized = text.AddComponent<LocalizedText>().Set("_text", text.GetComponent<TextMeshProUGUI>());
+            var done = StandIn.Prefabs.Child(go, "Done", typeof(RectTransform), typeof(TextMeshProUGUI));
+            done.GetComponent<TextMeshProUGUI>().text = "[x]";
+            return go.AddComponent<T>().Set(nameField, localized).Set("_isFinishedDisplay", done);
+        }
+
+        /// <summary>A nightmare-mode setting that is on or off: a toggle that tells its display when it changes.</summary>
+        public static NightmareModeSettingsItemToggleDisplay NightmareToggleItem()
+        {
+            var go = StandIn.Prefabs.Create("Setting", typeof(RectTransform), typeof(Image), typeof(Toggle));
+            var toggle = go.GetComponent<Toggle>();
+            toggle.targetGraphic = go.GetComponent<Image>();
+            toggle.navigation = new Navigation { mode = Navigation.Mode.Explicit };
+            var display = go.AddComponent<NightmareModeSettingsItemToggleDisplay>()
+                .Set("_toggle", toggle)
+                .Set("_itemNameText", StandIn.Prefabs.Child(go, "Name", typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>())
+                .Set("_interactableSelectable", toggle);
+            toggle.onValueChanged.AddPersistentCall(display, nameof(NightmareModeSettingsItemToggleDisplay.OnToggleValueChanged));
+            return display;
+        }
+
+        /// <summary>A nightmare-mode setting with ranks: left and right change the rank while it is selected.</summary>
+        public static NightmareModeSettingsItemRankDisplay NightmareRankItem()
+        {
+            var go = StandIn.Prefabs.Create("RankedSetting", typeof(RectTransform), typeof(Image), typeof(Button));
+            var button = go.GetComponent<Button>();
+            button.targetGraphic = go.GetComponent<Image>();
+            button.navigation = new Navigation { mode = Navigation.Mode.Explicit };
+            var display = go.AddComponent<NightmareModeSettingsItemRankDisplay>()
+                .Set("_itemNameText", StandIn.Prefabs.Child(go, "Name", typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>())
+                .Set("_rankText", StandIn.Prefabs.Child(go, "Rank", typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>())
+                .Set("_selectable", button)
+                .Set("_interactableSelectable", button);
+            var lower = StandIn.Prefabs.Child(go, "RankDown", typeof(RectTransform), typeof(Image), typeof(Button)).GetComponent<Button>();
+            var higher = StandIn.Prefabs.Child(go, "RankUp", typeof(RectTransform), typeof(Image), typeof(Button)).GetComponent<Button>();
+            lower.navigation = higher.navigation = new Navigation { mode = Navigation.Mode.None };
+            lower.onClick.AddPersistentCall(display, nameof(NightmareModeSettingsItemRankDisplay.MoveLeft));
+            higher.onClick.AddPersistentCall(display, nameof(NightmareModeSettingsItemRankDisplay.MoveRight));
+            return display;
+        }
+
+        /// <summary>A partner of the partner screen: a toggle that equips it, its name, and the note shown for the character in play.</summary>
+        public static PartnerSystemItemDisplay PartnerItem()
+        {
+            var go = StandIn.Prefabs.Create("Partner", typeof(RectTransform), typeof(Image), typeof(Toggle));
+            var toggle = go.GetComponent<Toggle>();
+            toggle.targetGraphic = go.GetComponent<Image>();
+            toggle.navigation = new Navigation { mode = Navigation.Mode.Explicit };
+            var check = StandIn.Prefabs.Child(go, "Check", typeof(RectTransform), typeof(Image));
+            var info = StandIn.Prefabs.Child(go, "Info", typeof(RectTransform));
+            var infoText = StandIn.Prefabs.Child(info, "Text", typeof(RectTransform), typeof(TextMeshProUGUI));
+            infoText.GetComponent<TextMeshProUGUI>().text = "Playing";
+            infoText.AddComponent<LocalizedText>().Set("_text", infoText.GetComponent<TextMeshProUGUI>());
+            var display = go.AddComponent<PartnerSystemItemDisplay>()
+                .Set("<ToggleImage>k__BackingField", check.GetComponent<Image>())
+                .Set("<ItemInfoText>k__BackingField", infoText.GetComponent<TextMeshProUGUI>())
+                .Set("_toggle", toggle)
+                .Set("_itemNameText", StandIn.Prefabs.Child(go, "Name", typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+            toggle.onValueChanged.AddPersistentCall(display, nameof(PartnerSystemItemDisplay.OnToggleValueChanged));
+            return display;
+        }
     }
 }

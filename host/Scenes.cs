@@ -15,6 +15,7 @@ namespace Host
         {
             StandIn.Assets.Register("PersistentServices", Prefabs.PersistentServices());
             StandIn.Player.RegisterScene(0, MenuScene, Host.MenuScene.Build);
+            StageScene.Register();
         }
 
         /// <summary>What every scene has: the main camera and the EventSystem with its input module.</summary>

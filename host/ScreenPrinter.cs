@@ -34,14 +34,15 @@ namespace Host
         static string Describe(GameObject go, GameObject selected)
         {
             string mark = go == selected ? " <selected>" : "";
+            string name = go.name.Replace("(Clone)", "");
             if (go.GetComponent<Button>() is Button b && b.enabled)
-                return $"[button {go.name}]{(b.IsInteractable() ? "" : " (disabled)")}{mark}";
+                return $"[button {name}]{(b.IsInteractable() ? "" : " (disabled)")}{mark}";
             if (go.GetComponent<Toggle>() is Toggle tg && tg.enabled)
-                return $"[toggle {go.name} = {(tg.isOn ? "on" : "off")}]{mark}";
+                return $"[toggle {name} = {(tg.isOn ? "on" : "off")}]{mark}";
             if (go.GetComponent<Slider>() is Slider s && s.enabled)
-                return $"[slider {go.name} = {s.value:0.##}]{mark}";
+                return $"[slider {name} = {s.value:0.##}]{mark}";
             if (go.GetComponent<TMP_Dropdown>() is TMP_Dropdown d && d.enabled)
-                return $"[dropdown {go.name} = {(d.options.Count > d.value ? d.options[d.value].text : "")}]{mark}";
+                return $"[dropdown {name} = {(d.options.Count > d.value ? d.options[d.value].text : "")}]{mark}";
             if (go.GetComponent<TMP_Text>() is TMP_Text text && text.enabled && !string.IsNullOrWhiteSpace(text.text))
                 return $"\"{text.GetParsedText().Replace("\n", " / ")}\"{mark}";
             if (go.GetComponent<Text>() is Text legacy && legacy.enabled && !string.IsNullOrWhiteSpace(legacy.text))
