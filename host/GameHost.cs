@@ -1,5 +1,5 @@
-// The Unity player's part: where the data is, the [RuntimeInitializeOnLoadMethod] methods in Unity's order, the scenes of the
-// build (each built by its builder, as a .unity file would hold them), and loading scene 0.
+// The Unity player's part: where the data is, the build's prefabs and scenes (each built by its builder, as a .unity file
+// would hold them), the [RuntimeInitializeOnLoadMethod] methods in Unity's order, and loading scene 0.
 using System;
 using System.IO;
 using UnityEngine;
@@ -25,8 +25,8 @@ namespace Host
             persistentDataPath ??= Environment.GetEnvironmentVariable("RENFIELD_SAVE_DIR");
             if (!string.IsNullOrEmpty(persistentDataPath)) StandIn.Player.SetPersistentDataPath(persistentDataPath);
             var game = System.Reflection.Assembly.Load("Assembly-CSharp");
-            StandIn.Player.RunInitializers(game, RuntimeInitializeLoadType.SubsystemRegistration, RuntimeInitializeLoadType.AfterAssembliesLoaded, RuntimeInitializeLoadType.BeforeSplashScreen);
             Scenes.Register();
+            StandIn.Player.RunInitializers(game, RuntimeInitializeLoadType.SubsystemRegistration, RuntimeInitializeLoadType.AfterAssembliesLoaded, RuntimeInitializeLoadType.BeforeSplashScreen);
             StandIn.Player.RunInitializers(game, RuntimeInitializeLoadType.BeforeSceneLoad);
             StandIn.Player.LoadScene(0);
             StandIn.Player.RunInitializers(game, RuntimeInitializeLoadType.AfterSceneLoad);

@@ -81,7 +81,7 @@ namespace Host
         }
 
         /// <summary>A voice pool per voice actor; its lines are the VoiceClip assets labelled voice_&lt;actor&gt;_&lt;category&gt;.</summary>
-        static List<VoicePool> VoicePools()
+        public static List<VoicePool> VoicePools()
         {
             List<VoiceClip> Lines(VoiceOverManager.VOICEACTOR actor, string category) => Label<VoiceClip>($"voice_{actor}_{category}".ToLowerInvariant()).ToList();
             return System.Enum.GetValues(typeof(VoiceOverManager.VOICEACTOR)).Cast<VoiceOverManager.VOICEACTOR>().Select(actor => new VoicePool

@@ -126,5 +126,76 @@ namespace Host
             toggle.onValueChanged.AddPersistentCall(display, nameof(PartnerSystemItemDisplay.OnToggleValueChanged));
             return display;
         }
+
+        /// <summary>A short-lived text (an EXP gain, a Muxy line): a holder whose first child is the text.</summary>
+        public static GameObject FloatingText(string name)
+        {
+            var go = StandIn.Prefabs.Create(name, typeof(RectTransform));
+            StandIn.Prefabs.Child(go, "Text", typeof(RectTransform), typeof(TextMeshProUGUI));
+            go.AddComponent<DelayedDestroy>().Set("_delayedDestroyType", DelayedDestroyType.OnStart).Set("_delay", 1f);
+            return go;
+        }
+
+        static Image ChildImage(GameObject parent, string name, bool filled = false)
+        {
+            var image = StandIn.Prefabs.Child(parent, name, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+            if (filled) image.type = Image.Type.Filled;
+            return image;
+        }
+
+        public static StatusEffectIcon StatusEffectIcon()
+        {
+            var go = StandIn.Prefabs.Create("Status Effect", typeof(RectTransform));
+            return go.AddComponent<StatusEffectIcon>().Set("_icon", ChildImage(go, "Icon")).Set("_radialFill", ChildImage(go, "Time Left", true));
+        }
+
+        /// <summary>An equipped weapon or talent: icon, level, cooldown, disabled cover and crown.</summary>
+        public static EquipIcon EquipIcon()
+        {
+            var go = StandIn.Prefabs.Create("Equipped", typeof(RectTransform));
+            var icon = go.AddComponent<EquipIcon>()
+                .Set("_iconImage", ChildImage(go, "Icon"))
+                .Set("_cooldownImage", ChildImage(go, "Cooldown", true))
+                .Set("_disabledImage", ChildImage(go, "Disabled"));
+            icon._crownImage = ChildImage(go, "Crown");
+            icon._crownImage.gameObject.SetActive(false);
+            icon.text = StandIn.Prefabs.Child(go, "Level", typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+            return icon;
+        }
+
+        public static NightmareModeSettingsIcon NightmareIcon()
+        {
+            var go = StandIn.Prefabs.Create("Nightmare Setting", typeof(RectTransform));
+            var tiers = new System.Collections.Generic.List<Image>();
+            for (int i = 1; i <= 3; i++)
+            {
+                var tier = ChildImage(go, "Rank " + i);
+                tier.gameObject.SetActive(false);
+                tiers.Add(tier);
+            }
+            return go.AddComponent<NightmareModeSettingsIcon>().Set("_iconForegroundImage", ChildImage(go, "Icon")).Set("tierLevel", tiers);
+        }
+
+        /// <summary>The pause menu's stats screen.</summary>
+        public static GameObject StatsMenu()
+        {
+            var go = StandIn.Prefabs.Create("Stats", typeof(RectTransform), typeof(Animator));
+            var menu = go.AddComponent<StatsMenu>();
+            menu.anim = go.GetComponent<Animator>();
+            menu.Set("fadeInAnimator", go.GetComponent<Animator>());
+            foreach (var field in typeof(StatsMenu).GetFields())
+            {
+                if (field.FieldType == typeof(TextMeshProUGUI))
+                    field.SetValue(menu, StandIn.Prefabs.Child(go, field.Name, typeof(RectTransform), typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+                else if (field.FieldType == typeof(GameObject) && field.Name.EndsWith("Sprite"))
+                {
+                    var portrait = StandIn.Prefabs.Child(go, field.Name, typeof(RectTransform), typeof(Image));
+                    portrait.SetActive(false);
+                    field.SetValue(menu, portrait);
+                }
+            }
+            menu.routeIcon = ChildImage(go, "Route Icon");
+            return go;
+        }
     }
 }

@@ -19,13 +19,14 @@ namespace Host
         }
 
         /// <summary>What every scene has: the main camera and the EventSystem with its input module.</summary>
-        public static void BuildCommon()
+        public static Camera BuildCommon()
         {
             var camera = new GameObject("Main Camera", typeof(Camera));
             camera.tag = "MainCamera";
             camera.transform.position = new Vector3(0f, 0f, -10f);
             var events = new GameObject("EventSystem", typeof(EventSystem), typeof(InputSystemUIInputModule));
             events.GetComponent<InputSystemUIInputModule>().AssignDefaultActions();
+            return camera.GetComponent<Camera>();
         }
     }
 }

@@ -1,5 +1,5 @@
-// The "screen" command: the active objects that show something, with their texts, buttons, toggles, sliders and dropdowns,
-// whether the cursor shows, and the AudioSources that are playing with their clip names.
+// The "screen" command: the active objects that show something, with their texts, buttons, toggles, sliders, dropdowns and
+// filled bars, whether the cursor shows, and the AudioSources that are playing with their clip names.
 using System.IO;
 using System.Linq;
 using TMPro;
@@ -43,6 +43,8 @@ namespace Host
                 return $"[slider {name} = {s.value:0.##}]{mark}";
             if (go.GetComponent<TMP_Dropdown>() is TMP_Dropdown d && d.enabled)
                 return $"[dropdown {name} = {(d.options.Count > d.value ? d.options[d.value].text : "")}]{mark}";
+            if (go.GetComponent<Image>() is Image bar && bar.enabled && bar.type == Image.Type.Filled)
+                return $"[bar {name} = {bar.fillAmount * 100f:0}%]";
             if (go.GetComponent<TMP_Text>() is TMP_Text text && text.enabled && !string.IsNullOrWhiteSpace(text.text))
                 return $"\"{text.GetParsedText().Replace("\n", " / ")}\"{mark}";
             if (go.GetComponent<Text>() is Text legacy && legacy.enabled && !string.IsNullOrWhiteSpace(legacy.text))

@@ -1,5 +1,15 @@
-// The stage scenes (one per LevelData, named as its scene reference names it): what a stage's .unity file holds.
+// The stage scenes (one per LevelData, named as its scene reference names it): what a stage's .unity file holds: the camera
+// that follows the player inside the current room's bounds, the managers of a run with their settings, the room the run
+// starts in, and the HUD. The player, its weapon and passive, the enemies and the pickups are prefabs (StagePrefabs).
+using System.Linq;
+using CalveDex.Manager;
+using CalveDex.Managers;
+using CalveDex.Weapons;
+using CalveDex.Services;
+using Cinemachine;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
+using static Host.SceneKit;
 
 namespace Host
 {
@@ -8,8 +18,13 @@ namespace Host
         /// <summary>The stage scenes of the build, after the menu scene, by the scene names the stages' LevelData point at.</summary>
         public static readonly string[] Names = { "Level1", "Level2", "Level3", "Level4", "Level5", "Level6", "Level7", "Level8", "Endless", "Debug" };
 
+        /// <summary>The project's layers (its tag manager) that the game's code names.</summary>
+        static readonly (int layer, string name)[] Layers = { (8, "Player"), (9, "Enemy"), (10, "Environment"), (11, "Gate"), (12, "EnvironmentTrigger") };
+
         public static void Register()
         {
+            foreach (var (layer, name) in Layers) LayerMask.Names[layer] = name;
+            StagePrefabs.Register();
             for (int i = 0; i < Names.Length; i++)
             {
                 string name = Names[i];
@@ -17,9 +32,88 @@ namespace Host
             }
         }
 
+        /// <summary>The LevelData whose scene reference names this scene.</summary>
+        static LevelData LevelOf(string sceneName) =>
+            LevelDataContainer.AllData.First(l => System.IO.Path.GetFileNameWithoutExtension(l.LevelScene.ScenePath) == sceneName);
+
         static void Build(string sceneName)
         {
-            Scenes.BuildCommon();
+            LevelData level = LevelOf(sceneName);
+            Camera camera = Scenes.BuildCommon();
+            camera.gameObject.AddComponent<CinemachineBrain>();
+            camera.orthographic = true;
+            camera.orthographicSize = 6f;
+            var followCamera = Go("Follow Camera", null, typeof(CinemachineVirtualCamera), typeof(CinemachineConfiner));
+
+            RoomSegments room = StagePrefabs.Room("Start Room", null);
+            room.transform.SetParent(null);
+
+            var managers = Go("Managers");
+            BuildAudio(managers.transform);
+            var gameplay = managers.AddComponent<GameplayManager>();
+            gameplay.Set("_coffinTimeScaleAnimationCurve", AnimationCurve.Linear(0f, 0.2f, 1f, 1f));
+            gameplay._baseStatsData = GameplayManager.CurrentCharacterData;
+            gameplay.damageNumberPool.Set("_popupPrefab", StagePrefabs.DamageNumber()).Set("_initialPoolSize", 20);
+
+            var levelManager = Go("LevelManager", managers.transform).AddComponent<LevelManager>();
+            levelManager.CurrentRoom = room;
+            levelManager.Confiner = followCamera.GetComponent<CinemachineConfiner>();
+            levelManager.Set("_levelDataAsset", new AssetReferenceT<LevelData>(level.name))
+                .Set("_roomSegments", new System.Collections.Generic.List<GameObject> { StagePrefabs.RoomPrefab })
+                .Set("_playerStartPosition", room.transform.Find("PlayerStart"))
+                .Set("_endlessMode", level.IsEndless);
+
+            Go("EnemyManager", managers.transform, typeof(EnemyManager)).GetComponent<EnemyManager>()
+                .Set("_enemyModifierDataContainer", Asset<EnemyModifierDataContainer>("Enemy Modifiers"));
+            Go("CollectiblesManager", managers.transform, typeof(CollectiblesManager)).GetComponent<CollectiblesManager>()
+                .Set("_bugsList", StagePrefabs.ExpBugs.ToList())
+                .Set("_moneyBagsList", StagePrefabs.MoneyBags.ToList())
+                .Set("_moneyBagWeight", 20f)
+                .Set("_powerUpChance", 0.1f)
+                .Set("_topSecretFileData", Asset<TopSecretFileData>("Top Secret File"));
+            Go("WeaponManager", managers.transform, typeof(WeaponManager));
+            Go("EvolutionManager", managers.transform, typeof(EvolutionManager));
+            Go("TalentsManager", managers.transform, typeof(TalentsManager));
+            Go("SpecialAttackManager", managers.transform, typeof(SpecialAttackManager));
+            Go("CraftSpecialAttack", managers.transform, typeof(CraftSpecialAttack));
+            Go("StatusManager", managers.transform, typeof(StatusManager));
+            Go("PowerUpsManager", managers.transform, typeof(PowerUpsManager));
+            Go("FamiliarManager", managers.transform, typeof(FamiliarManager));
+            Go("ProgressionManager", managers.transform, typeof(ProgressionManager)).GetComponent<ProgressionManager>()
+                .Set("_coffinData", CoffinDataContainer.AllData.FirstOrDefault())
+                .Set("_compendiumData", Asset<CompendiumData>("Compendium"))
+                .Set("_topSecretFileData", Asset<TopSecretFileData>("Top Secret File"));
+            Go("GatewayManager", managers.transform, typeof(GatewayManager));
+            Go("VisualEffectsManager", managers.transform, typeof(VisualEffectsManager));
+            Go("CursorManager", managers.transform, typeof(CursorManager));
+
+            StageHud.Build();
+        }
+
+        /// <summary>The stage's audio: the managers of the menu scene again (each scene holds its own).</summary>
+        static void BuildAudio(Transform parent)
+        {
+            var audioGo = Go("AudioManager", parent);
+            var bgm = Go("BGM", audioGo.transform, typeof(AudioSource)).GetComponent<AudioSource>();
+            bgm.loop = true;
+            bgm.playOnAwake = false;
+            var sfx = Go("SFX", audioGo.transform, typeof(AudioSource)).GetComponent<AudioSource>();
+            sfx.playOnAwake = false;
+            var audio = audioGo.AddComponent<AudioManager>();
+            audio.Set("_mixerAsset", new AssetReferenceT<UnityEngine.Audio.AudioMixer>("MainMixer"))
+                .Set("BGMAudioSource", bgm)
+                .Set("SFXAudioSource", sfx);
+            audio.BackgroundMusicList = Label<MusicClip>("music");
+            audio.UISoundEffectsList = Label<SFXClip>("sfx_ui");
+            audio.OtherSoundEffectsList = Label<SFXClip>("sfx_other");
+            audio.BossSoundEffectsList = Label<SFXClip>("sfx_boss");
+            audio.EnemySoundEffectsList = Label<SFXClip>("sfx_enemy");
+            audio.WeaponSoundEffectsList = Label<SFXClip>("sfx_weapon");
+
+            var voiceGo = Go("VoiceOverManager", parent);
+            var voiceSource = Go("Voice", voiceGo.transform, typeof(AudioSource)).GetComponent<AudioSource>();
+            voiceSource.playOnAwake = false;
+            voiceGo.AddComponent<VoiceOverManager>().Set("voiceSource", voiceSource).Set("voicePools", MenuScene.VoicePools());
         }
     }
 }

@@ -43,7 +43,11 @@ namespace UnityEngine
             };
             Console.Out.WriteLine(prefix + message);
             if (type == LogType.Exception)
-                foreach (string frame in stackTrace.Split('\n').Where(f => !f.Trim().StartsWith("at System.")).Take(2)) Console.Out.WriteLine("  " + frame.Trim());
+            {
+                var frames = stackTrace.Split('\n').Select(f => f.Trim()).Where(f => f.Length > 0 && !f.StartsWith("at System.")).ToList();
+                var own = frames.Where(f => !f.Contains("/stubs/")).ToList();
+                foreach (string frame in (own.Count > 0 ? own : frames).Take(2)) Console.Out.WriteLine("  " + frame);
+            }
             Application.RaiseLog(message, stackTrace, type);
         }
 

@@ -172,12 +172,12 @@ namespace CalveDex.Managers
         private EnemyModifierDataContainer _enemyModifierDataContainer;
 
 		[NonSerialized]
-		public UnityEvent<Enemy> OnEnemySpawn;
+		public UnityEvent<Enemy> OnEnemySpawn = new UnityEvent<Enemy>();
 		[NonSerialized]
-		public UnityEvent<Enemy> OnEnemyDespawn;
+		public UnityEvent<Enemy> OnEnemyDespawn = new UnityEvent<Enemy>();
 		bool _calledRoomClear;
 
-		[NonSerialized] public List<Enemy> enemyEnter;
+		[NonSerialized] public List<Enemy> enemyEnter = new List<Enemy>();
 
 		Enemy _boss;
 

@@ -1,0 +1,209 @@
+// The prefabs of a run, as the project's .prefab files would hold them, built from the game's own components and registered
+// under the names the data assets use: the player (every character: its costume's animator controller is set at run start),
+// the characters' passives, the weapons, the EXP bugs and money bags, and the room.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CalveDex.Pawns;
+using CalveDex.Weapons;
+using UnityEngine;
+using static Host.SceneKit;
+
+namespace Host
+{
+    public static class StagePrefabs
+    {
+        public static GameObject RoomPrefab { get; private set; }
+        public static ExpBugs[] ExpBugs { get; private set; }
+        public static MoneyBags[] MoneyBags { get; private set; }
+
+        /// <summary>The CharacterPassive components, one prefab each, under their class names.</summary>
+        static readonly Type[] Passives =
+        {
+            typeof(RenfieldPassive), typeof(RebeccaPassive), typeof(MarkPassive), typeof(BatheadPassive), typeof(CheerleaderPassive),
+            typeof(DraculaPassive), typeof(SunkissedDraculaPassive), typeof(GoreGolemPassive), typeof(MaestroPassive),
+            typeof(MakeoverRenfieldPassive), typeof(MinaHarkerPassive), typeof(RedDeathPassive), typeof(RemyBroussardPassive),
+            typeof(RichardTheWereloboPassive), typeof(SisterCharlottePassive), typeof(TeddyLoboPassive)
+        };
+
+        public static void Register()
+        {
+            StandIn.Assets.Register("Player", Player());
+            foreach (var passive in Passives) StandIn.Assets.Register(passive.Name, StandIn.Prefabs.Create(passive.Name, passive));
+            ShadowClaw();
+            ExpBugs = new[] { ExpBug("Small EXP Bug"), ExpBug("Big EXP Bug") };
+            MoneyBags = new[] { MoneyBag() };
+            RoomPrefab = Room("Room", StandIn.Prefabs.Create("Rooms")).gameObject;
+            StandIn.Assets.Register("AttachedExpCounter", ExpCounter());
+            StandIn.Assets.Register("LevelUpVfx", Vfx("LevelUpVfx", 1f));
+            StandIn.Assets.Register("Positive Outburst", PositiveOutburst());
+            StandIn.Assets.Register("Top Secret File", Pickup("Top Secret File", typeof(TopSecretFileUnlockItem)));
+        }
+
+        /// <summary>The player: the controller and its body, the animated sprite, and the points the weapons, power-ups,
+        /// special attack and familiars hang from.</summary>
+        static GameObject Player()
+        {
+            var go = StandIn.Prefabs.Create("Player", typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(CapsuleCollider2D));
+            go.tag = "Player";
+            go.layer = LayerMask.NameToLayer("Player");
+            var body = go.GetComponent<Rigidbody2D>();
+            body.gravityScale = 0f;
+            body.freezeRotation = true;
+            go.GetComponent<CircleCollider2D>().radius = 0.3f;
+            var hurtbox = go.GetComponent<CapsuleCollider2D>();
+            hurtbox.size = new Vector2(0.6f, 1f);
+            hurtbox.isTrigger = true;
+
+            var sprite = StandIn.Prefabs.Child(go, "Sprite", typeof(SpriteRenderer), typeof(Animator));
+            var center = StandIn.Prefabs.Child(go, "Center");
+            center.transform.localPosition = new Vector3(0f, 0.5f, 0f);
+            var weapons = StandIn.Prefabs.Child(center, "Weapons");
+            var powerUps = StandIn.Prefabs.Child(center, "PowerUps");
+            var specialAttack = StandIn.Prefabs.Child(center, "SpecialAttack");
+            var familiars = StandIn.Prefabs.Child(go, "FamiliarWaypoints", typeof(FamiliarWaypointProvider));
+
+            go.AddComponent<CharacterController>()
+                .Set("_charSpriteRenderer", sprite.GetComponent<SpriteRenderer>())
+                .Set("<FamiliarWaypointProvider>k__BackingField", familiars.GetComponent<FamiliarWaypointProvider>())
+                .Set("_weaponTransform", weapons.transform)
+                .Set("_powerupTransform", powerUps.transform)
+                .Set("<SpecialAttackTransform>k__BackingField", specialAttack.transform)
+                .Set("<CenterTransform>k__BackingField", center.transform)
+                .Set("_collider2D", go.GetComponent<CircleCollider2D>());
+            go.AddComponent<CharacterAnimationController>()
+                .Set("<Animator>k__BackingField", sprite.GetComponent<Animator>())
+                .Set("<SpriteRenderer>k__BackingField", sprite.GetComponent<SpriteRenderer>());
+            return go;
+        }
+
+        /// <summary>Shadow Claw: a claw swipe in front of the player that hits every enemy in its arc.</summary>
+        static GameObject ShadowClaw()
+        {
+            var go = StandIn.Prefabs.Create("ShadowClaw", typeof(PlayerWeapon), typeof(ShadowClawWeapon));
+            StandIn.Assets.Register(go.name, go);
+            go.GetComponent<ShadowClawWeapon>().Set("_data", Asset<WeaponData>("Shadow Claw"));
+            return go;
+        }
+
+        static ExpBugs ExpBug(string name)
+        {
+            var go = StandIn.Prefabs.Create(name, typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(ExpBugs));
+            var collider = go.GetComponent<CircleCollider2D>();
+            collider.isTrigger = true;
+            collider.radius = 0.3f;
+            return go.GetComponent<ExpBugs>();
+        }
+
+        /// <summary>A pickup the player takes by touching it.</summary>
+        static GameObject Pickup(string name, Type component)
+        {
+            var go = StandIn.Prefabs.Create(name, typeof(SpriteRenderer), typeof(CircleCollider2D), component);
+            var collider = go.GetComponent<CircleCollider2D>();
+            collider.isTrigger = true;
+            collider.radius = 0.4f;
+            return go;
+        }
+
+        /// <summary>A visual effect (no art): it goes after its time.</summary>
+        static GameObject Vfx(string name, float duration)
+        {
+            var go = StandIn.Prefabs.Create(name, typeof(DelayedDestroy));
+            go.GetComponent<DelayedDestroy>().Set("_delayedDestroyType", DelayedDestroyType.OnStart).Set("_delay", duration);
+            return go;
+        }
+
+        /// <summary>Renfield's special attack: a ring of energy that grows from him and damages every enemy it reaches.</summary>
+        static GameObject PositiveOutburst()
+        {
+            var ring = StandIn.Prefabs.Create("Outburst", typeof(CircleCollider2D), typeof(Rigidbody2D), typeof(PositiveOutBurstProjectile));
+            ring.GetComponent<CircleCollider2D>().isTrigger = true;
+            ring.GetComponent<CircleCollider2D>().radius = 0.1f;
+            ring.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            var go = StandIn.Prefabs.Create("Positive Outburst");
+            var attack = go.AddComponent<PositiveOutburst>();
+            attack.outburstProjectile = ring;
+            attack.endCircleRange = 6f;
+            attack.growSpeed = 0.6f;
+            attack.damage = 100f;
+            return go;
+        }
+
+        /// <summary>The "+N xp" counter over the player's head.</summary>
+        static GameObject ExpCounter()
+        {
+            var go = StandIn.Prefabs.Create("AttachedExpCounter", typeof(TMPro.TextMeshPro), typeof(Animator));
+            var counter = go.AddComponent<AttachedExpCounter>();
+            counter.text = go.GetComponent<TMPro.TextMeshPro>();
+            counter.animator = go.GetComponent<Animator>();
+            counter.attachmentOffset = new Vector3(0f, 1.5f, 0f);
+            return go;
+        }
+
+        /// <summary>The number that pops up over a hit enemy.</summary>
+        public static CombatNumberPopup DamageNumber()
+        {
+            var go = StandIn.Prefabs.Create("Damage Number", typeof(TMPro.TextMeshPro), typeof(Animator));
+            var popup = go.AddComponent<CombatNumberPopup>();
+            popup.text = go.GetComponent<TMPro.TextMeshPro>();
+            popup.animator = go.GetComponent<Animator>();
+            return popup;
+        }
+
+        static MoneyBags MoneyBag()
+        {
+            var go = StandIn.Prefabs.Create("Money Bag", typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(MoneyBags));
+            var collider = go.GetComponent<CircleCollider2D>();
+            collider.isTrigger = true;
+            collider.radius = 0.3f;
+            return go.GetComponent<MoneyBags>();
+        }
+
+        /// <summary>A room 24 by 14: its walls, the camera bounds, the player's start at its center, spawn points along its
+        /// edges, and where a victim, a boss and loot appear.</summary>
+        public static RoomSegments Room(string name, GameObject parent)
+        {
+            const float halfWidth = 12f, halfHeight = 7f;
+            GameObject go = parent != null ? StandIn.Prefabs.Child(parent, name) : new GameObject(name);
+            GameObject Child(string childName, Vector2 position, params Type[] components)
+            {
+                var child = parent != null ? StandIn.Prefabs.Child(go, childName, components) : Go(childName, go.transform, components);
+                child.transform.localPosition = position;
+                return child;
+            }
+
+            var bounds = Child("CameraBounds", Vector2.zero, typeof(PolygonCollider2D)).GetComponent<PolygonCollider2D>();
+            bounds.isTrigger = true;
+            bounds.SetPath(0, new[] { new Vector2(-halfWidth, -halfHeight), new Vector2(-halfWidth, halfHeight), new Vector2(halfWidth, halfHeight), new Vector2(halfWidth, -halfHeight) });
+            foreach (var (wallName, position, size) in new[]
+            {
+                ("Wall Top", new Vector2(0f, halfHeight + 0.5f), new Vector2(2 * halfWidth + 2f, 1f)),
+                ("Wall Bottom", new Vector2(0f, -halfHeight - 0.5f), new Vector2(2 * halfWidth + 2f, 1f)),
+                ("Wall Left", new Vector2(-halfWidth - 0.5f, 0f), new Vector2(1f, 2 * halfHeight)),
+                ("Wall Right", new Vector2(halfWidth + 0.5f, 0f), new Vector2(1f, 2 * halfHeight))
+            })
+            {
+                var wall = Child(wallName, position, typeof(BoxCollider2D));
+                wall.layer = LayerMask.NameToLayer("Environment");
+                wall.GetComponent<BoxCollider2D>().size = size;
+            }
+
+            var spawnPoints = new List<Transform>();
+            for (int i = 0; i < 8; i++)
+            {
+                float x = -halfWidth + 1f + i * (2 * halfWidth - 2f) / 7f;
+                spawnPoints.Add(Child("Spawn Top " + (i + 1), new Vector2(x, halfHeight - 1f)).transform);
+                spawnPoints.Add(Child("Spawn Bottom " + (i + 1), new Vector2(x, -halfHeight + 1f)).transform);
+            }
+            var room = go.AddComponent<RoomSegments>();
+            room.CameraBoundCollider = bounds;
+            room.SpawnPoints = spawnPoints;
+            room.VictimPos = Child("VictimPos", new Vector2(0f, 3f)).transform;
+            room.BossPos = Child("BossPos", new Vector2(0f, 4f)).transform;
+            Child("PlayerStart", Vector2.zero);
+            room.Set("<SpawnPointClosestToCenter>k__BackingField", spawnPoints.OrderBy(p => p.localPosition.magnitude).First())
+                .Set("<LootItemSpawnTransform>k__BackingField", Child("Loot", new Vector2(0f, -2f)).transform);
+            return room;
+        }
+    }
+}
