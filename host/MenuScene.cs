@@ -75,7 +75,7 @@ namespace Host
             music.Set("_isPlayMusicClipOnAwake", true).Set("_onAwakeMusicClip", Asset<MusicClip>("Renfield - Main Theme"));
 
             Go("SaveSystem", null, typeof(SaveSystemInitUtil));
-            Go("UtilityManager", null, typeof(UtilityManager));
+            RunEndScreens.Configure(Go("UtilityManager", null, typeof(UtilityManager)).GetComponent<UtilityManager>());
             Go("CursorManager", null, typeof(CursorManager));
             return sfx;
         }

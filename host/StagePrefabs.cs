@@ -34,6 +34,7 @@ namespace Host
             ExpBugs = new[] { ExpBug("Small EXP Bug"), ExpBug("Big EXP Bug") };
             MoneyBags = new[] { MoneyBag() };
             RoomPrefab = Room("Room", StandIn.Prefabs.Create("Rooms")).gameObject;
+            StageEnemies.Register();
             StandIn.Assets.Register("AttachedExpCounter", ExpCounter());
             StandIn.Assets.Register("LevelUpVfx", Vfx("LevelUpVfx", 1f));
             StandIn.Assets.Register("Positive Outburst", PositiveOutburst());
