@@ -86,6 +86,7 @@ namespace Host
             Go("GatewayManager", managers.transform, typeof(GatewayManager));
             Go("VisualEffectsManager", managers.transform, typeof(VisualEffectsManager));
             Go("CursorManager", managers.transform, typeof(CursorManager));
+            Go("NightmareModeTracker", managers.transform, typeof(NightmareModeInGameTracker));
 
             StageHud.Build();
         }

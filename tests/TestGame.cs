@@ -21,6 +21,14 @@ namespace Tests
             GameHost.Boot(PersistentRoot);
         }
 
+        /// <summary>Puts a save in the save folder (what the player earned before this start).</summary>
+        public static void WriteSave(string json)
+        {
+            if (Directory.Exists(PersistentRoot)) Directory.Delete(PersistentRoot, true);
+            Directory.CreateDirectory(SaveFolder);
+            File.WriteAllText(Path.Combine(SaveFolder, "save.json"), json);
+        }
+
         /// <summary>Runs host commands; returns what they printed.</summary>
         public static string Run(params string[] commands)
         {
