@@ -37,6 +37,7 @@ namespace Host
             StageEnemies.Register();
             StandIn.Assets.Register("AttachedExpCounter", ExpCounter());
             StandIn.Assets.Register("LevelUpVfx", Vfx("LevelUpVfx", 1f));
+            StandIn.Assets.Register("Stun Vfx", StandIn.Prefabs.Create("Stun Vfx", typeof(ParticleSystem)));
             StandIn.Assets.Register("Positive Outburst", PositiveOutburst());
             StandIn.Assets.Register("Top Secret File", Pickup("Top Secret File", typeof(TopSecretFileUnlockItem)));
         }

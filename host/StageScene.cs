@@ -76,7 +76,9 @@ namespace Host
             Go("TalentsManager", managers.transform, typeof(TalentsManager));
             Go("SpecialAttackManager", managers.transform, typeof(SpecialAttackManager));
             Go("CraftSpecialAttack", managers.transform, typeof(CraftSpecialAttack));
-            Go("StatusManager", managers.transform, typeof(StatusManager));
+            var statuses = Label<StatusData>("statuses");
+            Go("StatusManager", managers.transform, typeof(StatusManager)).GetComponent<StatusManager>()
+                .Set("_statuses", System.Enum.GetNames(typeof(StatusType)).Select(type => statuses.FirstOrDefault(s => s.name == type)).ToArray());
             Go("PowerUpsManager", managers.transform, typeof(PowerUpsManager));
             Go("FamiliarManager", managers.transform, typeof(FamiliarManager));
             Go("ProgressionManager", managers.transform, typeof(ProgressionManager)).GetComponent<ProgressionManager>()
