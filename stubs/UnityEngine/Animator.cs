@@ -1,6 +1,8 @@
-// Stand-in for UnityEngine.Animator: keeps its parameters and its current state. A state's clip is blank (no art): its length and the
-// animation events it fires, by method name and time, which the host's prefab gives the controller; the Animator calls those
-// methods on its GameObject at their times, as Unity does. A trigger or bool that the host lists for a state enters it.
+// Stand-in for UnityEngine.Animator: keeps its parameters and its current state. A state's clip is blank (no art): its length, the
+// animation events it fires, by method name and time, and the curves that turn child objects on and off (SetCurve with GameObject's
+// "m_IsActive"), which the host's prefab gives the controller; the Animator calls those methods on its GameObject at their times and
+// sets those objects' active state as it plays, as Unity does. A trigger or bool that the host lists for a state enters it, so does
+// an integer listed as "name=value"; a condition written "State:condition" enters it only from that state.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -40,6 +42,17 @@ namespace UnityEngine
         [SerializeField] internal float m_Length;
         [SerializeField] internal bool m_Loop;
         [SerializeField] internal List<AnimationEvent> m_Events = new List<AnimationEvent>();
+        [SerializeField] internal List<CurveBinding> m_Curves = new List<CurveBinding>();
+
+        /// <summary>A curve of the clip: the property it drives on the object at a path under the Animator.</summary>
+        [Serializable]
+        internal sealed class CurveBinding
+        {
+            public string path = "";
+            public Type type;
+            public string property = "";
+            public AnimationCurve curve;
+        }
 
         public AnimationClip() { }
 
@@ -50,9 +63,17 @@ namespace UnityEngine
         public AnimationEvent[] events { get => m_Events.ToArray(); set => m_Events = new List<AnimationEvent>(value); }
         public bool empty => false;
         public void AddEvent(AnimationEvent evt) => m_Events.Add(evt);
+
+        /// <summary>Binds a curve to a property of the object at relativePath (only GameObject "m_IsActive" is played).</summary>
+        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
+        {
+            m_Curves.RemoveAll(c => c.path == relativePath && c.type == type && c.property == propertyName);
+            if (curve != null) m_Curves.Add(new CurveBinding { path = relativePath ?? "", type = type, property = propertyName, curve = curve });
+        }
     }
 
-    /// <summary>A state of a controller: its clip, the parameters that enter it (a trigger, or a bool set true) and where it goes when it ends.</summary>
+    /// <summary>A state of a controller: its clip, the parameters that enter it (a trigger, a bool set true, an integer as "name=value";
+    /// "FromState:condition" only from that state) and where it goes when it ends.</summary>
     [Serializable]
     public sealed class AnimatorStateDefinition
     {
@@ -198,12 +219,20 @@ namespace UnityEngine
             m_Params[hash] = value;
             if (m_Controller == null) return;
             string name = NameOf(hash);
-            bool enters = value is bool b ? b : value is string;
-            if (!enters) return;
-            var target = m_Controller.m_States.FirstOrDefault(s => s.enteredBy.Contains(name) && s.name != m_State);
+            string condition = value is int i ? name + "=" + i : (value is bool b ? b : value is string) ? name : null;
+            if (condition == null) return;
+            var target = m_Controller.m_States.FirstOrDefault(s => s.name != m_State && s.enteredBy.Any(e => Enters(e, condition)));
             if (target == null) return;
             if (value is string) m_Params.Remove(hash);
             Enter(target.name, 0f);
+        }
+
+        /// <summary>Whether a state's listed condition ("condition" or "FromState:condition") holds for the one just set.</summary>
+        bool Enters(string entry, string condition)
+        {
+            int colon = entry.IndexOf(':');
+            if (colon < 0) return entry == condition;
+            return entry.Substring(0, colon) == m_State && entry.Substring(colon + 1) == condition;
         }
 
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
@@ -219,8 +248,8 @@ namespace UnityEngine
         public void SetFloat(string name, float value, float dampTime, float deltaTime) => SetFloat(name, value);
         public float GetFloat(string name) => GetFloat(StringToHash(name));
         public float GetFloat(int id) => m_Params.TryGetValue(id, out var v) && v is float f ? f : 0f;
-        public void SetInteger(string name, int value) => m_Params[StringToHash(name)] = value;
-        public void SetInteger(int id, int value) => m_Params[id] = value;
+        public void SetInteger(string name, int value) => Set(StringToHash(name), value);
+        public void SetInteger(int id, int value) => Set(id, value);
         public int GetInteger(string name) => GetInteger(StringToHash(name));
         public int GetInteger(int id) => m_Params.TryGetValue(id, out var v) && v is int i ? i : 0;
         public bool IsParameterControlledByCurve(string name) => false;
@@ -300,6 +329,7 @@ namespace UnityEngine
             float len = def.clip.m_Length;
             float from = m_Time, to = m_Time + dt;
             m_Time = to;
+            ApplyCurves(def, len > 0f && !def.clip.m_Loop ? Mathf.Min(to, len) : len > 0f ? to % len : 0f);
             FireEvents(def, from, to, len);
             if (m_State != state || len <= 0f) return;
             if (to >= len)
@@ -313,6 +343,19 @@ namespace UnityEngine
                     }
                 }
                 else if (!string.IsNullOrEmpty(def.next)) Enter(def.next, 0f);
+            }
+        }
+
+        /// <summary>Sets the objects the clip's m_IsActive curves drive: on where the curve is above one half at that time.</summary>
+        void ApplyCurves(AnimatorStateDefinition def, float time)
+        {
+            foreach (var c in def.clip.m_Curves)
+            {
+                if (c.type != typeof(GameObject) || c.property != "m_IsActive" || c.curve == null) continue;
+                Transform target = string.IsNullOrEmpty(c.path) ? transform : transform.Find(c.path);
+                if (target == null) continue;
+                bool active = c.curve.Evaluate(time) > 0.5f;
+                if (target.gameObject.activeSelf != active) target.gameObject.SetActive(active);
             }
         }
 

@@ -121,6 +121,7 @@ namespace CalveDex.Managers
         {
             _hp = 0f;
             IsAlive = false;
+            GetPlayerPersistenceStats().IncrementDeathCounter();
             GameplayUIManager.Services.UpdateHP(_hp, PlayerMaxHealth);
             VoiceOverManager.Services.PlayRandomVoiceFromCategory(VoiceOverManager.CATEGORY.GAMEOVER, out VoiceClip _);
             SetGameStateAsGameOver(false);

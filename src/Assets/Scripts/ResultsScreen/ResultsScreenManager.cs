@@ -311,6 +311,12 @@ public class ResultsScreenManager : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        CharControls.UI.Submit.performed -= Submit_performed;
+        CharControls.UI.Move.performed -= Move_performed;
+    }
+
     private IEnumerator DisplayUnlockedAchievements()
     {
         yield return new WaitForSeconds(achievementPromptDisplayDelayTime);     

@@ -35,7 +35,7 @@ public class StatsLevelPause : MonoBehaviour
         var radius = (data.Radius * 100).RoundToDecimals(1);
         var atkSpeed = (data.AttackSpeed * 100).RoundToDecimals(1);
         var criticalRate = (data.CriticalRate * 100).RoundToDecimals(1);
-        var range = (data.Radius * 100).RoundToDecimals(1);
+        var range = (data.ProjectileSpeed * 100).RoundToDecimals(1);
         var movementSpeed = (data.MovementSpeed * 100).RoundToDecimals(1);
         var armor = data.Armor.RoundToDecimals(1);
         var maxHealth = data.MaxHealth.RoundToDecimals(1);

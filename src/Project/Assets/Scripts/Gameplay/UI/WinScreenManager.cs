@@ -166,6 +166,8 @@ public class WinScreenManager : MonoBehaviour
 
     public void ToResultsScreen()
     {
+        if (hasChangedScene) return;
+        hasChangedScene = true;
         AudioManager.Services.PlaySfx("Achievement", AudioManager.Services.UISoundEffectsList);
         var screen = Instantiate(UtilityManager.Services.resultsScreenObject);
         screen.GetComponent<ResultsScreenManager>().OpenResultsScreen();

@@ -132,6 +132,8 @@ public class WinScreenManager_EndlessMode : MonoBehaviour
 
     public void ToResultsScreen()
     {
+        if (hasChangedScene) return;
+        hasChangedScene = true;
         AudioManager.Services.PlaySfx("Achievement", AudioManager.Services.UISoundEffectsList);
         var screen = Instantiate(UtilityManager.Services.resultsScreenObject);
         screen.GetComponent<ResultsScreenManager>().OpenResultsScreen();
