@@ -1,5 +1,8 @@
 // The "screen" command: the active objects that show something, with their texts, buttons, toggles, sliders, dropdowns and
-// filled bars, whether the cursor shows, and the AudioSources that are playing with their clip names.
+// filled bars, whether the cursor shows, what the camera sees of the world (bodies with their position and HP), and the
+// AudioSources that are playing with their clip names.
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using TMPro;
@@ -18,9 +21,31 @@ namespace Host
             GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
             foreach (var root in StandIn.Player.Roots())
                 Walk(root.transform, 0, selected, output);
+            PrintWorld(output);
             foreach (var source in Object.FindObjectsOfType<AudioSource>())
                 foreach (var clip in source.PlayingClips())
                     output.WriteLine($"~ {source.name} plays \"{clip.name}\"{(source.loop && clip == source.clip ? " (loop)" : "")}");
+        }
+
+        /// <summary>The sprites the camera sees outside the UI, one line per body (the nearest object with a Rigidbody2D, else
+        /// a collider, else the sprite's own object): its name, position, and HP when it can be damaged.</summary>
+        static void PrintWorld(TextWriter output)
+        {
+            var bodies = new List<GameObject>();
+            foreach (var sprite in Object.FindObjectsOfType<SpriteRenderer>())
+            {
+                if (!sprite.isVisible || sprite.GetComponentInParent<Canvas>() != null) continue;
+                Transform body = sprite.transform;
+                while (body.parent != null && body.GetComponent<Rigidbody2D>() == null && body.GetComponent<Collider2D>() == null) body = body.parent;
+                if (body.GetComponent<Rigidbody2D>() == null && body.GetComponent<Collider2D>() == null) body = sprite.transform;
+                if (!bodies.Contains(body.gameObject)) bodies.Add(body.gameObject);
+            }
+            foreach (var go in bodies.OrderBy(b => b.name).ThenBy(b => b.transform.position.x))
+            {
+                var position = go.transform.position;
+                string hp = go.GetComponent<IDamageable>() is IDamageable d ? $" hp {d.HP:0.#}" : "";
+                output.WriteLine(string.Format(CultureInfo.InvariantCulture, "* {0} ({1:0.0}, {2:0.0}){3}", go.name.Replace("(Clone)", ""), position.x, position.y, hp));
+            }
         }
 
         static void Walk(Transform t, int depth, GameObject selected, TextWriter output)

@@ -161,8 +161,9 @@ namespace Host
             return go.GetComponent<MoneyBags>();
         }
 
-        /// <summary>A room 24 by 14: its walls, the camera bounds, the player's start at its center, spawn points along its
-        /// edges, and where a victim, a boss and loot appear.</summary>
+        /// <summary>A room 24 by 14: its walls, the camera bounds, the A* grid its enemies walk (half-unit nodes over the room,
+        /// which RoomSegments loads as the player enters), the player's start at its center, spawn points along its edges, and
+        /// where a victim, a boss and loot appear.</summary>
         public static RoomSegments Room(string name, GameObject parent)
         {
             const float halfWidth = 12f, halfHeight = 7f;
@@ -198,6 +199,7 @@ namespace Host
                 spawnPoints.Add(Child("Spawn Bottom " + (i + 1), new Vector2(x, -halfHeight + 1f)).transform);
             }
             var room = go.AddComponent<RoomSegments>();
+            room.Set("_pathData", new TextAsset("[{\"$type\": \"GridGraph\", \"name\": \"Room\", \"center\": {\"x\": 0, \"y\": 0, \"z\": 0}, \"nodeSize\": 0.5, \"width\": 52, \"depth\": 32}]") { name = "Room Graph" });
             room.CameraBoundCollider = bounds;
             room.SpawnPoints = spawnPoints;
             room.VictimPos = Child("VictimPos", new Vector2(0f, 3f)).transform;

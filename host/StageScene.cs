@@ -1,12 +1,14 @@
 // The stage scenes (one per LevelData, named as its scene reference names it): what a stage's .unity file holds: the camera
-// that follows the player inside the current room's bounds, the managers of a run with their settings, the room the run
-// starts in, and the HUD. The player, its weapon and passive, the enemies and the pickups are prefabs (StagePrefabs).
+// that follows the player inside the current room's bounds, the A* object, the managers of a run with their settings (the
+// enemy orchestrators beside the EnemyManager, the effects of the VisualEffectsManager), the room the run starts in, and the HUD. The player, its weapon and passive, the enemies and the pickups are prefabs (StagePrefabs).
+using System.Collections.Generic;
 using System.Linq;
 using CalveDex.Manager;
 using CalveDex.Managers;
 using CalveDex.Weapons;
 using CalveDex.Services;
 using Cinemachine;
+using Pathfinding;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using static Host.SceneKit;
@@ -59,12 +61,18 @@ namespace Host
             levelManager.CurrentRoom = room;
             levelManager.Confiner = followCamera.GetComponent<CinemachineConfiner>();
             levelManager.Set("_levelDataAsset", new AssetReferenceT<LevelData>(level.name))
-                .Set("_roomSegments", new System.Collections.Generic.List<GameObject> { StagePrefabs.RoomPrefab })
+                .Set("_roomSegments", new List<GameObject> { StagePrefabs.RoomPrefab })
                 .Set("_playerStartPosition", room.transform.Find("PlayerStart"))
                 .Set("_endlessMode", level.IsEndless);
 
-            Go("EnemyManager", managers.transform, typeof(EnemyManager)).GetComponent<EnemyManager>()
-                .Set("_enemyModifierDataContainer", Asset<EnemyModifierDataContainer>("Enemy Modifiers"));
+            Go("A*", null, typeof(AstarPath));
+            var enemyManager = Go("EnemyManager", managers.transform, typeof(EnemyManager), typeof(CorruptSwatEnemyOrchestrator), typeof(GatlingGunnerOrchestrator));
+            enemyManager.GetComponent<EnemyManager>().Set("_enemyModifierDataContainer", Asset<EnemyModifierDataContainer>("Enemy Modifiers"));
+            enemyManager.GetComponent<CorruptSwatEnemyOrchestrator>().Set("_rifleButtInterval", 12f);
+            enemyManager.GetComponent<GatlingGunnerOrchestrator>()
+                .Set("_moveTowardsPlayerOnRoomProgressThreshold", 0.75f)
+                .Set("_moveTowardsPlayerOnNoMoreEnemiesSpawning", true)
+                .Set("_gatlingGunnerDataAssets", new List<AssetReferenceT<EnemyData>> { new AssetReferenceT<EnemyData>("Gatling Gunner") });
             Go("CollectiblesManager", managers.transform, typeof(CollectiblesManager)).GetComponent<CollectiblesManager>()
                 .Set("_bugsList", StagePrefabs.ExpBugs.ToList())
                 .Set("_moneyBagsList", StagePrefabs.MoneyBags.ToList())
@@ -86,7 +94,10 @@ namespace Host
                 .Set("_compendiumData", Asset<CompendiumData>("Compendium"))
                 .Set("_topSecretFileData", Asset<TopSecretFileData>("Top Secret File"));
             Go("GatewayManager", managers.transform, typeof(GatewayManager));
-            Go("VisualEffectsManager", managers.transform, typeof(VisualEffectsManager));
+            var effects = new SerializableDictionary<string, GameObject>()
+                .Set("_keys", StageEnemies.Effects.Select(e => e.key).ToList())
+                .Set("_values", StageEnemies.Effects.Select(e => e.prefab).ToList());
+            Go("VisualEffectsManager", managers.transform, typeof(VisualEffectsManager)).GetComponent<VisualEffectsManager>().Set("_vfxPrefabs", effects);
             Go("CursorManager", managers.transform, typeof(CursorManager));
             Go("NightmareModeTracker", managers.transform, typeof(NightmareModeInGameTracker));
 

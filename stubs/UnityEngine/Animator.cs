@@ -1,8 +1,9 @@
 // Stand-in for UnityEngine.Animator: keeps its parameters and its current state. A state's clip is blank (no art): its length, the
 // animation events it fires, by method name and time, and the curves that turn child objects on and off (SetCurve with GameObject's
-// "m_IsActive"), which the host's prefab gives the controller; the Animator calls those methods on its GameObject at their times and
-// sets those objects' active state as it plays, as Unity does. A trigger or bool that the host lists for a state enters it, so does
-// an integer listed as "name=value"; a condition written "State:condition" enters it only from that state.
+// "m_IsActive", stepped), which the host's prefab gives the controller; the Animator calls those methods on its GameObject at their
+// times and sets those objects' active state as it plays, as Unity does; a state whose clip does not animate an object puts back
+// its default (Write Defaults). A trigger or bool that the host lists for a state enters it, so does an integer listed as
+// "name=value"; a condition written "State:condition" enters it only from that state.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -42,17 +43,6 @@ namespace UnityEngine
         [SerializeField] internal float m_Length;
         [SerializeField] internal bool m_Loop;
         [SerializeField] internal List<AnimationEvent> m_Events = new List<AnimationEvent>();
-        [SerializeField] internal List<CurveBinding> m_Curves = new List<CurveBinding>();
-
-        /// <summary>A curve of the clip: the property it drives on the object at a path under the Animator.</summary>
-        [Serializable]
-        internal sealed class CurveBinding
-        {
-            public string path = "";
-            public Type type;
-            public string property = "";
-            public AnimationCurve curve;
-        }
 
         public AnimationClip() { }
 
@@ -64,12 +54,24 @@ namespace UnityEngine
         public bool empty => false;
         public void AddEvent(AnimationEvent evt) => m_Events.Add(evt);
 
-        /// <summary>Binds a curve to a property of the object at relativePath (only GameObject "m_IsActive" is played).</summary>
+        /// <summary>A curve the clip plays on an object below the Animator (by its path); the stand-in plays GameObject "m_IsActive".</summary>
+        internal sealed class Binding
+        {
+            public string path;
+            public Type type;
+            public string property;
+            public AnimationCurve curve;
+        }
+
+        internal readonly List<Binding> m_Bindings = new List<Binding>();
+
         public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
         {
-            m_Curves.RemoveAll(c => c.path == relativePath && c.type == type && c.property == propertyName);
-            if (curve != null) m_Curves.Add(new CurveBinding { path = relativePath ?? "", type = type, property = propertyName, curve = curve });
+            m_Bindings.RemoveAll(b => b.path == relativePath && b.type == type && b.property == propertyName);
+            if (curve != null) m_Bindings.Add(new Binding { path = relativePath ?? "", type = type, property = propertyName, curve = curve });
         }
+
+        public void ClearCurves() => m_Bindings.Clear();
     }
 
     /// <summary>A state of a controller: its clip, the parameters that enter it (a trigger, a bool set true, an integer as "name=value";
@@ -131,6 +133,7 @@ namespace UnityEngine
         [SerializeField] AnimatorUpdateMode m_UpdateMode;
 
         readonly Dictionary<int, object> m_Params = new Dictionary<int, object>();
+        readonly Dictionary<GameObject, bool> m_ActiveDefaults = new Dictionary<GameObject, bool>();
         string m_State;
         float m_Time;
         bool m_StateChosen;
@@ -322,6 +325,12 @@ namespace UnityEngine
 
         void Advance(float dt)
         {
+            AdvanceTime(dt);
+            ApplyCurves();
+        }
+
+        void AdvanceTime(float dt)
+        {
             EnsureState();
             var def = Current;
             if (def?.clip == null || dt <= 0f) return;
@@ -329,7 +338,6 @@ namespace UnityEngine
             float len = def.clip.m_Length;
             float from = m_Time, to = m_Time + dt;
             m_Time = to;
-            ApplyCurves(def, len > 0f && !def.clip.m_Loop ? Mathf.Min(to, len) : len > 0f ? to % len : 0f);
             FireEvents(def, from, to, len);
             if (m_State != state || len <= 0f) return;
             if (to >= len)
@@ -346,17 +354,30 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Sets the objects the clip's m_IsActive curves drive: on where the curve is above one half at that time.</summary>
-        void ApplyCurves(AnimatorStateDefinition def, float time)
+        /// <summary>Sets the objects the current clip animates to their value at its time; the others it animated before go back to
+        /// their defaults.</summary>
+        void ApplyCurves()
         {
-            foreach (var c in def.clip.m_Curves)
-            {
-                if (c.type != typeof(GameObject) || c.property != "m_IsActive" || c.curve == null) continue;
-                Transform target = string.IsNullOrEmpty(c.path) ? transform : transform.Find(c.path);
-                if (target == null) continue;
-                bool active = c.curve.Evaluate(time) > 0.5f;
-                if (target.gameObject.activeSelf != active) target.gameObject.SetActive(active);
-            }
+            var clip = Current?.clip;
+            if (m_ActiveDefaults.Count == 0 && (clip == null || clip.m_Bindings.Count == 0)) return;
+            var animated = new HashSet<GameObject>();
+            if (clip != null)
+                foreach (var b in clip.m_Bindings)
+                {
+                    if (b.type != typeof(GameObject) || b.property != "m_IsActive" || b.curve == null || b.curve.length == 0) continue;
+                    Transform t = b.path.Length == 0 ? transform : transform.Find(b.path);
+                    if (t == null) continue;
+                    GameObject go = t.gameObject;
+                    if (!m_ActiveDefaults.ContainsKey(go)) m_ActiveDefaults[go] = go.activeSelf;
+                    animated.Add(go);
+                    float value = b.curve[0].value;
+                    foreach (var key in b.curve.keys)
+                        if (key.time <= m_Time) value = key.value;
+                    bool active = value > 0.5f;
+                    if (go.activeSelf != active) go.SetActive(active);
+                }
+            foreach (var pair in m_ActiveDefaults.ToList())
+                if (!animated.Contains(pair.Key) && pair.Key != null && pair.Key.activeSelf != pair.Value) pair.Key.SetActive(pair.Value);
         }
 
         void FireEvents(AnimatorStateDefinition def, float from, float to, float len)

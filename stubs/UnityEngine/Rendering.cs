@@ -1,5 +1,6 @@
 // Stand-in for what only draws: Renderer, SpriteRenderer, LineRenderer, TrailRenderer, ParticleSystem, Canvas, CanvasGroup,
 // Gizmos, Light… They keep the values they are given and draw nothing. A ParticleSystem counts as playing for its duration.
+// A renderer is visible while its bounds are in a camera's view.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +16,8 @@ namespace UnityEngine
         bool m_MaterialsInstanced;
 
         public bool enabled { get => m_RendererEnabled; set => m_RendererEnabled = value; }
-        public bool isVisible => m_RendererEnabled && gameObject.activeInHierarchy;
+        public bool isVisible => m_RendererEnabled && gameObject.activeInHierarchy
+            && Camera.allCameras.Any(c => c.isActiveAndEnabled && GeometryUtility.TestPlanesAABB(GeometryUtility.CalculateFrustumPlanes(c), bounds));
         public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
         public string sortingLayerName { get => m_SortingLayerName; set => m_SortingLayerName = value; }
         public int sortingLayerID { get => SortingLayer.NameToID(m_SortingLayerName); set => m_SortingLayerName = SortingLayer.IDToName(value); }

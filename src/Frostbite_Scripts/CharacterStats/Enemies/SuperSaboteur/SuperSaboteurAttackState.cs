@@ -30,6 +30,7 @@ public class SuperSaboteurAttackState : IState
     public void Exit()
     {
         superSaboteur.isAttacking = false;
+        superSaboteur.ResumeRunning();
         superSaboteur.IsPathfinding = true;
 
         superSaboteur.Rigidbody2D.constraints = RigidbodyConstraints2D.FreezeRotation;
