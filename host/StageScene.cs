@@ -50,6 +50,10 @@ namespace Host
             RoomSegments room = StagePrefabs.Room("Start Room", null);
             room.transform.SetParent(null);
 
+            // The level manager's root and the HUD come before the other managers: their OnDestroy, when the stage unloads,
+            // still finds those managers.
+            var levelManager = Go("LevelManager").AddComponent<LevelManager>();
+            StageHud.Build();
             var managers = Go("Managers");
             BuildAudio(managers.transform);
             var gameplay = managers.AddComponent<GameplayManager>();
@@ -57,7 +61,6 @@ namespace Host
             gameplay._baseStatsData = GameplayManager.CurrentCharacterData;
             gameplay.damageNumberPool.Set("_popupPrefab", StagePrefabs.DamageNumber()).Set("_initialPoolSize", 20);
 
-            var levelManager = Go("LevelManager", managers.transform).AddComponent<LevelManager>();
             levelManager.CurrentRoom = room;
             levelManager.Confiner = followCamera.GetComponent<CinemachineConfiner>();
             levelManager.Set("_levelDataAsset", new AssetReferenceT<LevelData>(level.name))
@@ -100,8 +103,6 @@ namespace Host
             Go("VisualEffectsManager", managers.transform, typeof(VisualEffectsManager)).GetComponent<VisualEffectsManager>().Set("_vfxPrefabs", effects);
             Go("CursorManager", managers.transform, typeof(CursorManager));
             Go("NightmareModeTracker", managers.transform, typeof(NightmareModeInGameTracker));
-
-            StageHud.Build();
         }
 
         /// <summary>The stage's audio: the managers of the menu scene again (each scene holds its own).</summary>

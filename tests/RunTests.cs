@@ -1,9 +1,16 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using CalveDex.Managers;
+using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>A run in the stage scene: the player's HP, damage, death and the coffin.</summary>
+    /// <summary>A run in the stage scene: the player's HP, damage, death and the coffin, the enemies' waves, pickups, pause,
+    /// and the end of the run.</summary>
     public class RunTests
     {
         /// <summary>From the title to the first stage with Renfield, as the player gets there.</summary>
@@ -54,6 +61,120 @@ namespace Tests
             player.TakeDamage(null, 500f);
             Assert.False(gameplay.IsAlive);
             Assert.Equal(GameplayManager.GameplayState.GameOver, gameplay.GameState);
+        }
+
+        /// <summary>Walks the player, by the stick, onto a point.</summary>
+        static void WalkTo(Vector2 target)
+        {
+            for (int i = 0; i < 120; i++)
+            {
+                Vector2 offset = target - (Vector2)CharacterController.Services.transform.position;
+                if (offset.magnitude < 0.2f) break;
+                Vector2 direction = offset.normalized;
+                TestGame.Run(FormattableString.Invariant($"move {direction.x} {direction.y}"), "frames 1");
+            }
+            TestGame.Run("move 0 0", "frames 5");
+        }
+
+        /// <summary>Runs the game half a second at a time until the condition holds (or time is up).</summary>
+        static bool WaitFor(System.Func<bool> condition, float seconds = 30f)
+        {
+            for (float t = 0f; t < seconds && !condition(); t += 0.5f) TestGame.Run("wait 0.5");
+            return condition();
+        }
+
+        [Fact]
+        public void EnemiesOfTwoKindsComeAtThePlayerAndTheirContactLowersTheHud()
+        {
+            StartRun();
+            var kinds = new HashSet<string>();
+            Assert.True(WaitFor(() =>
+            {
+                kinds.UnionWith(EnemyManager.Services.EnemiesAlive.Select(e => e.Data.name));
+                return GameplayManager.Services.CurrentHP < 100f && kinds.Count >= 2;
+            }, 60f));
+            Assert.DoesNotContain("[bar HP = 100%]", TestGame.Run("wait 0.6", "screen"));
+        }
+
+        [Fact]
+        public void AWaveSpawnsAtItsHpRateUntilItsPoolIsSpentAndTheClearedRoomDrawsTheBugsToThePlayer()
+        {
+            StartRun();
+            var enemies = EnemyManager.Services;
+            float pool = enemies.OriginalTotalSpawnHpPool;
+            Assert.Equal(120f, pool, 1);
+            TestGame.Run("wait 3");
+            Assert.InRange(pool - enemies.RemainingTotalSpawnHpPool, 1f, 3f * 10f + 18f);
+
+            Assert.True(WaitFor(() =>
+            {
+                foreach (var enemy in enemies.EnemiesAlive.ToList()) enemy.TakeDamage(1000f);
+                return LevelManager.Services.RoomClearStatus == LevelManager.RoomStatus.Cleared;
+            }, 60f));
+            Assert.True(enemies.RemainingTotalSpawnHpPool <= 0f);
+            Assert.True(WaitFor(() => Object.FindObjectOfType<ExpBugs>() == null, 5f));
+            Assert.True(CurrentRunTransientData.Get().expGained > 0f);
+        }
+
+        [Fact]
+        public void AnExpBugIsEatenWhenThePlayerWalksOverItAndAMoneyBagAddsItsCoins()
+        {
+            StartRun();
+            Assert.True(WaitFor(() => Object.FindObjectOfType<ExpBugs>() != null, 60f));
+            var run = CurrentRunTransientData.Get();
+            float exp = run.expGained;
+            WalkTo(Object.FindObjectOfType<ExpBugs>().transform.position);
+            Assert.True(run.expGained > exp);
+            Assert.DoesNotContain("[bar EXP = 0%]", TestGame.Run("wait 1", "screen"));
+
+            int coins = run.coinsEarned;
+            CollectiblesManager.Services.SpawnMoneyBags(CharacterController.Services.transform.position + Vector3.right, 150);
+            WalkTo(CharacterController.Services.transform.position + Vector3.right);
+            Assert.Equal(coins + 150, run.coinsEarned);
+        }
+
+        [Fact]
+        public void KnockbackPushesAnEnemyAlongTheForceForItsDuration()
+        {
+            StartRun();
+            Assert.True(WaitFor(() => EnemyManager.Services.EnemiesAlive.Any(e => e.name.StartsWith("BatonThug")), 30f));
+            var enemy = EnemyManager.Services.EnemiesAlive.First(e => e.name.StartsWith("BatonThug"));
+            var start = enemy.transform.position;
+
+            enemy.Knockback(new Vector2(0f, -300f), 0.2f);
+            TestGame.Run("wait 0.2");
+            Assert.True(enemy.transform.position.y < start.y - 1.5f);
+        }
+
+        [Fact]
+        public void PauseStopsTheRunUntilResumedAndShowsTheStats()
+        {
+            StartRun();
+            float time = Time.time;
+            string pause = TestGame.Run("press Pause", "wait 1", "screen");
+            Assert.Contains("[button Resume]", pause);
+            Assert.Equal(GameplayManager.GameplayState.Paused, GameplayManager.Services.GameState);
+            Assert.InRange(Time.time - time, 0f, 0.1f);
+            Assert.Contains("\"Current Stats\"", TestGame.Run("click Stats", "wait 0.5", "screen"));
+
+            TestGame.Run("press Cancel", "wait 0.5", "click Resume", "wait 1");
+            Assert.Equal(GameplayManager.GameplayState.Playing, GameplayManager.Services.GameState);
+            Assert.True(Time.time > time + 0.5f);
+        }
+
+        [Fact]
+        public void AfterDeathTheResultsLeadToTheTitleAndTheRunsCoinsAreSaved()
+        {
+            StartRun();
+            int before = GameplayManager.GetPlayerPersistenceStats().GetBalance();
+            CollectiblesManager.Services.SpawnMoneyBags(CharacterController.Services.transform.position, 120);
+            TestGame.Run("frames 5");
+            CharacterController.Services.TakeDamage(null, 1000f);
+
+            Assert.Contains("[button Continue]", TestGame.Run("wait 2.5", "screen"));
+            TestGame.Run("press Submit", "wait 3", "press Submit", "wait 3", "press Submit", "wait 3");
+            Assert.Contains("== scene MainMenu", TestGame.Run("screen"));
+            Assert.Equal(before + 120, FileUtils.LoadStringFromFile<PlayerPersistentProgressionStats>(TestGame.SaveFolder, "save.json").GetBalance());
         }
     }
 }

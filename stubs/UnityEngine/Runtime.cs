@@ -364,11 +364,10 @@ namespace UnityEngine
             c.m_Destroyed = true;
         }
 
-        static void DestroyGameObject(GameObject go)
+        /// <summary>OnDisable for every live component of the hierarchy (the first half of destroying it).</summary>
+        static void DisableHierarchy(GameObject go)
         {
-            if (go.m_Destroyed) return;
-            var all = Descendants(go, true).ToList();
-            foreach (var g in all)
+            foreach (var g in Descendants(go, true).ToList())
                 foreach (var c in g.m_Components.ToList())
                     if (c.m_Live)
                     {
@@ -380,6 +379,13 @@ namespace UnityEngine
                             Messages.Call(m, "OnDisable");
                         }
                     }
+        }
+
+        static void DestroyGameObject(GameObject go)
+        {
+            if (go.m_Destroyed) return;
+            DisableHierarchy(go);
+            var all = Descendants(go, true).ToList();
             foreach (var g in all)
             {
                 foreach (var c in g.m_Components.ToList()) DestroyComponent(c);
@@ -433,10 +439,14 @@ namespace UnityEngine
 
         static IEnumerable<Type> SystemTypes => typeof(Runtime).Assembly.GetTypes().Where(t => t.IsDefined(typeof(StandIn.SystemAttribute), false));
 
-        /// <summary>Destroys every object of a scene but those kept by DontDestroyOnLoad.</summary>
+        /// <summary>Destroys every object of a scene but those kept by DontDestroyOnLoad: as Unity does, every object gets
+        /// OnDisable first, then OnDestroy.</summary>
         internal static void UnloadScene(SceneData scene)
         {
-            foreach (var root in scene.Roots.ToList()) DestroyNow(root);
+            foreach (var root in scene.Roots.ToList()) DisableHierarchy(root);
+            // What those OnDisable and OnDestroy calls create in the scene goes with it too.
+            for (int pass = 0; pass < 4 && scene.Roots.Count > 0; pass++)
+                foreach (var root in scene.Roots.ToList()) DestroyNow(root);
             scene.IsLoaded = false;
             s_Loaded.Remove(scene);
             s_DestroyQueue.RemoveAll(e => e.obj.m_Destroyed);
