@@ -16,6 +16,7 @@ namespace Host
         public static GameObject RoomPrefab { get; private set; }
         public static ExpBugs[] ExpBugs { get; private set; }
         public static MoneyBags[] MoneyBags { get; private set; }
+        public static DraculaTeaser DraculaTeaserPrefab { get; private set; }
 
         /// <summary>The CharacterPassive components, one prefab each, under their class names.</summary>
         static readonly Type[] Passives =
@@ -39,6 +40,8 @@ namespace Host
             StandIn.Assets.Register("LevelUpVfx", Vfx("LevelUpVfx", 1f));
             StandIn.Assets.Register("Stun Vfx", StandIn.Prefabs.Create("Stun Vfx", typeof(ParticleSystem)));
             StandIn.Assets.Register("Positive Outburst", PositiveOutburst());
+            StandIn.Assets.Register("Bat Swarm", BatSwarm());
+            DraculaTeaserPrefab = DraculaTeaser();
             StandIn.Assets.Register("Top Secret File", Pickup("Top Secret File", typeof(TopSecretFileUnlockItem)));
         }
 
@@ -128,6 +131,36 @@ namespace Host
             attack.endCircleRange = 6f;
             attack.growSpeed = 0.6f;
             attack.damage = 100f;
+            return go;
+        }
+
+        /// <summary>The Endless stage's opening: Dracula appears, the camera zooms on his transformation and laugh with the HUD
+        /// hidden, then the HUD comes back and the first wave starts (the player's input comes back with it).</summary>
+        static DraculaTeaser DraculaTeaser()
+        {
+            var go = StandIn.Prefabs.Create("Dracula Teaser", typeof(SpriteRenderer), typeof(Animator));
+            Animator(go, Controller("Dracula Teaser", State("Teaser", 4f, events: new[]
+            {
+                ("HideHUD", 0f), ("AnimateCameraZoomTransform", 0.5f), ("AnimateCameraZoomLaugh", 2f), ("ShowHUD", 3.5f), ("StartWave", 3.6f)
+            }), State("Gone")));
+            return go.AddComponent<DraculaTeaser>()
+                .Set("_cameraZoomCurveTransform", AnimationCurve.Linear(0f, 1f, 1f, 0f))
+                .Set("_zoomUpperValueTransform", 6f).Set("_zoomLowerValueTransform", 4f)
+                .Set("_cameraZoomCurveLaugh", AnimationCurve.Linear(0f, 0f, 1f, 1f))
+                .Set("_zoomUpperValueLaugh", 6f).Set("_zoomLowerValueLaugh", 4f);
+        }
+
+        /// <summary>Leaving Endless: bats swarm the player, who turns invisible, and the win screen follows.</summary>
+        static GameObject BatSwarm()
+        {
+            var go = StandIn.Prefabs.Create("Bat Swarm", typeof(SpriteRenderer), typeof(Animator));
+            Animator(go, Controller("Bat Swarm", State("Swarm", 3f, events: new[]
+            {
+                ("AnimateCameraZoomTransform", 0f), ("TurnCharacterInvisible", 1.5f), ("DisplayWinScreen", 3f)
+            })));
+            go.AddComponent<BatSwarmOnEndlessModeExit>()
+                .Set("_cameraZoomCurveTransform", AnimationCurve.Linear(0f, 0f, 1f, 1f))
+                .Set("_zoomUpperValueTransform", 6f).Set("_zoomLowerValueTransform", 4f);
             return go;
         }
 

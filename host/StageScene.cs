@@ -63,10 +63,15 @@ namespace Host
 
             levelManager.CurrentRoom = room;
             levelManager.Confiner = followCamera.GetComponent<CinemachineConfiner>();
+            levelManager.timerEffectManager = Go("Dream Effect", camera.transform, typeof(FullscreenEffectLerp)).GetComponent<FullscreenEffectLerp>()
+                .Set("_fullscreenMaterial", Asset<Material>("Dream Effect"));
             levelManager.Set("_levelDataAsset", new AssetReferenceT<LevelData>(level.name))
                 .Set("_roomSegments", new List<GameObject> { StagePrefabs.RoomPrefab })
                 .Set("_playerStartPosition", room.transform.Find("PlayerStart"))
-                .Set("_endlessMode", level.IsEndless);
+                .Set("_endlessMode", level.IsEndless)
+                .Set("_draculaStartPosition", Go("Dracula Start").transform)
+                .Set("_draculaTeaserPrefab", StagePrefabs.DraculaTeaserPrefab)
+                .Set("_batSwarmPrefabAsset", new AssetReferenceGameObject("Bat Swarm"));
 
             Go("A*", null, typeof(AstarPath));
             var enemyManager = Go("EnemyManager", managers.transform, typeof(EnemyManager), typeof(CorruptSwatEnemyOrchestrator), typeof(GatlingGunnerOrchestrator));

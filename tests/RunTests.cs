@@ -13,8 +13,9 @@ namespace Tests
     /// and the end of the run.</summary>
     public class RunTests
     {
-        /// <summary>From the title to the first stage with Renfield, as the player gets there.</summary>
-        static void StartRun(string save = null)
+        /// <summary>From the title to a stage (the first, or the one that many pages to the right) with Renfield, as the player
+        /// gets there.</summary>
+        static void StartRun(string save = null, int stagePage = 0)
         {
             if (save != null)
             {
@@ -22,7 +23,9 @@ namespace Tests
             }
             TestGame.Start(keepSave: save != null);
             TestGame.ToTitle();
-            TestGame.Run("click NewGame", "wait 3", "press Submit", "press Submit", "frames 5");
+            TestGame.Run("click NewGame", "wait 3", "press Submit");
+            for (int i = 0; i < stagePage; i++) TestGame.Run("move 1 0", "move 0 0");
+            TestGame.Run("press Submit", "frames 5");
         }
 
         [Fact]
@@ -175,6 +178,19 @@ namespace Tests
             TestGame.Run("press Submit", "wait 3", "press Submit", "wait 3", "press Submit", "wait 3");
             Assert.Contains("== scene MainMenu", TestGame.Run("screen"));
             Assert.Equal(before + 120, FileUtils.LoadStringFromFile<PlayerPersistentProgressionStats>(TestGame.SaveFolder, "save.json").GetBalance());
+        }
+
+        [Fact]
+        public void EndlessOpensWithDraculaThenItsWavesComeAndQuittingShowsItsWinScreen()
+        {
+            StartRun(@"{ ""levelsUnlocked"": { ""ENDLESS"": true } }", stagePage: 1);
+            Assert.True(LevelManager.Services.EndlessMode);
+            Assert.Contains("* Dracula Teaser", TestGame.Run("screen"));
+            Assert.True(WaitFor(() => EnemyManager.Services.EnemiesAlive.Any(), 15f));
+            Assert.Contains("\"Wave\"", TestGame.Run("screen"));
+
+            string win = TestGame.Run("press Pause", "wait 0.5", "click Quit", "wait 4", "screen");
+            Assert.Contains("<Endless Win Screen", win);
         }
     }
 }

@@ -62,8 +62,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            foreach (var scene in s_Loaded.Concat(new[] { s_DontDestroy }).ToList())
-                foreach (var root in scene.Roots.ToList()) DestroyNow(root);
+            foreach (var scene in s_Loaded.Concat(new[] { s_DontDestroy }).ToList()) DestroyAll(scene);
             s_Loaded.Clear();
             s_ActiveScene = null;
             s_DontDestroy = new SceneData("DontDestroyOnLoad", -1, "");
@@ -439,14 +438,19 @@ namespace UnityEngine
 
         static IEnumerable<Type> SystemTypes => typeof(Runtime).Assembly.GetTypes().Where(t => t.IsDefined(typeof(StandIn.SystemAttribute), false));
 
-        /// <summary>Destroys every object of a scene but those kept by DontDestroyOnLoad: as Unity does, every object gets
-        /// OnDisable first, then OnDestroy.</summary>
-        internal static void UnloadScene(SceneData scene)
+        /// <summary>Every object of the scene gets OnDisable first, then OnDestroy, as Unity does when a scene goes; what those
+        /// calls create in the scene goes with it too.</summary>
+        static void DestroyAll(SceneData scene)
         {
             foreach (var root in scene.Roots.ToList()) DisableHierarchy(root);
-            // What those OnDisable and OnDestroy calls create in the scene goes with it too.
             for (int pass = 0; pass < 4 && scene.Roots.Count > 0; pass++)
                 foreach (var root in scene.Roots.ToList()) DestroyNow(root);
+        }
+
+        /// <summary>Destroys every object of a scene but those kept by DontDestroyOnLoad.</summary>
+        internal static void UnloadScene(SceneData scene)
+        {
+            DestroyAll(scene);
             scene.IsLoaded = false;
             s_Loaded.Remove(scene);
             s_DestroyQueue.RemoveAll(e => e.obj.m_Destroyed);
