@@ -42,7 +42,15 @@ namespace Host
             BuildLevelSelect(screens[(int)ScreenID.LevelSelect], screensManager);
             BuildNightmareMode(screens[(int)ScreenID.NightmareModeScreen], screensManager);
             BuildPartners(screens[(int)ScreenID.PartnerScreen], screensManager);
+            BuildProgressScreens(screens, screensManager);
+            BuildOptionsScreens(screens, screensManager);
         }
+
+        /// <summary>The shop, achievements, compendium and tutorial screens (MenuScene.Progress.cs).</summary>
+        static partial void BuildProgressScreens(GameObject[] screens, ScreensManager screensManager);
+
+        /// <summary>The options and language screens' options part (MenuScene.Options.cs).</summary>
+        static partial void BuildOptionsScreens(GameObject[] screens, ScreensManager screensManager);
 
         /// <summary>The managers of the menu scene; returns the SFX source the title waits on.</summary>
         static AudioSource BuildManagers()

@@ -62,8 +62,7 @@ namespace Host
             var waveText = Text(waveCounter.transform, "Value", "", false);
             var expGains = Ui("EXP Gains", hud);
 
-            var levelUp = Ui("LevelUp", canvas.transform, typeof(LevelUpManager));
-            levelUp.SetActive(false);
+            var levelUp = StageLevelUp.Build(canvas.transform);
 
             ui.Set("_expFill", exp.gameObject.AddComponent<WobblyFillController>().Set("_fillImage", exp))
                 .Set("_specialAttackGlowGameObject", specialGlow)

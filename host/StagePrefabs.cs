@@ -36,6 +36,8 @@ namespace Host
             MoneyBags = new[] { MoneyBag() };
             RoomPrefab = Room("Room", StandIn.Prefabs.Create("Rooms")).gameObject;
             StageEnemies.Register();
+            StageWeapons.Register();
+            StageBosses.Register();
             StandIn.Assets.Register("AttachedExpCounter", ExpCounter());
             StandIn.Assets.Register("LevelUpVfx", Vfx("LevelUpVfx", 1f));
             StandIn.Assets.Register("Stun Vfx", StandIn.Prefabs.Create("Stun Vfx", typeof(ParticleSystem)));

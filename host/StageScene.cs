@@ -15,7 +15,7 @@ using static Host.SceneKit;
 
 namespace Host
 {
-    public static class StageScene
+    public static partial class StageScene
     {
         /// <summary>The stage scenes of the build, after the menu scene, by the scene names the stages' LevelData point at.</summary>
         public static readonly string[] Names = { "Level1", "Level2", "Level3", "Level4", "Level5", "Level6", "Level7", "Level8", "Endless", "Debug" };
@@ -47,13 +47,12 @@ namespace Host
             camera.orthographicSize = 6f;
             var followCamera = Go("Follow Camera", null, typeof(CinemachineVirtualCamera), typeof(CinemachineConfiner));
 
-            RoomSegments room = StagePrefabs.Room("Start Room", null);
-            room.transform.SetParent(null);
+            RoomSegments room = StageRooms.StartRoom(level);
 
             // The level manager's root and the HUD come before the other managers: their OnDestroy, when the stage unloads,
             // still finds those managers.
             var levelManager = Go("LevelManager").AddComponent<LevelManager>();
-            StageHud.Build();
+            var hud = StageHud.Build();
             var managers = Go("Managers");
             BuildAudio(managers.transform);
             var gameplay = managers.AddComponent<GameplayManager>();
@@ -66,13 +65,13 @@ namespace Host
             levelManager.timerEffectManager = Go("Dream Effect", camera.transform, typeof(FullscreenEffectLerp)).GetComponent<FullscreenEffectLerp>()
                 .Set("_fullscreenMaterial", Asset<Material>("Dream Effect"));
             levelManager.Set("_levelDataAsset", new AssetReferenceT<LevelData>(level.name))
-                .Set("_roomSegments", new List<GameObject> { StagePrefabs.RoomPrefab })
                 .Set("_playerStartPosition", room.transform.Find("PlayerStart"))
                 .Set("_endlessMode", level.IsEndless)
                 .Set("_draculaStartPosition", Go("Dracula Start").transform)
                 .Set("_draculaTeaserPrefab", StagePrefabs.DraculaTeaserPrefab)
                 .Set("_batSwarmPrefabAsset", new AssetReferenceGameObject("Bat Swarm"));
 
+            StageRooms.Configure(levelManager, level);
             Go("A*", null, typeof(AstarPath));
             var enemyManager = Go("EnemyManager", managers.transform, typeof(EnemyManager), typeof(CorruptSwatEnemyOrchestrator), typeof(GatlingGunnerOrchestrator));
             enemyManager.GetComponent<EnemyManager>().Set("_enemyModifierDataContainer", Asset<EnemyModifierDataContainer>("Enemy Modifiers"));
@@ -96,7 +95,7 @@ namespace Host
             Go("StatusManager", managers.transform, typeof(StatusManager)).GetComponent<StatusManager>()
                 .Set("_statuses", System.Enum.GetNames(typeof(StatusType)).Select(type => statuses.FirstOrDefault(s => s.name == type)).ToArray());
             Go("PowerUpsManager", managers.transform, typeof(PowerUpsManager));
-            Go("FamiliarManager", managers.transform, typeof(FamiliarManager));
+            StageFamiliars.Configure(Go("FamiliarManager", managers.transform, typeof(FamiliarManager)).GetComponent<FamiliarManager>());
             Go("ProgressionManager", managers.transform, typeof(ProgressionManager)).GetComponent<ProgressionManager>()
                 .Set("_coffinData", CoffinDataContainer.AllData.FirstOrDefault())
                 .Set("_compendiumData", Asset<CompendiumData>("Compendium"))
@@ -108,7 +107,15 @@ namespace Host
             Go("VisualEffectsManager", managers.transform, typeof(VisualEffectsManager)).GetComponent<VisualEffectsManager>().Set("_vfxPrefabs", effects);
             Go("CursorManager", managers.transform, typeof(CursorManager));
             Go("NightmareModeTracker", managers.transform, typeof(NightmareModeInGameTracker));
+            BuildTutorials(hud, managers.transform);
+            BuildOptionsAndDebug(hud, managers.transform);
         }
+
+        /// <summary>The run's tutorial popups (StageScene.Tutorials.cs).</summary>
+        static partial void BuildTutorials(GameplayUIManager hud, Transform managers);
+
+        /// <summary>The run's options screen and the debug panel (StageScene.Options.cs).</summary>
+        static partial void BuildOptionsAndDebug(GameplayUIManager hud, Transform managers);
 
         /// <summary>The stage's audio: the managers of the menu scene again (each scene holds its own).</summary>
         static void BuildAudio(Transform parent)

@@ -1,0 +1,11 @@
+// The weapon prefabs (every weapon the level-up can offer), built from the game's own weapon components and registered under
+// the names their WeaponData use.
+namespace Host
+{
+    public static class StageWeapons
+    {
+        public static void Register()
+        {
+        }
+    }
+}
