@@ -38,6 +38,9 @@ namespace Host
             StageEnemies.Register();
             StageWeapons.Register();
             StageBosses.Register();
+            StageSpecials.Register();
+            StageFamiliars.Register();
+            StageProgress.Register();
             StandIn.Assets.Register("AttachedExpCounter", ExpCounter());
             StandIn.Assets.Register("LevelUpVfx", Vfx("LevelUpVfx", 1f));
             StandIn.Assets.Register("Stun Vfx", StandIn.Prefabs.Create("Stun Vfx", typeof(ParticleSystem)));

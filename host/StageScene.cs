@@ -80,7 +80,11 @@ namespace Host
                 .Set("_moveTowardsPlayerOnRoomProgressThreshold", 0.75f)
                 .Set("_moveTowardsPlayerOnNoMoreEnemiesSpawning", true)
                 .Set("_gatlingGunnerDataAssets", new List<AssetReferenceT<EnemyData>> { new AssetReferenceT<EnemyData>("Gatling Gunner") });
-            Go("CollectiblesManager", managers.transform, typeof(CollectiblesManager)).GetComponent<CollectiblesManager>()
+            var collectibles = Go("CollectiblesManager", managers.transform, typeof(CollectiblesManager)).GetComponent<CollectiblesManager>();
+            StageWeapons.ConfigureCollectibles(collectibles);
+            StageSpecials.ConfigureCollectibles(collectibles);
+            StageBosses.ConfigureCollectibles(collectibles);
+            collectibles
                 .Set("_bugsList", StagePrefabs.ExpBugs.ToList())
                 .Set("_moneyBagsList", StagePrefabs.MoneyBags.ToList())
                 .Set("_moneyBagWeight", 20f)
@@ -88,13 +92,13 @@ namespace Host
                 .Set("_topSecretFileData", Asset<TopSecretFileData>("Top Secret File"));
             Go("WeaponManager", managers.transform, typeof(WeaponManager));
             Go("EvolutionManager", managers.transform, typeof(EvolutionManager));
-            Go("TalentsManager", managers.transform, typeof(TalentsManager));
+            StageSpecials.ConfigureTalents(Go("TalentsManager", managers.transform, typeof(TalentsManager)).GetComponent<TalentsManager>());
             Go("SpecialAttackManager", managers.transform, typeof(SpecialAttackManager));
             Go("CraftSpecialAttack", managers.transform, typeof(CraftSpecialAttack));
             var statuses = Label<StatusData>("statuses");
             Go("StatusManager", managers.transform, typeof(StatusManager)).GetComponent<StatusManager>()
                 .Set("_statuses", System.Enum.GetNames(typeof(StatusType)).Select(type => statuses.FirstOrDefault(s => s.name == type)).ToArray());
-            Go("PowerUpsManager", managers.transform, typeof(PowerUpsManager));
+            StageSpecials.ConfigurePowerUps(Go("PowerUpsManager", managers.transform, typeof(PowerUpsManager)).GetComponent<PowerUpsManager>());
             StageFamiliars.Configure(Go("FamiliarManager", managers.transform, typeof(FamiliarManager)).GetComponent<FamiliarManager>());
             Go("ProgressionManager", managers.transform, typeof(ProgressionManager)).GetComponent<ProgressionManager>()
                 .Set("_coffinData", CoffinDataContainer.AllData.FirstOrDefault())
