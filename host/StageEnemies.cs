@@ -58,7 +58,8 @@ namespace Host
 
         /// <summary>An enemy: a dynamic body without gravity whose capsule, alone on layer Enemy, is the hurtbox the player's
         /// weapons find; the feet circle it meets the environment with; the sprite, which dissolves in and out; the contact-damage
-        /// trigger; the A* agent (Seeker, AIPath, AIDestinationSetter) and the point it heads for when it does not chase the player.</summary>
+        /// trigger; the A* agent (Seeker, AIPath, AIDestinationSetter) and the point it heads for when it does not chase the player.
+        /// A kill fills the special-attack gauge by a sixth of the enemy's HP.</summary>
         static T Enemy<T>(string name, string data, RuntimeAnimatorController controller, Enemy.MovementBehavior movement,
             bool pathfinding = true, bool aiPath = true, Type contactTrigger = null) where T : Enemy
         {
@@ -98,7 +99,9 @@ namespace Host
                 enemy.AIPath.endReachedDistance = 0.2f;
                 enemy.DestinationSetter = go.AddComponent<AIDestinationSetter>();
             }
-            enemy.Set("_data", Asset<EnemyData>(data))
+            var enemyData = Asset<EnemyData>(data);
+            enemy.Set("_data", enemyData)
+                .Set("_specialGaugeGain", enemyData.HP / 6f)
                 .Set("_renderer", sprite.GetComponent<SpriteRenderer>())
                 .Set("_layersToCheck", (LayerMask)LayerMask.GetMask("Player", "Enemy", "Environment"))
                 .Set("_usePathfinding", pathfinding);

@@ -20,6 +20,9 @@ namespace Host
 {
     public static class StageHud
     {
+        /// <summary>The HP bar's animator (its heal effect), which the scene's GameplayManager points at.</summary>
+        public static Animator HealthBarAnimator { get; private set; }
+
         public static GameplayUIManager Build()
         {
             Canvas canvas = Canvas("HUD");
@@ -100,9 +103,7 @@ namespace Host
                 .Set("_dpsChart", DpsChart(hud))
                 .Set("_muxyHistory", MuxyHistory(hud));
 
-            // The scene's GameplayManager plays the HP bar's heal effect.
-            var gameplay = Object.FindObjectOfType<GameplayManager>();
-            if (gameplay != null) gameplay._healthBarAnimator = hpAnimator;
+            HealthBarAnimator = hpAnimator;
             return ui;
         }
 

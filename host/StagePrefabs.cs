@@ -43,8 +43,6 @@ namespace Host
             StageProgress.Register();
             StandIn.Assets.Register("AttachedExpCounter", ExpCounter());
             StandIn.Assets.Register("LevelUpVfx", Vfx("LevelUpVfx", 1f));
-            StandIn.Assets.Register("Stun Vfx", StandIn.Prefabs.Create("Stun Vfx", typeof(ParticleSystem)));
-            StandIn.Assets.Register("Positive Outburst", PositiveOutburst());
             StandIn.Assets.Register("Bat Swarm", BatSwarm());
             DraculaTeaserPrefab = DraculaTeaser();
             StandIn.Assets.Register("Top Secret File", Pickup("Top Secret File", typeof(TopSecretFileUnlockItem)));
@@ -120,22 +118,6 @@ namespace Host
         {
             var go = StandIn.Prefabs.Create(name, typeof(DelayedDestroy));
             go.GetComponent<DelayedDestroy>().Set("_delayedDestroyType", DelayedDestroyType.OnStart).Set("_delay", duration);
-            return go;
-        }
-
-        /// <summary>Renfield's special attack: a ring of energy that grows from him and damages every enemy it reaches.</summary>
-        static GameObject PositiveOutburst()
-        {
-            var ring = StandIn.Prefabs.Create("Outburst", typeof(CircleCollider2D), typeof(Rigidbody2D), typeof(PositiveOutBurstProjectile));
-            ring.GetComponent<CircleCollider2D>().isTrigger = true;
-            ring.GetComponent<CircleCollider2D>().radius = 0.1f;
-            ring.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
-            var go = StandIn.Prefabs.Create("Positive Outburst");
-            var attack = go.AddComponent<PositiveOutburst>();
-            attack.outburstProjectile = ring;
-            attack.endCircleRange = 6f;
-            attack.growSpeed = 0.6f;
-            attack.damage = 100f;
             return go;
         }
 

@@ -58,6 +58,7 @@ namespace Host
             var gameplay = managers.AddComponent<GameplayManager>();
             gameplay.Set("_coffinTimeScaleAnimationCurve", AnimationCurve.Linear(0f, 0.2f, 1f, 1f));
             gameplay._baseStatsData = GameplayManager.CurrentCharacterData;
+            gameplay._healthBarAnimator = StageHud.HealthBarAnimator;
             gameplay.damageNumberPool.Set("_popupPrefab", StagePrefabs.DamageNumber()).Set("_initialPoolSize", 20);
 
             levelManager.CurrentRoom = room;

@@ -80,7 +80,7 @@ namespace CalveDex.Managers{
                 case StatusType.SonicDisruptionSlow:
                     return new SonicDisruptionStatus(data, owner);
                 case StatusType.ThornyPursuitMovementSpeedDebuff:
-                    return new MutagenicMenaceMovementSpeedDebuffStatus(data, owner);
+                    return new ThornyPursuitMovementSpeedDebuff(data, owner);
                 case StatusType.DrSweetStakeDisorientDebuff:
                     return new DrSweetStakeDisorientDebuffStatus(data, owner);
                 case StatusType.ZeroHourMovementSpeedDebuff:

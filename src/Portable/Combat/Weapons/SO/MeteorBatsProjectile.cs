@@ -33,6 +33,7 @@ public class MeteorBatsProjectile : Weapon
         float duration = _projectileVisualsTransform.localPosition.y / ProjectileSpeed;
         yield return _projectileVisualsTransform.DOLocalMove(Vector3.zero, duration).SetEase(_projectileEasing).WaitForCompletion();
         SpecialAttack specialAttack = SpecialAttackManager.Services.currentSpecialAttack;
+        bool wasActive = specialAttack.IsActive;
         specialAttack.IsActive = true;
         var list = DamageableHelper.FindAllDamageablesInCircle(transform.position, Radius);
         foreach (var target in list)
@@ -42,7 +43,7 @@ public class MeteorBatsProjectile : Weapon
                 _playerWeapon.HitDamageable(enemy);
             }
         }
-        specialAttack.IsActive = false;
+        specialAttack.IsActive = wasActive;
         OnProjectileImpact?.Invoke(transform.position, Quaternion.identity);
     }
 
