@@ -45,7 +45,6 @@ namespace Host
             Attack("Thorned Tempest", ThornedTempest());
             Attack("Time Sweep", TimeSweep());
             Attack("Blazing Wheelstorm", BlazingWheelstorm());
-            Attack("Call of the Pack", CallOfThePack());
             Attack("Divine Immolation", DivineImmolation());
             Attack("Pathetic Rage", PatheticRage());
             Attack("Flashy Entrance", FlashyEntrance());
@@ -426,19 +425,6 @@ namespace Host
                 .Set("wheelMoveSpeed", 2f)
                 .Set("maxRadius", 3f)
                 .Set("projectiles", wheels);
-            return go;
-        }
-
-        /// <summary>Richard's Call of the Pack: he howls and turns invincible while a pack of wolves (familiars) follows him for
-        /// the data's time.</summary>
-        static GameObject CallOfThePack()
-        {
-            var go = StandIn.Prefabs.Create("Call of the Pack", typeof(AudioSource));
-            var attack = go.AddComponent<CallOfThePack>()
-                .Set("_familiarData", Asset<FamiliarData>("Werelobo Pack Wolf"))
-                .Set("_attackLoopAudioSource", go.GetComponent<AudioSource>());
-            attack.OnSpecialAttackStarted = new UnityEvent();
-            attack.OnSpecialAttackStopped = new UnityEvent();
             return go;
         }
 

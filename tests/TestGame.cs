@@ -10,7 +10,7 @@ namespace Tests
     /// </summary>
     static class TestGame
     {
-        public static readonly string PersistentRoot = Path.Combine(Path.GetTempPath(), "renfield-tests", "persistent");
+        public static readonly string PersistentRoot = Path.Combine(Path.GetTempPath(), "renfield-tests", System.Environment.ProcessId.ToString());
         public static string SaveFolder => Path.Combine(PersistentRoot, "0");
 
         public static void Start(bool keepSave = false)

@@ -157,7 +157,7 @@ namespace CalveDex.Pawns
         public void HealByPercentage(float percent)
         {
             float healAmount = FamiliarData.MaxHealth * percent;
-            Hp = Mathf.Min(Hp + healAmount, FamiliarData.MaxHealth);
+            Hp = Mathf.Min(Hp + healAmount, MaxHp);
 
             _onHealed?.Invoke();
             Healed?.Invoke();
