@@ -1,6 +1,6 @@
 // The prefabs of a run, as the project's .prefab files would hold them, built from the game's own components and registered
 // under the names the data assets use: the player (every character: its costume's animator controller is set at run start),
-// the characters' passives, the weapons, the EXP bugs and money bags, and the room.
+// the characters' passives, the weapons, the EXP bugs and money bags (the rooms and victims are StageRooms').
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +13,6 @@ namespace Host
 {
     public static class StagePrefabs
     {
-        public static GameObject RoomPrefab { get; private set; }
         public static ExpBugs[] ExpBugs { get; private set; }
         public static MoneyBags[] MoneyBags { get; private set; }
         public static DraculaTeaser DraculaTeaserPrefab { get; private set; }
@@ -34,7 +33,7 @@ namespace Host
             ShadowClaw();
             ExpBugs = new[] { ExpBug("Small EXP Bug"), ExpBug("Big EXP Bug") };
             MoneyBags = new[] { MoneyBag() };
-            RoomPrefab = Room("Room", StandIn.Prefabs.Create("Rooms")).gameObject;
+            StageRooms.Register();
             StageEnemies.Register();
             StageWeapons.Register();
             StageBosses.Register();
@@ -52,13 +51,17 @@ namespace Host
         /// special attack and familiars hang from.</summary>
         static GameObject Player()
         {
-            var go = StandIn.Prefabs.Create("Player", typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(CapsuleCollider2D));
+            var go = StandIn.Prefabs.Create("Player", typeof(Rigidbody2D), typeof(CapsuleCollider2D));
             go.tag = "Player";
             go.layer = LayerMask.NameToLayer("Player");
             var body = go.GetComponent<Rigidbody2D>();
             body.gravityScale = 0f;
             body.freezeRotation = true;
-            go.GetComponent<CircleCollider2D>().radius = 0.3f;
+            // The body's collider is on a child: what meets the player (gates, room connectors, enemies' contact) meets its
+            // hurtbox once, on the object that holds CharacterController.
+            var movement = StandIn.Prefabs.Child(go, "Body", typeof(CircleCollider2D));
+            movement.layer = go.layer;
+            movement.GetComponent<CircleCollider2D>().radius = 0.3f;
             var hurtbox = go.GetComponent<CapsuleCollider2D>();
             hurtbox.size = new Vector2(0.6f, 1f);
             hurtbox.isTrigger = true;
@@ -78,7 +81,7 @@ namespace Host
                 .Set("_powerupTransform", powerUps.transform)
                 .Set("<SpecialAttackTransform>k__BackingField", specialAttack.transform)
                 .Set("<CenterTransform>k__BackingField", center.transform)
-                .Set("_collider2D", go.GetComponent<CircleCollider2D>());
+                .Set("_collider2D", movement.GetComponent<CircleCollider2D>());
             go.AddComponent<CharacterAnimationController>()
                 .Set("<Animator>k__BackingField", sprite.GetComponent<Animator>())
                 .Set("<SpriteRenderer>k__BackingField", sprite.GetComponent<SpriteRenderer>());
@@ -179,55 +182,6 @@ namespace Host
             collider.isTrigger = true;
             collider.radius = 0.3f;
             return go.GetComponent<MoneyBags>();
-        }
-
-        /// <summary>A room 24 by 14: its walls, the camera bounds, the A* grid its enemies walk (half-unit nodes over the room,
-        /// which RoomSegments loads as the player enters), the player's start at its center, spawn points along its edges, and
-        /// where a victim, a boss and loot appear.</summary>
-        public static RoomSegments Room(string name, GameObject parent)
-        {
-            const float halfWidth = 12f, halfHeight = 7f;
-            GameObject go = parent != null ? StandIn.Prefabs.Child(parent, name) : new GameObject(name);
-            GameObject Child(string childName, Vector2 position, params Type[] components)
-            {
-                var child = parent != null ? StandIn.Prefabs.Child(go, childName, components) : Go(childName, go.transform, components);
-                child.transform.localPosition = position;
-                return child;
-            }
-
-            var bounds = Child("CameraBounds", Vector2.zero, typeof(PolygonCollider2D)).GetComponent<PolygonCollider2D>();
-            bounds.isTrigger = true;
-            bounds.SetPath(0, new[] { new Vector2(-halfWidth, -halfHeight), new Vector2(-halfWidth, halfHeight), new Vector2(halfWidth, halfHeight), new Vector2(halfWidth, -halfHeight) });
-            foreach (var (wallName, position, size) in new[]
-            {
-                ("Wall Top", new Vector2(0f, halfHeight + 0.5f), new Vector2(2 * halfWidth + 2f, 1f)),
-                ("Wall Bottom", new Vector2(0f, -halfHeight - 0.5f), new Vector2(2 * halfWidth + 2f, 1f)),
-                ("Wall Left", new Vector2(-halfWidth - 0.5f, 0f), new Vector2(1f, 2 * halfHeight)),
-                ("Wall Right", new Vector2(halfWidth + 0.5f, 0f), new Vector2(1f, 2 * halfHeight))
-            })
-            {
-                var wall = Child(wallName, position, typeof(BoxCollider2D));
-                wall.layer = LayerMask.NameToLayer("Environment");
-                wall.GetComponent<BoxCollider2D>().size = size;
-            }
-
-            var spawnPoints = new List<Transform>();
-            for (int i = 0; i < 8; i++)
-            {
-                float x = -halfWidth + 1f + i * (2 * halfWidth - 2f) / 7f;
-                spawnPoints.Add(Child("Spawn Top " + (i + 1), new Vector2(x, halfHeight - 1f)).transform);
-                spawnPoints.Add(Child("Spawn Bottom " + (i + 1), new Vector2(x, -halfHeight + 1f)).transform);
-            }
-            var room = go.AddComponent<RoomSegments>();
-            room.Set("_pathData", new TextAsset("[{\"$type\": \"GridGraph\", \"name\": \"Room\", \"center\": {\"x\": 0, \"y\": 0, \"z\": 0}, \"nodeSize\": 0.5, \"width\": 52, \"depth\": 32}]") { name = "Room Graph" });
-            room.CameraBoundCollider = bounds;
-            room.SpawnPoints = spawnPoints;
-            room.VictimPos = Child("VictimPos", new Vector2(0f, 3f)).transform;
-            room.BossPos = Child("BossPos", new Vector2(0f, 4f)).transform;
-            Child("PlayerStart", Vector2.zero);
-            room.Set("<SpawnPointClosestToCenter>k__BackingField", spawnPoints.OrderBy(p => p.localPosition.magnitude).First())
-                .Set("<LootItemSpawnTransform>k__BackingField", Child("Loot", new Vector2(0f, -2f)).transform);
-            return room;
         }
     }
 }

@@ -36,7 +36,7 @@ public class RoomConnectors : MonoBehaviour {
 
 #nullable enable
         if(transform.parent != null && 
-            LevelManager.Services.CurrentRoom != _room && LevelManager.Services.RoomClearStatus == LevelManager.RoomStatus.NotCleared &&
+            LevelManager.Services.CurrentRoom != _room && LevelManager.Services.RoomClearStatus == LevelManager.RoomStatus.Cleared &&
             col.gameObject.tag.Equals("Player")) {
             _roomGenerated = true;
 

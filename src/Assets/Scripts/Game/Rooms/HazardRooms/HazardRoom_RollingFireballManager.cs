@@ -39,7 +39,7 @@ public class HazardRoom_RollingFireballManager : MonoBehaviour
     spawnPos.z = CharacterController.Services.CenterTransform.position.z;
 
     _rollingProjectile = Instantiate(_rollingProjectilePrefab, spawnPos, Quaternion.identity);
-    _rollingProjectile.Initialize(currentRoom, startDirection);
+    _rollingProjectile.Initialize(currentRoom, startDirection * _startProjectileSpeed);
   }
 
   private void OnDestroy()
