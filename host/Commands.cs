@@ -1,4 +1,6 @@
-// The player's input as typed commands (shared/DESIGN.md): wait, frames, press, move, click, screen, quit.
+// The player's input as typed commands (shared/DESIGN.md): wait, frames, press, move, click, screen, quit; and bind (the key an
+// interactive rebinding waits for), type (into the selected input field), clicklabel (a button by its label), and Muxy's side:
+// muxy (the PIN the Muxy extension gives the streamer), viewer (a stream viewer uses an action).
 using System;
 using System.Globalization;
 using System.IO;
@@ -45,8 +47,33 @@ namespace Host
                     break;
                 case "quit":
                     return false;
+                case "bind":
+                    StandIn.InputDriver.Bind(arg);
+                    StandIn.Player.Frames(2);
+                    break;
+                case "type":
+                    var field = EventSystem.current != null && EventSystem.current.currentSelectedGameObject != null
+                        ? EventSystem.current.currentSelectedGameObject.GetComponent<TMPro.TMP_InputField>() : null;
+                    if (field == null) { output.WriteLine("no input field is selected"); break; }
+                    field.text = arg;
+                    StandIn.Player.Frames(1);
+                    break;
+                case "clicklabel":
+                    StandIn.InputDriver.Press("Mouse0");
+                    StandIn.Player.Frames(1);
+                    ClickLabel(arg, output);
+                    StandIn.Player.Frames(1);
+                    break;
+                case "muxy":
+                    StandIn.MuxyViewer.AcceptPin(arg);
+                    output.WriteLine($"Muxy: the extension shows the streamer the PIN {arg}");
+                    break;
+                case "viewer":
+                    if (parts.Length < 3) { output.WriteLine("usage: viewer <action id> <name>"); break; }
+                    Viewer(parts[1], parts[2], output);
+                    break;
                 default:
-                    output.WriteLine($"unknown command '{parts[0]}' (wait, frames, press, move, click, screen, quit)");
+                    output.WriteLine($"unknown command '{parts[0]}' (wait, frames, press, move, click, screen, quit, bind, type, clicklabel, muxy, viewer)");
                     break;
             }
             return !StandIn.Player.QuitRequested;
@@ -65,6 +92,36 @@ namespace Host
                 return;
             }
             Click(button);
+        }
+
+        /// <summary>A pointer click on the active Button whose label (a text under it) starts with that text.</summary>
+        static void ClickLabel(string label, TextWriter output)
+        {
+            var button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.isActiveAndEnabled
+                && b.GetComponentsInChildren<TMPro.TMP_Text>().Any(t => t.text.StartsWith(label, StringComparison.OrdinalIgnoreCase)));
+            if (button == null)
+            {
+                output.WriteLine($"no active button labelled '{label}'");
+                return;
+            }
+            Click(button);
+        }
+
+        /// <summary>A stream viewer uses a Muxy action; after the frames the game takes to act on it, prints whether the game
+        /// accepted or refunded it, with its description.</summary>
+        static void Viewer(string actionId, string name, TextWriter output)
+        {
+            int accepted = StandIn.MuxyViewer.Accepted.Count, refunded = StandIn.MuxyViewer.Refunded.Count;
+            if (!StandIn.MuxyViewer.UseAction(actionId, name))
+            {
+                output.WriteLine($"Muxy: no linked game offers '{actionId}' now");
+                return;
+            }
+            StandIn.Player.Frames(2);
+            foreach (var (used, description) in StandIn.MuxyViewer.Accepted.Skip(accepted))
+                output.WriteLine($"Muxy: {used.Username}'s {used.ActionID} accepted: {description}");
+            foreach (var (used, description) in StandIn.MuxyViewer.Refunded.Skip(refunded))
+                output.WriteLine($"Muxy: {used.Username}'s {used.ActionID} refunded: {description}");
         }
 
         /// <summary>A pointer click on a button (the mouse's left button went down in the frame before): the pointer enters it,

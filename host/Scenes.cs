@@ -10,9 +10,10 @@ namespace Host
     {
         public const string MenuScene = "MainMenu";
 
-        /// <summary>The scenes of the build, and the prefabs the game loads from Resources by name.</summary>
+        /// <summary>The project's graphics settings, the scenes of the build, and the prefabs the game loads by name.</summary>
         public static void Register()
         {
+            Host.MenuScene.RenderPipeline();
             StandIn.Assets.Register("PersistentServices", Prefabs.PersistentServices());
             StandIn.Player.RegisterScene(0, MenuScene, Host.MenuScene.Build);
             StageScene.Register();

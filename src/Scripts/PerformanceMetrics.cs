@@ -68,7 +68,16 @@ public class PerformanceMetrics : MonoBehaviour
 
     private void Start()
     {
-        gameObject.SetActive(false);
+        _panel.SetActive(false);
+        SetupGeneral();
+        SetupWeaponDebugButtons();
+        SetupTalentDebugButtons();
+        SetupAchievementDebugButtons();
+        SetupFamiliarButtons();
+        SetupPowerUpButtons();
+        SetupBanishButtons();
+        SetupRoomDebugButtons();
+        SetupTutorialDebugButtons();
     }
 
     private void SetupGeneral()
@@ -508,7 +517,7 @@ public class PerformanceMetrics : MonoBehaviour
     {
         var characterController = FindObjectOfType<CharacterController>();
 
-        if (LevelManager.Services.Data.LevelId == LevelDataId.Deprecated_1RoomMainMenu)
+        if (LevelManager.Services.Data.LevelId.ToString() == LevelDataId.Deprecated_1RoomMainMenu.ToString())
         {
             UtilityManager.Services.SpawnBossSegment(0,
                                                      new Vector3(9999f, 9999f, 25f));

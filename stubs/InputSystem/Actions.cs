@@ -288,8 +288,9 @@ namespace UnityEngine.InputSystem
         public InputControl activeControl => m_Enabled ? m_ActiveControl : null;
         public Type valueType => m_Value?.GetType() ?? Zero.GetType();
 
-        /// <summary>The controls the bindings resolve to: one per non-composite binding path (composite parts included); a wildcard
-        /// path resolves to every matching control of the connected devices.</summary>
+        /// <summary>The controls of the connected devices the bindings resolve to, in binding order: one per non-composite binding
+        /// path (composite parts included) whose device is connected, as in Unity (a gamepad's bindings give none while no gamepad
+        /// is plugged in); a wildcard path resolves to every matching control of the connected devices.</summary>
         public ReadOnlyArray<InputControl> controls
         {
             get
@@ -302,7 +303,7 @@ namespace UnityEngine.InputSystem
                     {
                         if (b.isComposite || string.IsNullOrEmpty(b.effectivePath)) continue;
                         if (mask.HasValue && !mask.Value.Matches(b)) continue;
-                        list.AddRange(InputRuntime.Resolve(b.effectivePath));
+                        list.AddRange(InputRuntime.Resolve(b.effectivePath).Where(c => c.device != null && c.device.added));
                     }
                     m_Controls = list.ToArray();
                     m_ControlsVersion = InputRuntime.s_BindingsVersion;

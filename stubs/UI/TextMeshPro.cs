@@ -1,5 +1,6 @@
 // Stand-in for TextMesh Pro (TMPro): text components keep their text (SetText formats numbers as TMP does), fonts and sprite assets
-// are blank assets; TMP_Dropdown keeps its options and value and raises onValueChanged; TMP_InputField keeps its text.
+// are blank assets; TMP_Dropdown keeps its options and value and raises onValueChanged, and its open list is walked with up/down
+// and picked with submit; TMP_InputField keeps its text.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -262,6 +263,7 @@ namespace TMPro
         [SerializeField] OptionDataList m_Options = new OptionDataList();
         [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
         bool m_Expanded;
+        int m_Highlighted;
 
         public RectTransform template { get => m_Template; set => m_Template = value; }
         public TMP_Text captionText { get => m_CaptionText; set { m_CaptionText = value; RefreshShownValue(); } }
@@ -295,11 +297,41 @@ namespace TMPro
         public void AddOptions(List<string> options) { this.options.AddRange(options.Select(o => new OptionData(o))); RefreshShownValue(); }
         public void AddOptions(List<Sprite> options) { this.options.AddRange(options.Select(o => new OptionData(o))); RefreshShownValue(); }
         public void ClearOptions() { options.Clear(); m_Value = 0; RefreshShownValue(); }
-        public void Show() => m_Expanded = true;
+        public void Show()
+        {
+            if (!m_Expanded) m_Highlighted = m_Value;
+            m_Expanded = true;
+        }
+
         public void Hide() => m_Expanded = false;
         public virtual void OnPointerClick(PointerEventData eventData) => Show();
-        public virtual void OnSubmit(BaseEventData eventData) => Show();
+
+        /// <summary>Closed, it opens its list on the current item; open, the list's highlighted item is picked (value, then the list closes).</summary>
+        public virtual void OnSubmit(BaseEventData eventData)
+        {
+            if (!m_Expanded)
+            {
+                Show();
+                return;
+            }
+            value = m_Highlighted;
+            Hide();
+        }
+
         public virtual void OnCancel(BaseEventData eventData) => Hide();
+
+        /// <summary>While the list is open, up and down move through its items (as navigation moves through the list's toggles).</summary>
+        public override void OnMove(AxisEventData eventData)
+        {
+            if (!m_Expanded)
+            {
+                base.OnMove(eventData);
+                return;
+            }
+            if (eventData.moveDir == MoveDirection.Down) m_Highlighted = Math.Min(m_Highlighted + 1, options.Count - 1);
+            else if (eventData.moveDir == MoveDirection.Up) m_Highlighted = Math.Max(m_Highlighted - 1, 0);
+            eventData.Use();
+        }
     }
 
     public class TMP_InputField : Selectable, ISubmitHandler

@@ -49,6 +49,11 @@ public class VisualEffectsManager : MonoBehaviour
 
     #region Initializing Functions
 
+    private void Start()
+    {
+        Initialize();
+    }
+
     public void Initialize()
     {
         SetupColorBlindBlitReferences();
