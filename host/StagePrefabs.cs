@@ -44,7 +44,6 @@ namespace Host
             StandIn.Assets.Register("LevelUpVfx", Vfx("LevelUpVfx", 1f));
             StandIn.Assets.Register("Bat Swarm", BatSwarm());
             DraculaTeaserPrefab = DraculaTeaser();
-            StandIn.Assets.Register("Top Secret File", Pickup("Top Secret File", typeof(TopSecretFileUnlockItem)));
         }
 
         /// <summary>The player: the controller and its body, the animated sprite, and the points the weapons, power-ups,

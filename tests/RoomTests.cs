@@ -20,7 +20,8 @@ namespace Tests
         /// <summary>From the title to the first stage with Renfield, as the player gets there.</summary>
         static void StartRun()
         {
-            TestGame.Start();
+            TestGame.WriteSave(@"{ ""hasDoneVictimTutorialPhaseOne"": true, ""hasDoneVictimTutorial"": true }");
+            TestGame.Start(keepSave: true);
             TestGame.ToTitle();
             TestGame.Run("click NewGame", "wait 3", "press Submit", "press Submit", "frames 5");
         }

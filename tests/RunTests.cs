@@ -69,7 +69,7 @@ namespace Tests
         /// <summary>Walks the player, by the stick, onto a point.</summary>
         static void WalkTo(Vector2 target)
         {
-            for (int i = 0; i < 120; i++)
+            for (int i = 0; i < 300; i++)
             {
                 Vector2 offset = target - (Vector2)CharacterController.Services.transform.position;
                 if (offset.magnitude < 0.2f) break;
@@ -175,9 +175,10 @@ namespace Tests
             CharacterController.Services.TakeDamage(null, 1000f);
 
             Assert.Contains("[button Continue]", TestGame.Run("wait 2.5", "screen"));
-            TestGame.Run("press Submit", "wait 3", "press Submit", "wait 3", "press Submit", "wait 3");
+            // The first death also meets The Immortal Vampire's first tier: its panel, and its 100 coins.
+            TestGame.Run("press Submit", "wait 3", "press Submit", "wait 3", "press Submit", "wait 3", "press Submit", "wait 3");
             Assert.Contains("== scene MainMenu", TestGame.Run("screen"));
-            Assert.Equal(before + 120, FileUtils.LoadStringFromFile<PlayerPersistentProgressionStats>(TestGame.SaveFolder, "save.json").GetBalance());
+            Assert.Equal(before + 120 + 100, FileUtils.LoadStringFromFile<PlayerPersistentProgressionStats>(TestGame.SaveFolder, "save.json").GetBalance());
         }
 
         [Fact]

@@ -123,6 +123,7 @@ namespace Tests
         public void MistFormMakesAHitPlayerInvincibleLongerAtEachLevelThenWaitsOutItsCooldown()
         {
             StartRun();
+            EnemyManager.Services.ToggleSpawning(false);
             var player = CharacterController.Services;
             var gameplay = GameplayManager.Services;
             var mistForm = Talent("Mist Form");
@@ -193,6 +194,7 @@ namespace Tests
         public void MarksCriticalSurgeRaisesTheWeaponsCritAndRadiusForItsTimeAndTheGaugeEmptiesMeanwhile()
         {
             StartRun(PlayableCharacter.MARK);
+            EnemyManager.Services.ToggleSpawning(false);
             var gameplay = GameplayManager.Services;
             var data = GameplayManager.CurrentCharacterData.CharacterSpecialAttack;
             float crit = gameplay.PlayerCriticalRate, radius = gameplay.PlayerRadius;

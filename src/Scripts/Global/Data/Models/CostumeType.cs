@@ -1,4 +1,5 @@
 public enum CostumeType
 {
-    CHARACTER
+    CHARACTER,
+    FAMILIAR
 }

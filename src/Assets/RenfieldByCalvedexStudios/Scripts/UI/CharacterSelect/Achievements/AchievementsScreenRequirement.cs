@@ -23,6 +23,7 @@ public class AchievementsScreenRequirement : MonoBehaviour
         var reqThreshold = tier.Condition.GetRequirementAsInteger();
         var currentProg = Mathf.Abs(tier.Condition.GetProgressAsInteger());
         iD = aData.AchievementUniqueId;
+        this.tier = tier.Index;
         descriptionText.text = tier.Condition.GetDescription();
         UnlockableIcon unlockIconObj = Instantiate(unlockableIcon, iconContent).GetComponent<UnlockableIcon>();
 
