@@ -67,6 +67,7 @@ namespace Host
         static RoomGate s_GateTop, s_GateSide;
         static List<GameObject> s_Rooms, s_EndlessRooms;
         static Dictionary<string, GameObject> s_ExtractionRooms, s_BossRooms;
+        static Dictionary<string, Dictionary<string, GameObject>> s_BossRoomsOfBoss;
         static VictimEdgeTracker s_VictimArrow;
 
         /// <summary>Builds the room prefabs, the victims and the challenge rooms' props, before the data that names them loads.</summary>
@@ -89,6 +90,7 @@ namespace Host
             // the save route and the kill route. A boss room has only its way in.
             s_ExtractionRooms = new Dictionary<string, GameObject>();
             s_BossRooms = new Dictionary<string, GameObject>();
+            s_BossRoomsOfBoss = new Dictionary<string, Dictionary<string, GameObject>>();
             foreach (var (side, entry) in Opposite)
             {
                 bool vertical = side == "Top" || side == "Bottom";
@@ -119,14 +121,31 @@ namespace Host
                 .Set("_extractionForTop", s_ExtractionRooms["Top"])
                 .Set("_extractionForBottom", s_ExtractionRooms["Bottom"])
                 .Set("_extractionForLeft", s_ExtractionRooms["Left"])
-                .Set("_extractionForRight", s_ExtractionRooms["Right"])
-                .Set("_bossRoomForTop", s_BossRooms["Top"])
-                .Set("_bossRoomForBottom", s_BossRooms["Bottom"])
-                .Set("_bossRoomForLeft", s_BossRooms["Left"])
-                .Set("_bossRoomForRight", s_BossRooms["Right"]);
+                .Set("_extractionForRight", s_ExtractionRooms["Right"]);
+            SetBossRooms(levelManager, level.Boss);
 
             var gameplay = Object.FindObjectOfType<GameplayManager>();
             gameplay.gameObject.AddComponent<VictimArrowManager>().victimArrowConnector = s_VictimArrow;
+        }
+
+        /// <summary>The boss rooms of a stage: those of its boss, with the waypoints that boss moves between, where it asks for its own.</summary>
+        public static void SetBossRooms(LevelManager levelManager, Enemy boss)
+        {
+            var rooms = s_BossRooms;
+            if (boss != null && StageBosses.BossWaypoints(boss).Length > 0 && !s_BossRoomsOfBoss.TryGetValue(boss.name, out rooms))
+            {
+                rooms = Opposite.ToDictionary(p => p.Key, p =>
+                {
+                    var room = Room(true, "Boss Room " + p.Key + " (" + boss.name + ")", Kind.Boss, new Door(p.Value));
+                    StageBosses.PlaceBossWaypoints(room, boss);
+                    return room.gameObject;
+                });
+                s_BossRoomsOfBoss[boss.name] = rooms;
+            }
+            levelManager.Set("_bossRoomForTop", rooms["Top"])
+                .Set("_bossRoomForBottom", rooms["Bottom"])
+                .Set("_bossRoomForLeft", rooms["Left"])
+                .Set("_bossRoomForRight", rooms["Right"]);
         }
 
         static Door[] Doors(params string[] sides) => sides.Select(s => new Door(s)).ToArray();

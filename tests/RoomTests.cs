@@ -80,7 +80,7 @@ namespace Tests
         };
 
         /// <summary>Walks out of the current room through a door into the room beyond (its gate then walks the player in).</summary>
-        static void WalkThrough(string side, bool settle = true)
+        internal static void WalkThrough(string side, bool settle = true)
         {
             Vector2 door = Door(side).position;
             WalkTo(door - Outward(side) * 1.5f);
@@ -93,7 +93,7 @@ namespace Tests
             .SingleOrDefault(r => r.Coordinates == Level.CurrentRoom.Coordinates + Vector2Int.RoundToInt(Outward(side)) && r != Level.PreviousRoom);
 
         /// <summary>A door of the current room with a room generated beyond it.</summary>
-        static string AnyWayOn() => new[] { "Top", "Left", "Right", "Bottom" }.First(s => Beyond(s) != null);
+        internal static string AnyWayOn() => new[] { "Top", "Left", "Right", "Bottom" }.First(s => Beyond(s) != null);
 
         /// <summary>Into the extraction room, in a run that counts two rooms cleared already: the first room and the next
         /// are cleared on the way.</summary>

@@ -1,5 +1,7 @@
 // Stand-in for Unity's coroutine scheduler and yield instructions (WaitForSeconds, WaitForSecondsRealtime, WaitUntil, WaitWhile,
 // WaitForEndOfFrame, WaitForFixedUpdate, nested IEnumerators, waiting on another Coroutine or an AsyncOperation) and MonoBehaviour.Invoke.
+// A custom yield instruction (WaitUntil, WaitWhile, WaitForSecondsRealtime) is first asked whether to keep waiting in a later
+// coroutine pass, as Unity queries keepWaiting in its coroutine pass and not when it is yielded.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -160,6 +162,10 @@ namespace UnityEngine
                         return;
                     case WaitForFixedUpdate _:
                         c.m_Wait = Wait.FixedUpdate;
+                        return;
+                    case CustomYieldInstruction custom:
+                        c.m_Stack.Push(custom);
+                        c.m_Wait = Wait.NextFrame;
                         return;
                     case IEnumerator nested:
                         c.m_Stack.Push(nested);

@@ -67,6 +67,9 @@ public class DraculaEnemyBiteState : IBossState {
         if (_searchRoutine != null){
             _draculaBoss.StopCoroutine(_searchRoutine);
         }
+        if (_targetEnemy != null) {
+            _targetEnemy.OnDead.RemoveListener(ReplaceTarget);
+        }
         _draculaBoss.ResumeRunning();
     }
 

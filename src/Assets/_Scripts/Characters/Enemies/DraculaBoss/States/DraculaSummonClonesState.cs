@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using CalveDex.Managers;
 using UnityEngine;
 
 public class DraculaSummonClonesState : IBossState {
