@@ -30,7 +30,6 @@ namespace Host
         {
             StandIn.Assets.Register("Player", Player());
             foreach (var passive in Passives) StandIn.Assets.Register(passive.Name, StandIn.Prefabs.Create(passive.Name, passive));
-            ShadowClaw();
             ExpBugs = new[] { ExpBug("Small EXP Bug"), ExpBug("Big EXP Bug") };
             MoneyBags = new[] { MoneyBag() };
             StageRooms.Register();
@@ -84,15 +83,6 @@ namespace Host
             go.AddComponent<CharacterAnimationController>()
                 .Set("<Animator>k__BackingField", sprite.GetComponent<Animator>())
                 .Set("<SpriteRenderer>k__BackingField", sprite.GetComponent<SpriteRenderer>());
-            return go;
-        }
-
-        /// <summary>Shadow Claw: a claw swipe in front of the player that hits every enemy in its arc.</summary>
-        static GameObject ShadowClaw()
-        {
-            var go = StandIn.Prefabs.Create("ShadowClaw", typeof(PlayerWeapon), typeof(ShadowClawWeapon));
-            StandIn.Assets.Register(go.name, go);
-            go.GetComponent<ShadowClawWeapon>().Set("_data", Asset<WeaponData>("Shadow Claw"));
             return go;
         }
 

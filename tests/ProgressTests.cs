@@ -36,8 +36,10 @@ namespace Tests
         }
 
         /// <summary>A save's part where every shop weapon and stat upgrade the rare bugs ask for is bought.</summary>
-        const string RareBugsUnlocked = @"""weaponsUnlocked"": { ""SHADOWCLAW"": true, ""WOLFBITE"": true, ""VOODOODOLL"": true, ""GUMBO"": true,
-            ""GREENBAT"": true, ""FORK"": true, ""DARKAURA"": true, ""HOLYSHOTGUN"": true, ""NOSECANDY"": true, ""REFECTORYTABLE"": true },
+        const string RareBugsUnlocked = @"""weaponsUnlocked"": { ""ARMCHAKU"": true, ""CENTURYPISTOL"": true, ""DARKAURA"": true,
+            ""FORK"": true, ""GREENBAT"": true, ""GUMBO"": true, ""HOLYSHOTGUN"": true, ""LIMBSPEARS"": true, ""MARBLECATSTATUE"": true,
+            ""NOSECANDY"": true, ""REDBAT"": true, ""REFECTORYTABLE"": true, ""SEVEREDHEAD"": true, ""STAKECROSSBOW"": true, ""SUNLIGHT"": true,
+            ""SYMBOLOFEVIL"": true, ""VOODOODOLL"": true, ""WOLFBITE"": true },
             ""statUpgradeLevels"": { ""MAXHP"": 5, ""POWER"": 5, ""RANGE"": 5, ""RADIUS"": 5, ""ARMOR"": 5, ""MOVEMENTSPEED"": 5, ""ATTACKSPEED"": 5, ""CRIT"": 5 }";
 
         // ---------------- shop ----------------

@@ -24,13 +24,6 @@ namespace Tests
             {
                 TestGame.Run("move 1 0", "move 0 0");
                 Assert.Equal(other, GameplayManager.CurrentCharacterData.CharacterID);
-                // The other characters' starting weapons come with the weapons' data (issue 7); until then, Renfield's.
-                var data = GameplayManager.CurrentCharacterData;
-                if (data.StartingWeapons == null || data.StartingWeapons.Count == 0)
-                {
-                    var renfield = CharacterDataContainer.AllData.First(c => c.CharacterID == PlayableCharacter.RENFIELD);
-                    Host.SceneKit.Set(data, "_startingWeapons", renfield.StartingWeapons.ToList());
-                }
             }
             TestGame.Run("press Submit", "press Submit", "frames 5");
         }

@@ -790,7 +790,8 @@ namespace UnityEngine
         static void Send((Collider2D a, Collider2D b, bool trigger) contact, string phase)
         {
             var (a, b, trigger) = contact;
-            if (phase != "Exit" && (a.m_Destroyed || b.m_Destroyed)) return;
+            // A collider disabled or deactivated by an earlier message of the same step gets no Enter or Stay (Unity sends it Exit).
+            if (phase != "Exit" && (a.m_Destroyed || b.m_Destroyed || !a.m_Live || !b.m_Live)) return;
             if (phase == "Exit" && !callbacksOnDisable && (!a.m_Live || !b.m_Live)) return;
             Deliver(a, b, trigger, phase);
             Deliver(b, a, trigger, phase);

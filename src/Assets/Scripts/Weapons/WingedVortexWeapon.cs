@@ -91,7 +91,7 @@ namespace CalveDex.Weapons
                 yield return null;
             }
 
-            Destroy(projectile);
+            Destroy(projectile.gameObject);
             isAttacking = false;
 
             statModifierData.PowerupBonusDropChance -= entomophiliaValue;
