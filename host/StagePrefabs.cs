@@ -34,9 +34,9 @@ namespace Host
             MoneyBags = new[] { MoneyBag() };
             StageRooms.Register();
             StageEnemies.Register();
+            StageSpecials.Register();
             StageWeapons.Register();
             StageBosses.Register();
-            StageSpecials.Register();
             StageFamiliars.Register();
             StageProgress.Register();
             StandIn.Assets.Register("AttachedExpCounter", ExpCounter());
