@@ -115,6 +115,8 @@ namespace Tests
                 return LevelManager.Services.RoomClearStatus == LevelManager.RoomStatus.Cleared;
             }, 60f));
             Assert.True(enemies.RemainingTotalSpawnHpPool <= 0f);
+            int kills = CurrentRunTransientData.Get().enemiesKilledCount.Values.Sum();
+            Assert.Contains($"\"Kills\"\n  \"{kills}\"", TestGame.Run("screen").Replace("\r", ""));
             Assert.True(WaitFor(() => Object.FindObjectOfType<ExpBugs>() == null, 5f));
             Assert.True(CurrentRunTransientData.Get().expGained > 0f);
         }

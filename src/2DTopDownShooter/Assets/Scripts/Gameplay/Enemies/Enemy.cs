@@ -1112,11 +1112,6 @@ public class Enemy : MonoBehaviour, IDamageable
             EnvironmentCollider2D.enabled = false;
         }
 
-        if (directKill)
-        {
-            GameplayUIManager.Services.UpdatedEnemiesKilledCounter(CurrentRunTransientData.Get().enemiesKilledCount.Values.Sum());
-        }
-        
         if (Data.IsBoss && EnemyManager.Services.Boss == this)
         {
             var rand = Random.Range(5, 8);
@@ -1143,6 +1138,7 @@ public class Enemy : MonoBehaviour, IDamageable
         if (directKill)
         {
             OnDeathBonus();
+            GameplayUIManager.Services.UpdatedEnemiesKilledCounter(CurrentRunTransientData.Get().enemiesKilledCount.Values.Sum());
         }
         
         Delay.RunLater(this, _removeFromPoolDelay, (() =>
