@@ -6,7 +6,8 @@ namespace Tests
     /// <summary>
     /// Starts the program as a new process would, through the host. Every start uses one save folder (SaveSystem keeps the
     /// path of old saves from the first start of the process), emptied unless the test keeps the previous start's save;
-    /// the game's statics that a new process holds fresh (the loaded save, the device last used) are cleared first.
+    /// the game's statics that a new process holds fresh (the loaded save, the run's nightmare settings and partners,
+    /// the device last used) are cleared first.
     /// </summary>
     static class TestGame
     {
@@ -17,6 +18,8 @@ namespace Tests
         {
             if (!keepSave && Directory.Exists(PersistentRoot)) Directory.Delete(PersistentRoot, true);
             SaveSystem.ClearAll();
+            CurrentRunNightmareModeData.Clear();
+            CurrentRunPartnerData.Clear();
             InputManager.Instance.CurrentDevice = ControlDevice.Keyboard;
             GameHost.Boot(PersistentRoot);
         }
