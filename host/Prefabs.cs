@@ -10,10 +10,15 @@ namespace Host
     public static class Prefabs
     {
         /// <summary>The services that live for the whole game, which the game's bootstrap loads from Resources: the achievements
-        /// manager, with the canvas its popups go on.</summary>
+        /// manager, with the canvas its popups go on, and the progression manager (its Start readies the data once, at the
+        /// start; in a stage it would run after LevelManager's and take the starting weapons back to level 0).</summary>
         public static GameObject PersistentServices()
         {
-            var go = StandIn.Prefabs.Create("PersistentServices", typeof(AchievementsManager));
+            var go = StandIn.Prefabs.Create("PersistentServices", typeof(AchievementsManager), typeof(ProgressionManager));
+            go.GetComponent<ProgressionManager>()
+                .Set("_coffinData", SceneKit.Asset<CalveDex.Managers.CoffinData>("Coffin"))
+                .Set("_compendiumData", SceneKit.Asset<CompendiumData>("Compendium"))
+                .Set("_topSecretFileData", SceneKit.Asset<TopSecretFileData>("Top Secret File"));
             var canvas = StandIn.Prefabs.Child(go, "PopupCanvas", typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler));
             canvas.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;
             canvas.GetComponent<Canvas>().sortingOrder = 100;

@@ -14,9 +14,9 @@ namespace Host
         public static void Register()
         {
             Host.MenuScene.RenderPipeline();
-            StandIn.Assets.Register("PersistentServices", Prefabs.PersistentServices());
             StandIn.Player.RegisterScene(0, MenuScene, Host.MenuScene.Build);
             StageScene.Register();
+            StandIn.Assets.Register("PersistentServices", Prefabs.PersistentServices());
         }
 
         /// <summary>What every scene has: the main camera and the EventSystem with its input module.</summary>

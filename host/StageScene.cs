@@ -101,10 +101,6 @@ namespace Host
                 .Set("_statuses", System.Enum.GetNames(typeof(StatusType)).Select(type => statuses.FirstOrDefault(s => s.name == type)).ToArray());
             StageSpecials.ConfigurePowerUps(Go("PowerUpsManager", managers.transform, typeof(PowerUpsManager)).GetComponent<PowerUpsManager>());
             StageFamiliars.Configure(Go("FamiliarManager", managers.transform, typeof(FamiliarManager)).GetComponent<FamiliarManager>());
-            Go("ProgressionManager", managers.transform, typeof(ProgressionManager)).GetComponent<ProgressionManager>()
-                .Set("_coffinData", CoffinDataContainer.AllData.FirstOrDefault())
-                .Set("_compendiumData", Asset<CompendiumData>("Compendium"))
-                .Set("_topSecretFileData", Asset<TopSecretFileData>("Top Secret File"));
             Go("GatewayManager", managers.transform, typeof(GatewayManager));
             var effects = new SerializableDictionary<string, GameObject>()
                 .Set("_keys", StageEnemies.Effects.Select(e => e.key).ToList())

@@ -112,6 +112,8 @@ namespace Tests
         {
             StartRun();
             Assert.Equal("Shadow Claw", Assert.Single(WeaponManager.Services.EquippedWeapons).Data.WeaponName);
+            TestGame.Run("wait 0.5");
+            Assert.Equal(1, Data("Shadow Claw").Level);
             Equipped("Shadow Claw").CustomCritChanceAddition = -1f;
             var enemy = Spawn(Vector3.down * 1.5f, "ArmoredThug");
             float hp = enemy.HP;
