@@ -191,18 +191,8 @@ namespace Host
         }
 
         /// <summary>An enemy bullet: a small trigger on a kinematic body, gone after its time or its range.</summary>
-        static BulletEnemyWeapon Bullet(string name, float radius = 0.12f, float despawnTime = 4f, float maxDistance = 16f)
-        {
-            var go = StandIn.Prefabs.Create(name, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(SpriteRenderer));
-            go.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
-            var collider = go.GetComponent<CircleCollider2D>();
-            collider.isTrigger = true;
-            collider.radius = radius;
-            var bullet = go.AddComponent<BulletEnemyWeapon>();
-            bullet.Set("_delayDespawnTime", despawnTime);
-            bullet.MaxDistance = maxDistance;
-            return bullet;
-        }
+        static BulletEnemyWeapon Bullet(string name, float radius = 0.12f, float despawnTime = 4f, float maxDistance = 16f) =>
+            StageEnemies.Bullet<BulletEnemyWeapon>(name, radius, despawnTime, maxDistance);
 
         /// <summary>A gun held at the boss's center: its bullets fly at the given speed.</summary>
         static T Gun<T>(Enemy owner, string name, BulletEnemyWeapon bullet, float projectileSpeed, string data = null) where T : GunWeapon

@@ -135,7 +135,7 @@ namespace Host
         }
 
         /// <summary>An enemy projectile: a small trigger on a kinematic body, gone after its time or its range.</summary>
-        static T Bullet<T>(string name, float radius, float despawnTime, float maxDistance) where T : BulletEnemyWeapon
+        internal static T Bullet<T>(string name, float radius, float despawnTime, float maxDistance) where T : BulletEnemyWeapon
         {
             var go = StandIn.Prefabs.Create(name, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(SpriteRenderer));
             go.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
