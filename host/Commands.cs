@@ -37,10 +37,7 @@ namespace Host
                     StandIn.Player.Frames(1);
                     break;
                 case "click":
-                    StandIn.InputDriver.Press("Mouse0");
-                    StandIn.Player.Frames(1);
-                    Click(arg, output);
-                    StandIn.Player.Frames(1);
+                    ClickFound(b => b.name.Replace("(Clone)", "") == arg, $"no active button named '{arg}'", output);
                     break;
                 case "screen":
                     ScreenPrinter.Print(output);
@@ -59,10 +56,8 @@ namespace Host
                     StandIn.Player.Frames(1);
                     break;
                 case "clicklabel":
-                    StandIn.InputDriver.Press("Mouse0");
-                    StandIn.Player.Frames(1);
-                    ClickLabel(arg, output);
-                    StandIn.Player.Frames(1);
+                    ClickFound(b => b.GetComponentsInChildren<TMPro.TMP_Text>().Any(t => t.text.StartsWith(arg, StringComparison.OrdinalIgnoreCase)),
+                        $"no active button labelled '{arg}'", output);
                     break;
                 case "muxy":
                     StandIn.MuxyViewer.AcceptPin(arg);
@@ -82,29 +77,16 @@ namespace Host
         static float ParseFloat(string s, float fallback) =>
             float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : fallback;
 
-        /// <summary>A pointer click on the active Button whose GameObject has that name.</summary>
-        static void Click(string name, TextWriter output)
+        /// <summary>A pointer click on the first active Button that matches (its name, or a text under it): the left mouse button
+        /// goes down in the frame before, as the player's hand does.</summary>
+        static void ClickFound(Func<Button, bool> match, string notFound, TextWriter output)
         {
-            var button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name.Replace("(Clone)", "") == name && b.isActiveAndEnabled);
-            if (button == null)
-            {
-                output.WriteLine($"no active button named '{name}'");
-                return;
-            }
-            Click(button);
-        }
-
-        /// <summary>A pointer click on the active Button whose label (a text under it) starts with that text.</summary>
-        static void ClickLabel(string label, TextWriter output)
-        {
-            var button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.isActiveAndEnabled
-                && b.GetComponentsInChildren<TMPro.TMP_Text>().Any(t => t.text.StartsWith(label, StringComparison.OrdinalIgnoreCase)));
-            if (button == null)
-            {
-                output.WriteLine($"no active button labelled '{label}'");
-                return;
-            }
-            Click(button);
+            StandIn.InputDriver.Press("Mouse0");
+            StandIn.Player.Frames(1);
+            var button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.isActiveAndEnabled && match(b));
+            if (button == null) output.WriteLine(notFound);
+            else Click(button);
+            StandIn.Player.Frames(1);
         }
 
         /// <summary>A stream viewer uses a Muxy action; after the frames the game takes to act on it, prints whether the game

@@ -55,7 +55,21 @@ namespace Host
         /// <summary>The managers of the menu scene; returns the SFX source the title waits on.</summary>
         static AudioSource BuildManagers()
         {
-            var audioGo = Go("AudioManager");
+            var sfx = BuildAudio(null);
+
+            var music = Go("TitleMusic").AddComponent<MusicClipPlayer>();
+            music.Set("_isPlayMusicClipOnAwake", true).Set("_onAwakeMusicClip", Asset<MusicClip>("Renfield - Main Theme"));
+
+            Go("SaveSystem", null, typeof(SaveSystemInitUtil));
+            RunEndScreens.Configure(Go("UtilityManager", null, typeof(UtilityManager)).GetComponent<UtilityManager>());
+            Go("CursorManager", null, typeof(CursorManager));
+            return sfx;
+        }
+
+        /// <summary>The audio and voice-over managers, which each scene holds; returns the SFX source.</summary>
+        internal static AudioSource BuildAudio(Transform parent)
+        {
+            var audioGo = Go("AudioManager", parent);
             var bgm = Go("BGM", audioGo.transform, typeof(AudioSource)).GetComponent<AudioSource>();
             bgm.loop = true;
             bgm.playOnAwake = false;
@@ -72,19 +86,12 @@ namespace Host
             audio.EnemySoundEffectsList = Label<SFXClip>("sfx_enemy");
             audio.WeaponSoundEffectsList = Label<SFXClip>("sfx_weapon");
 
-            var voiceGo = Go("VoiceOverManager");
+            var voiceGo = Go("VoiceOverManager", parent);
             var voiceSource = Go("Voice", voiceGo.transform, typeof(AudioSource)).GetComponent<AudioSource>();
             voiceSource.playOnAwake = false;
             voiceGo.AddComponent<VoiceOverManager>()
                 .Set("voiceSource", voiceSource)
                 .Set("voicePools", VoicePools());
-
-            var music = Go("TitleMusic").AddComponent<MusicClipPlayer>();
-            music.Set("_isPlayMusicClipOnAwake", true).Set("_onAwakeMusicClip", Asset<MusicClip>("Renfield - Main Theme"));
-
-            Go("SaveSystem", null, typeof(SaveSystemInitUtil));
-            RunEndScreens.Configure(Go("UtilityManager", null, typeof(UtilityManager)).GetComponent<UtilityManager>());
-            Go("CursorManager", null, typeof(CursorManager));
             return sfx;
         }
 

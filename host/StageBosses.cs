@@ -22,8 +22,6 @@ namespace Host
 {
     public static class StageBosses
     {
-        static int EnemyLayer => LayerMask.NameToLayer("Enemy");
-
         /// <summary>The artifact prefabs bosses drop (BossConfiguration's drop table), which CollectiblesManager pools.</summary>
         static readonly string[] Artifacts = { "Silver Locket", "Golden Chalice", "Jeweled Crown" };
 
@@ -255,23 +253,9 @@ namespace Host
         /// <summary>The parts of a boss or of one of its fighters (see Boss).</summary>
         static T Unit<T>(string name, string data, RuntimeAnimatorController controller, Vector2 size, bool pathfinding, bool contact, GameObject parent = null) where T : Enemy
         {
-            var types = new[] { typeof(Rigidbody2D), typeof(CapsuleCollider2D), typeof(Animator), typeof(AudioSource) };
+            var types = StageEnemies.BodyTypes;
             var go = parent != null ? StandIn.Prefabs.Child(parent, name, types) : StandIn.Prefabs.Create(name, types);
-            go.layer = EnemyLayer;
-            var body = go.GetComponent<Rigidbody2D>();
-            body.gravityScale = 0f;
-            body.freezeRotation = true;
-            var hurtbox = go.GetComponent<CapsuleCollider2D>();
-            hurtbox.size = size;
-            hurtbox.offset = new Vector2(0f, size.y / 2f);
-            Animator(go, controller);
-            go.GetComponent<AudioSource>().playOnAwake = false;
-
-            var sprite = StandIn.Prefabs.Child(go, "Sprite", typeof(SpriteRenderer), typeof(SpritesDissolve));
-            sprite.GetComponent<SpritesDissolve>()
-                .Set("_dissolveMaterial", Asset<Material>("SpriteDissolve"))
-                .Set("_litDefault", Asset<Material>("Sprite-Lit-Default"));
-            StandIn.Prefabs.Child(go, "Feet", typeof(CircleCollider2D)).GetComponent<CircleCollider2D>().radius = size.x / 2.5f;
+            var sprite = StageEnemies.Body(go, size, controller);
             var target = StandIn.Prefabs.Child(go, "Target");
 
             var enemy = go.AddComponent<T>();

@@ -56,21 +56,21 @@ namespace Host
 
         // ---------------- the parts every enemy has ----------------
 
-        /// <summary>An enemy: a dynamic body without gravity whose capsule, alone on layer Enemy, is the hurtbox the player's
-        /// weapons find; the feet circle it meets the environment with; the sprite, which dissolves in and out; the contact-damage
-        /// trigger; the A* agent (Seeker, AIPath, AIDestinationSetter) and the point it heads for when it does not chase the player.
-        /// A kill fills the special-attack gauge by a sixth of the enemy's HP.</summary>
-        static T Enemy<T>(string name, string data, RuntimeAnimatorController controller, Enemy.MovementBehavior movement,
-            bool pathfinding = true, bool aiPath = true, Type contactTrigger = null) where T : Enemy
+        /// <summary>The components of an enemy's root object (see Body).</summary>
+        internal static readonly Type[] BodyTypes = { typeof(Rigidbody2D), typeof(CapsuleCollider2D), typeof(Animator), typeof(AudioSource) };
+
+        /// <summary>What every enemy, boss and the rare skeleton stand on: on layer Enemy, a dynamic body without gravity, the
+        /// capsule hurtbox of that size standing on the feet, the animator, a silent audio source, the sprite that dissolves in
+        /// and out (returned) and the feet circle that meets the environment.</summary>
+        internal static GameObject Body(GameObject go, Vector2 hurtboxSize, RuntimeAnimatorController controller)
         {
-            var go = StandIn.Prefabs.Create(name, typeof(Rigidbody2D), typeof(CapsuleCollider2D), typeof(Animator), typeof(AudioSource));
             go.layer = EnemyLayer;
             var body = go.GetComponent<Rigidbody2D>();
             body.gravityScale = 0f;
             body.freezeRotation = true;
             var hurtbox = go.GetComponent<CapsuleCollider2D>();
-            hurtbox.size = new Vector2(0.5f, 0.9f);
-            hurtbox.offset = new Vector2(0f, 0.45f);
+            hurtbox.size = hurtboxSize;
+            hurtbox.offset = new Vector2(0f, hurtboxSize.y / 2f);
             Animator(go, controller);
             go.GetComponent<AudioSource>().playOnAwake = false;
 
@@ -78,9 +78,19 @@ namespace Host
             sprite.GetComponent<SpritesDissolve>()
                 .Set("_dissolveMaterial", Asset<Material>("SpriteDissolve"))
                 .Set("_litDefault", Asset<Material>("Sprite-Lit-Default"));
+            StandIn.Prefabs.Child(go, "Feet", typeof(CircleCollider2D)).GetComponent<CircleCollider2D>().radius = hurtboxSize.x / 2.5f;
+            return sprite;
+        }
 
-            var feet = StandIn.Prefabs.Child(go, "Feet", typeof(CircleCollider2D));
-            feet.GetComponent<CircleCollider2D>().radius = 0.2f;
+        /// <summary>An enemy: a dynamic body without gravity whose capsule, alone on layer Enemy, is the hurtbox the player's
+        /// weapons find; the feet circle it meets the environment with; the sprite, which dissolves in and out; the contact-damage
+        /// trigger; the A* agent (Seeker, AIPath, AIDestinationSetter) and the point it heads for when it does not chase the player.
+        /// A kill fills the special-attack gauge by a sixth of the enemy's HP.</summary>
+        static T Enemy<T>(string name, string data, RuntimeAnimatorController controller, Enemy.MovementBehavior movement,
+            bool pathfinding = true, bool aiPath = true, Type contactTrigger = null) where T : Enemy
+        {
+            var go = StandIn.Prefabs.Create(name, BodyTypes);
+            var sprite = Body(go, new Vector2(0.5f, 0.9f), controller);
 
             var contact = StandIn.Prefabs.Child(go, "ContactDamage", typeof(CircleCollider2D), contactTrigger ?? typeof(EnemyContactDamageTrigger));
             var contactCollider = contact.GetComponent<CircleCollider2D>();

@@ -33,26 +33,11 @@ namespace Host
         /// the player with its A* agent and strikes it up close; its death (OnDead) drops the rare bugs.</summary>
         static GameObject RareSkeleton()
         {
-            var go = StandIn.Prefabs.Create("RareSkeleton", typeof(Rigidbody2D), typeof(CapsuleCollider2D), typeof(Animator), typeof(AudioSource));
-            go.layer = LayerMask.NameToLayer("Enemy");
-            var body = go.GetComponent<Rigidbody2D>();
-            body.gravityScale = 0f;
-            body.freezeRotation = true;
-            var hurtbox = go.GetComponent<CapsuleCollider2D>();
-            hurtbox.size = new Vector2(0.5f, 0.9f);
-            hurtbox.offset = new Vector2(0f, 0.45f);
-            Animator(go, Controller("RareSkeleton Animator",
+            var go = StandIn.Prefabs.Create("RareSkeleton", StageEnemies.BodyTypes);
+            var sprite = StageEnemies.Body(go, new Vector2(0.5f, 0.9f), Controller("RareSkeleton Animator",
                 State("Run", 0.8f, loop: true),
                 State("Attack", 0.5f, next: "Run", enteredBy: new[] { "attack" }),
                 State("Hurt", 0.3f, next: "Run", enteredBy: new[] { "takeDamage" })));
-            go.GetComponent<AudioSource>().playOnAwake = false;
-
-            var sprite = StandIn.Prefabs.Child(go, "Sprite", typeof(SpriteRenderer), typeof(SpritesDissolve));
-            sprite.GetComponent<SpritesDissolve>()
-                .Set("_dissolveMaterial", Asset<Material>("SpriteDissolve"))
-                .Set("_litDefault", Asset<Material>("Sprite-Lit-Default"));
-            var feet = StandIn.Prefabs.Child(go, "Feet", typeof(CircleCollider2D));
-            feet.GetComponent<CircleCollider2D>().radius = 0.2f;
             var contact = StandIn.Prefabs.Child(go, "ContactDamage", typeof(CircleCollider2D), typeof(EnemyContactDamageTrigger));
             var contactCollider = contact.GetComponent<CircleCollider2D>();
             contactCollider.isTrigger = true;

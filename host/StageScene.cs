@@ -54,7 +54,7 @@ namespace Host
             var levelManager = Go("LevelManager").AddComponent<LevelManager>();
             var hud = StageHud.Build();
             var managers = Go("Managers");
-            BuildAudio(managers.transform);
+            MenuScene.BuildAudio(managers.transform);
             var gameplay = managers.AddComponent<GameplayManager>();
             gameplay.Set("_coffinTimeScaleAnimationCurve", AnimationCurve.Linear(0f, 0.2f, 1f, 1f));
             gameplay._baseStatsData = GameplayManager.CurrentCharacterData;
@@ -117,31 +117,5 @@ namespace Host
 
         /// <summary>The run's options screen and the debug panel (StageScene.Options.cs).</summary>
         static partial void BuildOptionsAndDebug(GameplayUIManager hud, Transform managers);
-
-        /// <summary>The stage's audio: the managers of the menu scene again (each scene holds its own).</summary>
-        static void BuildAudio(Transform parent)
-        {
-            var audioGo = Go("AudioManager", parent);
-            var bgm = Go("BGM", audioGo.transform, typeof(AudioSource)).GetComponent<AudioSource>();
-            bgm.loop = true;
-            bgm.playOnAwake = false;
-            var sfx = Go("SFX", audioGo.transform, typeof(AudioSource)).GetComponent<AudioSource>();
-            sfx.playOnAwake = false;
-            var audio = audioGo.AddComponent<AudioManager>();
-            audio.Set("_mixerAsset", new AssetReferenceT<UnityEngine.Audio.AudioMixer>("MainMixer"))
-                .Set("BGMAudioSource", bgm)
-                .Set("SFXAudioSource", sfx);
-            audio.BackgroundMusicList = Label<MusicClip>("music");
-            audio.UISoundEffectsList = Label<SFXClip>("sfx_ui");
-            audio.OtherSoundEffectsList = Label<SFXClip>("sfx_other");
-            audio.BossSoundEffectsList = Label<SFXClip>("sfx_boss");
-            audio.EnemySoundEffectsList = Label<SFXClip>("sfx_enemy");
-            audio.WeaponSoundEffectsList = Label<SFXClip>("sfx_weapon");
-
-            var voiceGo = Go("VoiceOverManager", parent);
-            var voiceSource = Go("Voice", voiceGo.transform, typeof(AudioSource)).GetComponent<AudioSource>();
-            voiceSource.playOnAwake = false;
-            voiceGo.AddComponent<VoiceOverManager>().Set("voiceSource", voiceSource).Set("voicePools", MenuScene.VoicePools());
-        }
     }
 }
