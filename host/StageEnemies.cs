@@ -113,7 +113,7 @@ namespace Host
             enemy.Set("_data", enemyData)
                 .Set("_specialGaugeGain", enemyData.HP / 6f)
                 .Set("_renderer", sprite.GetComponent<SpriteRenderer>())
-                .Set("_layersToCheck", (LayerMask)LayerMask.GetMask("Player", "Enemy", "Environment"))
+                .Set("_layersToCheck", (LayerMask)LayerMask.GetMask("Player", "Enemy", "Environment", "Gate"))
                 .Set("_usePathfinding", pathfinding);
             enemy.movementBehavior = movement;
             enemy.spawnBehavior = global::Enemy.SpawnBehavior.Door;

@@ -56,10 +56,11 @@ namespace Host
             body.gravityScale = 0f;
             body.freezeRotation = true;
             // The body's collider is on a child: what meets the player (gates, room connectors, enemies' contact) meets its
-            // hurtbox once, on the object that holds CharacterController.
+            // hurtbox once, on the object that holds CharacterController. It reaches past the hurtbox, so that a player held at
+            // a closed gate does not touch the connector there before the room is cleared.
             var movement = StandIn.Prefabs.Child(go, "Body", typeof(CircleCollider2D));
             movement.layer = go.layer;
-            movement.GetComponent<CircleCollider2D>().radius = 0.3f;
+            movement.GetComponent<CircleCollider2D>().radius = 0.55f;
             var hurtbox = go.GetComponent<CapsuleCollider2D>();
             hurtbox.size = new Vector2(0.6f, 1f);
             hurtbox.isTrigger = true;

@@ -26,6 +26,9 @@ namespace Host
         public static void Register()
         {
             foreach (var (layer, name) in Layers) LayerMask.Names[layer] = name;
+            // The layer collision matrix: an enemy's hurtbox (layer Enemy) passes walls and gates, which its feet meet.
+            Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Enemy"), LayerMask.NameToLayer("Environment"));
+            Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Enemy"), LayerMask.NameToLayer("Gate"));
             StagePrefabs.Register();
             for (int i = 0; i < Names.Length; i++)
             {

@@ -211,6 +211,28 @@ namespace Tests
         }
 
         [Fact]
+        public void WallsAndAShutGateHoldThePlayerAndTheEnemiesInTheRoomAndOnceItIsClearedTheConnectorLeadsOn()
+        {
+            StartRun();
+            var start = Level.CurrentRoom;
+            var player = CharacterController.Services.transform;
+            TestGame.Run("move 0 -1", "wait 3");
+            Assert.InRange(player.position.y, -6.5f, -6.4f);
+
+            Beyond("Top").Type = RoomSegments.RoomType.Normal;
+            TestGame.Run("move 0 1", "wait 5");
+            Assert.InRange(player.position.y, 6.4f, 6.5f);
+            Assert.Equal(start, Level.CurrentRoom);
+            Assert.NotEmpty(EnemyManager.Services.EnemiesAlive);
+            Assert.All(EnemyManager.Services.EnemiesAlive, e => Assert.True(Mathf.Abs(e.transform.position.x) < 12f && Mathf.Abs(e.transform.position.y) < 7f));
+
+            ClearWave();
+            TestGame.Run("wait 2", "move 0 0");
+            Assert.NotEqual(start, Level.CurrentRoom);
+            Assert.True(player.position.y > 8f);
+        }
+
+        [Fact]
         public void TheExtractionRoomsVictimIsPointedAtAndTakenOnceItsWaveIsOverWhichOpensItsRoutes()
         {
             ReachExtractionRoom();

@@ -1,6 +1,8 @@
 // Stand-in for Unity's 2D physics: the colliders' shapes (circle, box, capsule, polygon, edge) in world space, Rigidbody2D moved by its
 // velocity (forces, drag, gravity scale and constraints), the trigger and collision messages (Enter, Stay, Exit) between bodies by the
-// layer matrix, and the overlap, ray and circle-cast queries. There is no collision response: bodies pass through each other.
+// layer matrix, and the overlap, ray and circle-cast queries. The collision response is the one the game's bodies need: a Dynamic
+// body's solid colliders are pushed out of the solid colliders of Static and Kinematic bodies (or of no body), and its velocity into
+// them is taken away; Dynamic bodies pass through each other, and effectors are not applied.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -228,6 +230,56 @@ namespace UnityEngine
             foreach (var (a, b) in Edges(poly))
                 if ((ClosestOnSegment(a, b, c.Center) - c.Center).sqrMagnitude <= c.Radius * c.Radius) return true;
             return false;
+        }
+
+        /// <summary>How far, and which way, shape a must move to leave shape b (zero when they do not overlap); polygons are
+        /// taken as convex.</summary>
+        internal static Vector2 Penetration(Shape2D a, Shape2D b)
+        {
+            if (a.IsCircle && b.IsCircle)
+            {
+                Vector2 d = a.Center - b.Center;
+                float depth = a.Radius + b.Radius - d.magnitude;
+                if (depth <= 0f) return Vector2.zero;
+                return (d.sqrMagnitude > 1e-12f ? d.normalized : Vector2.up) * depth;
+            }
+            if (b.IsCircle) return -Penetration(b, a);
+            if (a.IsCircle)
+            {
+                Vector2 c = a.Center;
+                Vector2 closest = c;
+                float best = float.MaxValue;
+                foreach (var (p, q) in Edges(b))
+                {
+                    Vector2 e = ClosestOnSegment(p, q, c);
+                    if ((e - c).sqrMagnitude < best) { best = (e - c).sqrMagnitude; closest = e; }
+                }
+                Vector2 away = c - closest;
+                float distance = away.magnitude;
+                if (Contains(b, c)) return distance > 1e-6f ? -away / distance * (distance + a.Radius) : Vector2.up * a.Radius;
+                if (distance >= a.Radius) return Vector2.zero;
+                return (distance > 1e-6f ? away / distance : Vector2.up) * (a.Radius - distance);
+            }
+            // Separating axes: the edge normals of both; the push is along the axis of least overlap.
+            Vector2 push = Vector2.zero;
+            float least = float.MaxValue;
+            foreach (var shape in new[] { a, b })
+                foreach (var (p, q) in Edges(shape))
+                {
+                    Vector2 n = new Vector2(q.y - p.y, p.x - q.x);
+                    if (n.sqrMagnitude < 1e-12f) continue;
+                    n = n.normalized;
+                    float minA = a.Points.Min(v => Vector2.Dot(v, n)), maxA = a.Points.Max(v => Vector2.Dot(v, n));
+                    float minB = b.Points.Min(v => Vector2.Dot(v, n)), maxB = b.Points.Max(v => Vector2.Dot(v, n));
+                    float up = maxB - minA, down = maxA - minB;
+                    if (up <= 0f || down <= 0f) return Vector2.zero;
+                    if (Math.Min(up, down) < least)
+                    {
+                        least = Math.Min(up, down);
+                        push = up < down ? n * up : -n * down;
+                    }
+                }
+            return push;
         }
 
         /// <summary>Where a ray first meets the shape: a start inside hits at distance 0.</summary>
@@ -628,8 +680,9 @@ namespace UnityEngine
             if (!m_Simulated) return;
             if (m_MoveTo.HasValue || m_RotateTo.HasValue)
             {
-                if (m_MoveTo.HasValue) position = m_MoveTo.Value;
                 if (m_RotateTo.HasValue) rotation = m_RotateTo.Value;
+                if (m_MoveTo.HasValue && m_BodyType == RigidbodyType2D.Dynamic) Physics2D.Move(this, m_MoveTo.Value - position);
+                else if (m_MoveTo.HasValue) position = m_MoveTo.Value;
                 m_MoveTo = null;
                 m_RotateTo = null;
                 return;
@@ -645,7 +698,8 @@ namespace UnityEngine
             if ((m_Constraints & RigidbodyConstraints2D.FreezePositionX) != 0) v.x = 0f;
             if ((m_Constraints & RigidbodyConstraints2D.FreezePositionY) != 0) v.y = 0f;
             m_Velocity = v;
-            if (v != Vector2.zero) position += v * dt;
+            if (m_BodyType == RigidbodyType2D.Dynamic) Physics2D.Move(this, v * dt);
+            else if (v != Vector2.zero) position += v * dt;
             if ((m_Constraints & RigidbodyConstraints2D.FreezeRotation) == 0 && m_AngularVelocity != 0f) rotation += m_AngularVelocity * dt;
         }
     }
@@ -723,9 +777,103 @@ namespace UnityEngine
 
         static void Step(float dt)
         {
-            foreach (var rb in Rigidbody2D.Live.ToArray())
-                if (!rb.m_Destroyed && rb.m_Live) rb.Step(dt);
+            var bodies = Rigidbody2D.Live.ToArray();
+            foreach (var rb in bodies)
+                if (!rb.m_Destroyed && rb.m_Live && rb.bodyType != RigidbodyType2D.Dynamic) rb.Step(dt);
+            FindSolids();
+            foreach (var rb in bodies)
+                if (!rb.m_Destroyed && rb.m_Live && rb.bodyType == RigidbodyType2D.Dynamic) rb.Step(dt);
             UpdateContacts();
+        }
+
+        // ---- the collision response ----
+
+        /// <summary>The longest move of a Dynamic body between two push-outs (thinner than the walls it meets), and the overlap
+        /// a resting contact keeps (so that it still touches).</summary>
+        const float MaxStep = 0.2f, Slop = 0.005f;
+
+        static readonly List<(Collider2D collider, Shape2D shape, Rect box)> s_Blockers = new List<(Collider2D, Shape2D, Rect)>();
+        static readonly Dictionary<Rigidbody2D, List<Collider2D>> s_SolidOf = new Dictionary<Rigidbody2D, List<Collider2D>>();
+
+        /// <summary>Before the Dynamic bodies move: the solid colliders of Static and Kinematic bodies (or of no body) that stop
+        /// them, where the others have moved to, and each Dynamic body's own solid colliders.</summary>
+        static void FindSolids()
+        {
+            s_Blockers.Clear();
+            s_SolidOf.Clear();
+            foreach (var c in Collider2D.Live)
+            {
+                if (c.m_Destroyed || !c.m_Live || c.isTrigger) continue;
+                var rb = c.attachedRigidbody;
+                if (rb != null && !rb.simulated) continue;
+                if (rb != null && rb.bodyType == RigidbodyType2D.Dynamic)
+                {
+                    if (!s_SolidOf.TryGetValue(rb, out var own)) s_SolidOf[rb] = own = new List<Collider2D>();
+                    own.Add(c);
+                }
+                else
+                {
+                    var shape = c.WorldShape();
+                    s_Blockers.Add((c, shape, shape.Aabb));
+                }
+            }
+        }
+
+        /// <summary>Moves a Dynamic body by delta, in steps no longer than MaxStep, each followed by the push out of what stops
+        /// it; what is left of the move and of its velocity goes along what it meets, not into it.</summary>
+        internal static void Move(Rigidbody2D body, Vector2 delta)
+        {
+            if (!s_SolidOf.TryGetValue(body, out var own) || s_Blockers.Count == 0)
+            {
+                if (delta != Vector2.zero) body.position += delta;
+                return;
+            }
+            int steps = Math.Max(1, (int)Math.Ceiling(delta.magnitude / MaxStep));
+            Vector2 step = delta / steps;
+            for (int i = 0; i < steps; i++)
+            {
+                if (step != Vector2.zero) body.position += step;
+                foreach (Vector2 normal in PushOut(body, own))
+                {
+                    float into = Vector2.Dot(step, normal);
+                    if (into < 0f) step -= normal * into;
+                    into = Vector2.Dot(body.velocity, normal);
+                    if (into < 0f) body.velocity -= normal * into;
+                }
+            }
+        }
+
+        /// <summary>Pushes the body's solid colliders out of the blockers they overlap, by the layer matrix; returns the normals
+        /// of the surfaces it was pushed from.</summary>
+        static List<Vector2> PushOut(Rigidbody2D body, List<Collider2D> own)
+        {
+            var normals = new List<Vector2>();
+            for (int pass = 0; pass < 4; pass++)
+            {
+                bool pushed = false;
+                foreach (var c in own)
+                {
+                    if (c.m_Destroyed || !c.m_Live) continue;
+                    var shape = c.WorldShape();
+                    Rect box = shape.Aabb;
+                    foreach (var (blocker, blockerShape, blockerBox) in s_Blockers)
+                    {
+                        if (!box.Overlaps(blockerBox) || blocker.m_Destroyed || !blocker.m_Live || blocker.isTrigger) continue;
+                        if (GetIgnoreLayerCollision(c.gameObject.layer, blocker.gameObject.layer) || s_IgnoredPairs.Contains(Key(c, blocker))) continue;
+                        Vector2 push = Geometry2D.Penetration(shape, blockerShape);
+                        float depth = push.magnitude;
+                        if (depth <= Slop) continue;
+                        Vector2 normal = push / depth;
+                        body.position += normal * (depth - Slop);
+                        normals.Add(normal);
+                        pushed = true;
+                        shape = c.WorldShape();
+                        box = shape.Aabb;
+                    }
+                }
+                if (!pushed) break;
+            }
+            return normals;
         }
 
         static bool Interacts(Collider2D a, Collider2D b, Rigidbody2D ra, Rigidbody2D rb, out bool trigger)
