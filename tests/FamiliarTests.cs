@@ -79,6 +79,7 @@ namespace Tests
             TestGame.Run("wait 1.5");
             Assert.True(Vector2.Distance(familiar.transform.position, player.position) < gap - 0.5f);
 
+            GameplayManager.Services.IncrementInvincibilityCounter();
             Assert.True(WaitFor(() => EnemyManager.Services.EnemiesAlive.Any(Hurt), 40f));
         }
 

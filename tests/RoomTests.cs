@@ -47,7 +47,7 @@ namespace Tests
             GameplayManager.Services.OnRoomCleared.AddListener(OnCleared);
             Assert.True(WaitFor(() =>
             {
-                EnemyManager.Services.KillAllEnemies(0f, true);
+                if (!cleared) EnemyManager.Services.KillAllEnemies(0f, true);
                 return cleared;
             }, 10f));
             GameplayManager.Services.OnRoomCleared.RemoveListener(OnCleared);
@@ -185,33 +185,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AConnectorLeadsOnOnlyFromAClearedRoomAndTheGateBehindStaysShutWhenTheNextRoomIsCleared()
-        {
-            StartRun();
-            var start = Level.CurrentRoom;
-            Beyond("Top").Type = RoomSegments.RoomType.Normal;
-            WalkTo((Vector2)Door("Top").position + Vector2.up * 2f);
-            Assert.Equal(start, Level.CurrentRoom);
-
-            WalkTo(Vector2.zero);
-            ClearWave();
-            WalkThrough("Top");
-            var room = Level.CurrentRoom;
-            Assert.NotEqual(start, room);
-            Assert.Equal(start, Level.PreviousRoom);
-            var behind = room.GetComponentsInChildren<RoomGate>().Single(g => (g.transform.position - Door("Bottom").position).magnitude < 0.01f);
-            Assert.False(behind.GetComponent<BoxCollider2D>().isTrigger);
-            Assert.False(start.TopConnectorPosition.GetComponent<BoxCollider2D>().enabled);
-
-            ClearWave();
-            TestGame.Run("frames 2");
-            Assert.True(behind.GetComponent<BoxCollider2D>().enabled);
-            Assert.All(room.GetComponentsInChildren<RoomGate>().Where(g => g != behind), g => Assert.False(g.GetComponent<BoxCollider2D>().enabled));
-            Assert.Contains("* Gate Top (0.0, 7.5)", TestGame.Run("screen"));
-        }
-
-        [Fact]
-        public void WallsAndAShutGateHoldThePlayerAndTheEnemiesInTheRoomAndOnceItIsClearedTheConnectorLeadsOn()
+        public void WallsAndShutGatesHoldThePlayerAndTheEnemiesUntilTheRoomIsClearedThenTheConnectorLeadsOnAndTheGateBehindStaysShut()
         {
             StartRun();
             var start = Level.CurrentRoom;
@@ -227,9 +201,20 @@ namespace Tests
             Assert.All(EnemyManager.Services.EnemiesAlive, e => Assert.True(Mathf.Abs(e.transform.position.x) < 12f && Mathf.Abs(e.transform.position.y) < 7f));
 
             ClearWave();
-            TestGame.Run("wait 2", "move 0 0");
-            Assert.NotEqual(start, Level.CurrentRoom);
+            TestGame.Run("wait 0.5", "move 0 0", "wait 1");
+            var room = Level.CurrentRoom;
+            Assert.NotEqual(start, room);
+            Assert.Equal(start, Level.PreviousRoom);
             Assert.True(player.position.y > 8f);
+            var behind = room.GetComponentsInChildren<RoomGate>().Single(g => (g.transform.position - Door("Bottom").position).magnitude < 0.01f);
+            Assert.False(behind.GetComponent<BoxCollider2D>().isTrigger);
+            Assert.False(start.TopConnectorPosition.GetComponent<BoxCollider2D>().enabled);
+
+            ClearWave();
+            TestGame.Run("frames 2");
+            Assert.True(behind.GetComponent<BoxCollider2D>().enabled);
+            Assert.All(room.GetComponentsInChildren<RoomGate>().Where(g => g != behind), g => Assert.False(g.GetComponent<BoxCollider2D>().enabled));
+            Assert.Contains("* Gate Top (0.0, 7.5)", TestGame.Run("screen"));
         }
 
         [Fact]

@@ -125,6 +125,8 @@ namespace Tests
         public void AnExpBugIsEatenWhenThePlayerWalksOverItAndAMoneyBagAddsItsCoins()
         {
             StartRun();
+            // Standing still, the player would die before the first kill drops its bug, and the dead pick nothing up.
+            GameplayManager.Services.IncrementInvincibilityCounter();
             Assert.True(WaitFor(() => Object.FindObjectOfType<ExpBugs>() != null, 60f));
             var run = CurrentRunTransientData.Get();
             float exp = run.expGained;
@@ -132,6 +134,10 @@ namespace Tests
             Assert.True(run.expGained > exp);
             Assert.DoesNotContain("[bar EXP = 0%]", TestGame.Run("wait 1", "screen"));
 
+            // No other coins meanwhile: no more enemies to kill, and no other bag about.
+            EnemyManager.Services.ToggleSpawning(false);
+            foreach (var enemy in EnemyManager.Services.EnemiesAlive.ToList()) enemy.Die(false);
+            foreach (var bag in Object.FindObjectsOfType<MoneyBags>()) bag.gameObject.SetActive(false);
             int coins = run.coinsEarned;
             CollectiblesManager.Services.SpawnMoneyBags(CharacterController.Services.transform.position + Vector3.right, 150);
             WalkTo(CharacterController.Services.transform.position + Vector3.right);
@@ -146,9 +152,11 @@ namespace Tests
             var enemy = EnemyManager.Services.EnemiesAlive.First(e => e.name.StartsWith("BatonThug"));
             var start = enemy.transform.position;
 
-            enemy.Knockback(new Vector2(0f, -300f), 0.2f);
+            // Pushed toward the middle of the room, away from the wall behind it.
+            float toward = start.y > 0f ? -1f : 1f;
+            enemy.Knockback(new Vector2(0f, 300f * toward), 0.2f);
             TestGame.Run("wait 0.2");
-            Assert.True(enemy.transform.position.y < start.y - 1.5f);
+            Assert.True((enemy.transform.position.y - start.y) * toward > 1.5f);
         }
 
         [Fact]

@@ -7,10 +7,12 @@ namespace Tests
     /// Starts the program as a new process would, through the host. Every start uses one save folder (SaveSystem keeps the
     /// path of old saves from the first start of the process), emptied unless the test keeps the previous start's save;
     /// the game's statics that a new process holds fresh (the loaded save, the run's nightmare settings and partners,
-    /// the device last used) are cleared first.
+    /// the device last used) are cleared first, and the game's chance starts from the same seed.
     /// </summary>
     static class TestGame
     {
+        const int Seed = 1;
+
         public static readonly string PersistentRoot = Path.Combine(Path.GetTempPath(), "renfield-tests", System.Environment.ProcessId.ToString());
         public static string SaveFolder => Path.Combine(PersistentRoot, "0");
 
@@ -21,6 +23,7 @@ namespace Tests
             CurrentRunNightmareModeData.Clear();
             CurrentRunPartnerData.Clear();
             InputManager.Instance.CurrentDevice = ControlDevice.Keyboard;
+            UnityEngine.Random.InitState(Seed);
             GameHost.Boot(PersistentRoot);
         }
 
