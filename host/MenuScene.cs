@@ -187,12 +187,15 @@ namespace Host
 
         static void BuildCredits(GameObject screen, ScreensManager screensManager)
         {
-            Animator(screen, Controller("Credits", ("IntroBats", 2f, false)));
+            // The bats' intro brings the names' groups in (the screen's OnDisable turns them off).
+            var introBats = State("IntroBats", 2f);
+            Animator(screen, Controller("Credits", introBats));
             Text(screen.transform, "Title", "Credits");
             var names = new List<GameObject>();
             foreach (string section in new[] { "Developed by Calvedex Studios", "Thank you for playing!" })
             {
                 var group = Ui("Group " + (names.Count + 1), screen.transform);
+                introBats.clip.SetCurve(group.name, typeof(GameObject), "m_IsActive", AnimationCurve.Constant(0f, 2f, 1f));
                 var entry = Text(group.transform, "Entry", section).gameObject;
                 entry.SetActive(false);
                 names.Add(entry);

@@ -148,6 +148,9 @@ namespace Host
         static GameObject ExpCounter()
         {
             var go = StandIn.Prefabs.Create("AttachedExpCounter", typeof(TMPro.TextMeshPro), typeof(Animator));
+            // Shown while the gained EXP counts up; then hidden, the hide clip's end clearing the count.
+            Animator(go, Controller("AttachedExpCounter", State("Hidden"), State("Shown", 0.5f, loop: true, enteredBy: new[] { "GainedExpState" }),
+                State("Hide", 1.5f, false, "Hidden", new[] { "Shown:!GainedExpState" }, ("OnHideAnimFinished", 1.5f))));
             var counter = go.AddComponent<AttachedExpCounter>();
             counter.text = go.GetComponent<TMPro.TextMeshPro>();
             counter.animator = go.GetComponent<Animator>();

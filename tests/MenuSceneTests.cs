@@ -31,7 +31,7 @@ namespace Tests
         }
 
         [Fact]
-        public void CreditsOpenOnClickAndCancelGoesBackToTheTitle()
+        public void CreditsOpenOnClickWithTheirNamesOnEveryVisitAndCancelGoesBackToTheTitle()
         {
             TestGame.Start();
             TestGame.ToTitle();
@@ -43,6 +43,7 @@ namespace Tests
             string back = TestGame.Run("press Cancel", "screen");
             Assert.Contains("[button NewGame]", back);
             Assert.Contains("~ SFX plays \"Back\"", back);
+            Assert.Contains("\"Developed by Calvedex Studios\"", TestGame.Run("click Credits", "screen"));
         }
 
         [Fact]

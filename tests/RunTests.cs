@@ -122,7 +122,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AnExpBugIsEatenWhenThePlayerWalksOverItAndAMoneyBagAddsItsCoins()
+        public void AnExpBugIsEatenWhenThePlayerWalksOverItItsGainShowsOverThePlayerAndAMoneyBagAddsItsCoins()
         {
             StartRun();
             // Standing still, the player would die before the first kill drops its bug, and the dead pick nothing up.
@@ -132,12 +132,24 @@ namespace Tests
             float exp = run.expGained;
             WalkTo(Object.FindObjectOfType<ExpBugs>().transform.position);
             Assert.True(run.expGained > exp);
-            Assert.DoesNotContain("[bar EXP = 0%]", TestGame.Run("wait 1", "screen"));
+            string eaten = TestGame.Run("wait 1", "screen");
+            Assert.DoesNotContain("[bar EXP = 0%]", eaten);
+            Assert.Contains("xp\"", eaten);
 
-            // No other coins meanwhile: no more enemies to kill, and no other bag about.
+            // No other EXP or coins meanwhile: no more enemies to kill, and no other bug or bag about.
             EnemyManager.Services.ToggleSpawning(false);
             foreach (var enemy in EnemyManager.Services.EnemiesAlive.ToList()) enemy.Die(false);
             foreach (var bag in Object.FindObjectsOfType<MoneyBags>()) bag.gameObject.SetActive(false);
+            foreach (var bug in Object.FindObjectsOfType<ExpBugs>()) bug.gameObject.SetActive(false);
+            // The "+N xp" counter hides after a gain, and the next gain shows its own amount.
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.DoesNotContain("xp\"", TestGame.Run("wait 3", "screen"));
+                CollectiblesManager.Services.SpawnExpBug(10f, CharacterController.Services.transform.position + Vector3.right, true);
+                WalkTo(CharacterController.Services.transform.position + Vector3.right);
+                Assert.Contains("\"+10xp\"", TestGame.Run("wait 1", "screen"));
+            }
+
             int coins = run.coinsEarned;
             CollectiblesManager.Services.SpawnMoneyBags(CharacterController.Services.transform.position + Vector3.right, 150);
             WalkTo(CharacterController.Services.transform.position + Vector3.right);

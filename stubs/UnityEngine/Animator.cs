@@ -2,8 +2,8 @@
 // animation events it fires, by method name and time, and the curves that turn child objects on and off (SetCurve with GameObject's
 // "m_IsActive", stepped), which the host's prefab gives the controller; the Animator calls those methods on its GameObject at their
 // times and sets those objects' active state as it plays, as Unity does; a state whose clip does not animate an object puts back
-// its default (Write Defaults). A trigger or bool that the host lists for a state enters it, so does an integer listed as
-// "name=value"; a condition written "State:condition" enters it only from that state.
+// its default (Write Defaults). A trigger or bool that the host lists for a state enters it, so does a bool set false listed as
+// "!name" and an integer listed as "name=value"; a condition written "State:condition" enters it only from that state.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -74,7 +74,7 @@ namespace UnityEngine
         public void ClearCurves() => m_Bindings.Clear();
     }
 
-    /// <summary>A state of a controller: its clip, the parameters that enter it (a trigger, a bool set true, an integer as "name=value";
+    /// <summary>A state of a controller: its clip, the parameters that enter it (a trigger, a bool set true, or false as "!name", an integer as "name=value";
     /// "FromState:condition" only from that state) and where it goes when it ends.</summary>
     [Serializable]
     public sealed class AnimatorStateDefinition
@@ -222,7 +222,7 @@ namespace UnityEngine
             m_Params[hash] = value;
             if (m_Controller == null) return;
             string name = NameOf(hash);
-            string condition = value is int i ? name + "=" + i : (value is bool b ? b : value is string) ? name : null;
+            string condition = value is int i ? name + "=" + i : value is bool b ? (b ? name : "!" + name) : value is string ? name : null;
             if (condition == null) return;
             var target = m_Controller.m_States.FirstOrDefault(s => s.name != m_State && s.enteredBy.Any(e => Enters(e, condition)));
             if (target == null) return;

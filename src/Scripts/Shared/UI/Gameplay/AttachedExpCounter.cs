@@ -39,6 +39,7 @@ public class AttachedExpCounter : MonoBehaviour
     public void OnHideAnimFinished()
     {
         currentAccumulatedExp = 0f;
+        currentDisplayedExp = 0f;
         text.SetText("");
     }
 
