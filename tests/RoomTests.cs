@@ -129,7 +129,7 @@ namespace Tests
         static float Cooldown => Object.FindObjectsOfType<Weapon>(true).First().RechargeTime;
 
         [Fact]
-        public void ClearingTheFirstRoomOpensItsDoorsAndWalkingThroughOneEntersTheNextRoomWhoseGaugeFills()
+        public void ClearingTheFirstRoomPlaysARoomClearLineWithItsCaptionOpensItsDoorsAndWalkingThroughOneEntersTheNextRoomWhoseGaugeFills()
         {
             StartRun();
             Assert.Contains("* Gate Top (0.0, 7.5)", TestGame.Run("screen"));
@@ -141,8 +141,9 @@ namespace Tests
                 return !TestGame.Run("screen").Contains("[bar Room Progress = 0%]");
             }));
             ClearWave();
-            string cleared = TestGame.Run("screen");
-            Assert.Contains("\"Area clear!\"", cleared);
+            string cleared = TestGame.Run("screen").Replace("\r", "");
+            Assert.Contains("\"Area clear!\"\n  \"GTL Room Clear 1\"", cleared);
+            Assert.Contains("~ Voice plays \"GTL Room Clear 1\"", cleared);
             Assert.DoesNotContain("* Gate", cleared);
             Assert.Contains("* TopConnector (0.0, 7.5)", cleared);
 
