@@ -179,6 +179,12 @@ namespace UnityEngine
         {
             if (Contains(s, p)) return p;
             if (s.IsCircle) return s.Center + (p - s.Center).normalized * s.Radius;
+            return ClosestOnEdges(s, p);
+        }
+
+        /// <summary>The point of a polygon's or chain's edges nearest to p, whether p is inside or not.</summary>
+        static Vector2 ClosestOnEdges(Shape2D s, Vector2 p)
+        {
             Vector2 best = s.Points.Length > 0 ? s.Points[0] : p;
             float bestD = float.MaxValue;
             foreach (var (a, b) in Edges(s))
@@ -247,14 +253,7 @@ namespace UnityEngine
             if (a.IsCircle)
             {
                 Vector2 c = a.Center;
-                Vector2 closest = c;
-                float best = float.MaxValue;
-                foreach (var (p, q) in Edges(b))
-                {
-                    Vector2 e = ClosestOnSegment(p, q, c);
-                    if ((e - c).sqrMagnitude < best) { best = (e - c).sqrMagnitude; closest = e; }
-                }
-                Vector2 away = c - closest;
+                Vector2 away = c - ClosestOnEdges(b, c);
                 float distance = away.magnitude;
                 if (Contains(b, c)) return distance > 1e-6f ? -away / distance * (distance + a.Radius) : Vector2.up * a.Radius;
                 if (distance >= a.Radius) return Vector2.zero;
