@@ -150,11 +150,12 @@ namespace Host
 
         static Door[] Doors(params string[] sides) => sides.Select(s => new Door(s)).ToArray();
 
-        /// <summary>A room: its walls (on "Environment", open where its doors are), the camera bounds, the front wall that fades
-        /// while the player is behind it, a connector in each door (a trigger that takes the player into the room generated
-        /// there) with the gates it closes, the enemies' spawn points along its edges, the A* grid its enemies walk (which
-        /// RoomSegments loads as the player enters), where the player starts and loot appears, and by kind where the victim
-        /// stands (opposite the way in), where the boss appears and the waypoints it moves between.</summary>
+        /// <summary>A room: its walls (on "Environment", open where its doors are), the camera bounds (the room with its walls, so
+        /// the view reaches them and the doors), the front wall that fades while the player is behind it, a connector in each
+        /// door (a trigger that takes the player into the room generated there) with the gates it closes, the enemies' spawn
+        /// points along its edges, the A* grid its enemies walk (which RoomSegments loads as the player enters), where the
+        /// player starts and loot appears, and by kind where the victim stands (opposite the way in), where the boss appears
+        /// and the waypoints it moves between.</summary>
         static RoomSegments Room(bool prefab, string name, Kind kind, params Door[] doors)
         {
             Vector2 size = kind == Kind.Extraction ? ExtractionRoomSize : RoomSize;
@@ -171,7 +172,8 @@ namespace Host
 
             var bounds = Child(go, "CameraBounds", Vector2.zero, typeof(PolygonCollider2D)).GetComponent<PolygonCollider2D>();
             bounds.isTrigger = true;
-            bounds.SetPath(0, new[] { new Vector2(-halfWidth, -halfHeight), new Vector2(-halfWidth, halfHeight), new Vector2(halfWidth, halfHeight), new Vector2(halfWidth, -halfHeight) });
+            float viewX = halfWidth + 1f, viewY = halfHeight + 1f;
+            bounds.SetPath(0, new[] { new Vector2(-viewX, -viewY), new Vector2(-viewX, viewY), new Vector2(viewX, viewY), new Vector2(viewX, -viewY) });
 
             var walls = Child(go, "Walls", Vector2.zero);
             foreach (var side in new[] { "Top", "Bottom", "Left", "Right" })

@@ -49,6 +49,7 @@ namespace Host
             camera.orthographic = true;
             camera.orthographicSize = 6f;
             var followCamera = Go("Follow Camera", null, typeof(CinemachineVirtualCamera), typeof(CinemachineConfiner));
+            followCamera.GetComponent<CinemachineVirtualCamera>().m_Lens.OrthographicSize = camera.orthographicSize;
 
             RoomSegments room = StageRooms.StartRoom(level);
 

@@ -132,7 +132,7 @@ namespace Tests
         public void ClearingTheFirstRoomPlaysARoomClearLineWithItsCaptionOpensItsDoorsAndWalkingThroughOneEntersTheNextRoomWhoseGaugeFills()
         {
             StartRun();
-            Assert.Contains("* Gate Top (0.0, 7.5)", TestGame.Run("screen"));
+            Assert.Contains("* Gate Top (0.0, 7.5)", TestGame.Run("move 0 1", "wait 1", "move 0 0", "screen"));
             var start = Level.CurrentRoom;
 
             Assert.True(WaitFor(() =>
@@ -215,7 +215,22 @@ namespace Tests
             TestGame.Run("frames 2");
             Assert.True(behind.GetComponent<BoxCollider2D>().enabled);
             Assert.All(room.GetComponentsInChildren<RoomGate>().Where(g => g != behind), g => Assert.False(g.GetComponent<BoxCollider2D>().enabled));
-            Assert.Contains("* Gate Top (0.0, 7.5)", TestGame.Run("screen"));
+            Assert.Contains("* Gate Top (0.0, 7.5)", TestGame.Run("move 0 -1", "wait 1.5", "move 0 0", "screen"));
+        }
+
+        [Fact]
+        public void TheViewFitsInTheRoomSoWhatTheGamePlacesOnScreenAppearsAndStaysInsideItWhereverThePlayerWalks()
+        {
+            StartRun();
+            static bool Inside(Vector3 p) => Mathf.Abs(p.x) < 12f && Mathf.Abs(p.y) < 7f;
+            TestGame.Run("move 1 0", "wait 5", "move -1 0", "wait 8", "move 1 0", "wait 4", "move 0 0");
+            Assert.NotEmpty(EnemyManager.Services.EnemiesAlive);
+            Assert.All(EnemyManager.Services.EnemiesAlive, e => Assert.True(Inside(e.transform.position), e.name + " " + e.transform.position));
+            for (int i = 0; i < 100; i++)
+            {
+                Assert.True(EnemyManager.Services.TryGetRandomSpawnPositionOnScreen(out var spawn));
+                Assert.True(Inside(spawn), spawn.ToString());
+            }
         }
 
         [Fact]
