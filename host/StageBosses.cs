@@ -234,10 +234,13 @@ namespace Host
 
         /// <summary>A boss: a dynamic body without gravity whose capsule, on layer Enemy, is the hurtbox the player's weapons
         /// find; the sprite first (the one Enemy finds), which dissolves out on death; the feet circle it meets the environment
-        /// with; the contact-damage trigger; the A* agent and the point it heads for; its BossConfiguration.</summary>
+        /// with; the contact-damage trigger; the A* agent and the point it heads for; its BossConfiguration. Its body weighs
+        /// 1000, above Teddy Lobo's MovableMass (500), so the weapons' knockback (Enemy.Knockback moves bodies of mass up to
+        /// 100) leaves it alone.</summary>
         static T Boss<T>(string name, string data, RuntimeAnimatorController controller, Vector2 size, bool pathfinding = true) where T : Enemy
         {
             var enemy = Unit<T>(name, data, controller, size, pathfinding, contact: true);
+            enemy.GetComponent<Rigidbody2D>().mass = 1000f;
             Configuration(enemy.gameObject);
             StandIn.Assets.Register(name, enemy.gameObject);
             return enemy;
@@ -290,13 +293,11 @@ namespace Host
 
         /// <summary>The Parade Float (French Quarter): a float that stands where it stops; its states are empty in the game's
         /// code, so it only hurts the player who runs into it. Below half its HP (its second phase) it moves and fires faster
-        /// and the wave changes. It is too heavy to be knocked back (Enemy.Knockback moves bodies of mass up to 100): nothing
-        /// of its own would stop it again.</summary>
+        /// and the wave changes.</summary>
         static void ParadeFloat()
         {
             var controller = Controller("ParadeFloat Animator", Loop("ParadeFloat_Idle"), Hurt("ParadeFloat_Hurt", "ParadeFloat_Idle", "ParadeFloat_Idle"));
             var boss = Boss<ParadeFloatBoss>("ParadeFloat", "Parade Float Boss", controller, new Vector2(2.4f, 1.6f), pathfinding: false);
-            boss.GetComponent<Rigidbody2D>().mass = 1000f;
             var shotgun = Gun<ShotgunWeapon>(boss, "Shotgun", Bullet("Parade Float Bead"), 5f);
             shotgun.Set("_bulletNumber", 5).Set("_bulletSpread", 60f);
             boss.Set("_shotgun", shotgun).Set("_weaponHitbox", Child(boss, "WeaponHitbox", new Vector2(-1f, 0.5f)).transform).Set("_weaponOffsetX", 1f)

@@ -104,7 +104,7 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("ChrisMarcos", nameof(ChrisMarcosFiringState), nameof(ChrisMarcosDeathState))]
+        [InlineData("ChrisMarcos", nameof(ChrisMarcosKnockState), nameof(ChrisMarcosDeathState))]
         [InlineData("GigaLupus", nameof(GigaLupusGrenadeState), nameof(GigaLupusDeathState))]
         [InlineData("TeddyLobo", nameof(TeddyLoboFiringState), nameof(TeddyLoboDeathState))]
         [InlineData("VampireHunter", nameof(VampireHunterAxeBoomerangState), nameof(VampireHunterDeathState))]
