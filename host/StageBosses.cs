@@ -691,13 +691,17 @@ namespace Host
             return clone;
         }
 
-        /// <summary>Dracula's Familiars: no body of its own (its collider, for its center, lies on Ignore Raycast), it brings
-        /// three familiars with it, whose HP together is its HP; it dies with the last of them. A familiar chases the player
-        /// and spins into them (hitting with its whirlwind once below three quarters of its HP), may dodge a hit; below 40% of
-        /// its HP (with fewer than three left) the familiars jump to the center and fire a spiral of bullets together.</summary>
+        /// <summary>Dracula's Familiars: a still body (kinematic, weighing 1000 as every boss's, so the weapons that reach its
+        /// collider do not knock it back) whose collider, for its center, lies on Ignore Raycast; it brings three familiars
+        /// with it, whose HP together is its HP; it dies with the last of them. A familiar chases the player and spins into
+        /// them (hitting with its whirlwind once below three quarters of its HP), may dodge a hit; its whirlwind and dodge
+        /// start from Walk, so the clips whose events its code waits for play out. Below 40% of its HP (with fewer than three
+        /// left) the familiars jump to the center and fire a spiral of bullets together.</summary>
         static void DraculaFamiliars()
         {
-            var go = StandIn.Prefabs.Create("DraculaFamiliars", typeof(CircleCollider2D));
+            var go = StandIn.Prefabs.Create("DraculaFamiliars", typeof(CircleCollider2D), typeof(Rigidbody2D));
+            go.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            go.GetComponent<Rigidbody2D>().mass = 1000f;
             go.layer = LayerMask.NameToLayer("Ignore Raycast");
             go.GetComponent<CircleCollider2D>().isTrigger = true;
             go.GetComponent<CircleCollider2D>().radius = 0.1f;
@@ -714,14 +718,14 @@ namespace Host
         /// <summary>One of Dracula's familiars (see DraculaFamiliars).</summary>
         static DraculaFamiliarBoss DraculaFamiliar()
         {
-            var whirlwindClip = Loop("DraculaFamiliar_Whirlwind", "attack");
+            var whirlwindClip = Loop("DraculaFamiliar_Whirlwind", "Walk:attack");
             whirlwindClip.clip.AddEvent(new AnimationEvent { functionName = "PlayWhirlwindAudio", time = 0f });
             var controller = Controller("DraculaFamiliar Animator",
                 Loop("Walk"),
                 whirlwindClip,
-                Clip("DraculaFamiliar_AttackOutro", 0.4f, "attack_stop", "DraculaFamiliar_JumpBack", ("OnAttackOutroAnimationFinished", 0.4f)),
+                Clip("DraculaFamiliar_AttackOutro", 0.4f, "DraculaFamiliar_Whirlwind:attack_stop", "DraculaFamiliar_JumpBack", ("OnAttackOutroAnimationFinished", 0.4f)),
                 Clip("DraculaFamiliar_JumpBack", 0.6f, null, "Walk", ("EnableCanAttack", 0.6f)),
-                Clip("DraculaFamiliar_Dodge", 0.5f, "Dodge", "Walk", ("DisableDodge", 0.5f)),
+                Clip("DraculaFamiliar_Dodge", 0.5f, "Walk:Dodge", "Walk", ("DisableDodge", 0.5f)),
                 Clip("DraculaFamiliarCenterPosition", 1f, null, ""),
                 Loop("DraculaFamiliar_Spiral_Attack"),
                 Clip("Death", 1f, null, "", ("OnAnimationFinished", 1f)),

@@ -53,15 +53,18 @@ namespace Tests
             ?.CurrentlyRunningState?.GetType().Name;
 
         /// <summary>Runs frame by frame until the enemy's state machine is in the state (or time is up), noting the states seen.</summary>
-        static bool RunUntilState(Enemy enemy, string state, float seconds, ISet<string> seen = null)
+        static bool RunUntilState(Enemy enemy, string state, float seconds, ISet<string> seen = null) =>
+            RunUntil(() => { seen?.Add(State(enemy)); return State(enemy) == state; }, seconds);
+
+        /// <summary>Runs frame by frame until the condition holds (or time is up).</summary>
+        static bool RunUntil(System.Func<bool> condition, float seconds)
         {
             for (float t = 0f; t < seconds; t += Time.deltaTime)
             {
-                seen?.Add(State(enemy));
-                if (State(enemy) == state) return true;
+                if (condition()) return true;
                 StandIn.Player.Frames(1);
             }
-            return State(enemy) == state;
+            return condition();
         }
 
         /// <summary>Hits the boss with its max HP each frame until it dies (some of its states are invulnerable).</summary>
@@ -144,6 +147,35 @@ namespace Tests
             foreach (var familiar in orchestrator.ActiveEnemies().ToList()) familiar.Die();
             Assert.Equal(nameof(DraculaFamiliarsBossOrchestratorDeathState), State(orchestrator));
             Assert.Contains("<Win Screen", TestGame.Run("wait 10", "screen"));
+        }
+
+        /// <summary>A familiar's code waits for its clips' events: the jump back's EnableCanAttack (it runs and attacks again),
+        /// the dodge's DisableDodge (the weapons hurt it again). A dodge during the jump back, or a whirlwind during the dodge,
+        /// waits for the familiar to be back in Walk.</summary>
+        [Fact]
+        public void AFamiliarDodgingInItsJumpBackOrWhirlingInItsDodgeRunsAttacksAndTakesDamageAgainAfterTheClip()
+        {
+            StartStage(1);
+            GameplayManager.Services.IncrementInvincibilityCounter();
+            var familiars = ((DraculaFamiliarsBossOrchestrator)SkipToBoss("DraculaFamiliars")).ActiveEnemies().ToList();
+            DraculaFamiliarBoss jumper = familiars[0], dodger = familiars[1];
+            bool Plays(Enemy familiar, string clip) => familiar.Animator.GetCurrentAnimatorStateInfo(0).IsName(clip);
+
+            CharacterController.Services.transform.position = jumper.transform.position;
+            Assert.True(RunUntil(() => Plays(jumper, "DraculaFamiliar_JumpBack"), 10f));
+            jumper.EnableDodge();
+            Assert.True(RunUntil(() => Plays(dodger, "Walk"), 10f));
+            dodger.EnableDodge();
+            dodger.Attack();
+
+            var whirled = new HashSet<Enemy>();
+            Assert.True(RunUntil(() =>
+            {
+                foreach (var familiar in new[] { jumper, dodger })
+                    if (Plays(familiar, "DraculaFamiliar_Whirlwind") && !familiar.hasDodge) whirled.Add(familiar);
+                return whirled.Count == 2;
+            }, 15f));
+            Assert.True(RunUntil(() => !dodger.hasDodge && !jumper.hasDodge && Plays(jumper, "Walk"), 10f));
         }
 
         [Fact]

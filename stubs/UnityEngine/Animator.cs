@@ -3,7 +3,8 @@
 // "m_IsActive", stepped), which the host's prefab gives the controller; the Animator calls those methods on its GameObject at their
 // times and sets those objects' active state as it plays, as Unity does; a state whose clip does not animate an object puts back
 // its default (Write Defaults). A trigger or bool that the host lists for a state enters it, so does a bool set false listed as
-// "!name" and an integer listed as "name=value"; a condition written "State:condition" enters it only from that state.
+// "!name" and an integer listed as "name=value"; a condition written "State:condition" enters it only from that state, and a trigger
+// set meanwhile stays set until the Animator enters that state (or it is reset), as Unity keeps a trigger no transition has taken.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -213,6 +214,9 @@ namespace UnityEngine
             m_StateChosen = true;
             m_State = state;
             m_Time = time;
+            int kept = m_Params.FirstOrDefault(p => p.Value is string && m_Controller != null
+                && m_Controller.m_States.Any(s => s.name != state && s.enteredBy.Contains(state + ":" + NameOf(p.Key)))).Key;
+            if (kept != 0) Set(kept, "trigger");
         }
 
         // ---- parameters ----

@@ -1,8 +1,9 @@
 // Stand-in for Unity's 2D physics: the colliders' shapes (circle, box, capsule, polygon, edge) in world space, Rigidbody2D moved by its
-// velocity (forces, drag, gravity scale and constraints), the trigger and collision messages (Enter, Stay, Exit) between bodies by the
-// layer matrix, and the overlap, ray and circle-cast queries. The collision response is the one the game's bodies need: a Dynamic
-// body's solid colliders are pushed out of the solid colliders of Static and Kinematic bodies (or of no body), and its velocity into
-// them is taken away; Dynamic bodies pass through each other, and effectors are not applied.
+// velocity (forces, drag, gravity scale and constraints) or MovePosition (within its constraints too), the trigger and collision messages
+// (Enter, Stay, Exit) between bodies by the layer matrix, and the overlap, ray and circle-cast queries. The collision response is the one the game's bodies need: a Dynamic
+// body's solid colliders are pushed out of the solid colliders of Static and Kinematic bodies (or of no body), a Kinematic body's first
+// (so that a body a Kinematic one pushes into a wall stays out of the wall), and its velocity into them is taken away; Dynamic bodies
+// pass through each other, and effectors are not applied.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -680,8 +681,11 @@ namespace UnityEngine
             if (m_MoveTo.HasValue || m_RotateTo.HasValue)
             {
                 if (m_RotateTo.HasValue) rotation = m_RotateTo.Value;
-                if (m_MoveTo.HasValue && m_BodyType == RigidbodyType2D.Dynamic) Physics2D.Move(this, m_MoveTo.Value - position);
-                else if (m_MoveTo.HasValue) position = m_MoveTo.Value;
+                Vector2 moveTo = m_MoveTo ?? position;
+                if ((m_Constraints & RigidbodyConstraints2D.FreezePositionX) != 0) moveTo.x = position.x;
+                if ((m_Constraints & RigidbodyConstraints2D.FreezePositionY) != 0) moveTo.y = position.y;
+                if (m_MoveTo.HasValue && m_BodyType == RigidbodyType2D.Dynamic) Physics2D.Move(this, moveTo - position);
+                else if (m_MoveTo.HasValue) position = moveTo;
                 m_MoveTo = null;
                 m_RotateTo = null;
                 return;
@@ -813,7 +817,8 @@ namespace UnityEngine
                 else
                 {
                     var shape = c.WorldShape();
-                    s_Blockers.Add((c, shape, shape.Aabb));
+                    if (rb != null && rb.bodyType == RigidbodyType2D.Kinematic) s_Blockers.Insert(0, (c, shape, shape.Aabb));
+                    else s_Blockers.Add((c, shape, shape.Aabb));
                 }
             }
         }
