@@ -276,6 +276,8 @@ namespace Host
                 go.AddComponent<Seeker>();
                 enemy.AIPath = go.AddComponent<AIPath>();
                 enemy.AIPath.radius = size.x / 2f;
+                // Close to the point: some states wait to be within 0.05 of one (VampireHunterReturnToCenterState, Ella Lobo's
+                // and Dracula's IsCloseToTargetPosition). Those that only chase the player stop short of them (A*'s 0.2).
                 enemy.AIPath.endReachedDistance = 0.01f;
                 enemy.DestinationSetter = go.AddComponent<AIDestinationSetter>();
             }
@@ -491,6 +493,7 @@ namespace Host
                 Clip("TeddyLobo_Retreat", 1.2f, null, "", ("OnDeathRunAnimationStart", 0f)),
                 Hurt("TeddyLobo_Hurt", "TeddyLobo_Run", "TeddyLobo_Run"));
             var boss = Boss<TeddyLoboBoss>("TeddyLobo", "Teddy Lobo Boss", controller, new Vector2(0.6f, 1.1f));
+            boss.AIPath.endReachedDistance = 0.2f; // short of the player: his jump back leads away from them
             var rifle = Gun<AssaultRifleWeapon>(boss, "AssaultRifle", Bullet("Teddy Lobo Bullet"), 7f, "Teddy Lobo Rifle");
             rifle.Set("_bulletNumber", 5).Set("_fireDuration", 0.5f).Set("_bulletSpread", 20f).Set("_spreadPattern", AnimationCurve.Linear(0f, 0f, 1f, 1f));
             var thrownGun = Gun<GunWeapon>(boss, "ThrownGun", Bullet("Thrown Rifle", 0.25f, 3f, 14f), 8f);
@@ -731,6 +734,7 @@ namespace Host
                 Clip("Death", 1f, null, "", ("OnAnimationFinished", 1f)),
                 Hurt("DraculaFamiliar_Hurt", "Walk", "Walk"));
             var familiar = Unit<DraculaFamiliarBoss>("DraculaFamiliar", "Dracula Familiar", controller, new Vector2(0.6f, 1f), pathfinding: true, contact: true);
+            familiar.AIPath.endReachedDistance = 0.2f; // short of the player, as Teddy Lobo: its retreat jumps away from them
             var whirlwind = Child(familiar, "WhirlwindHitbox", new Vector2(0f, 0.5f));
             Hitbox(whirlwind, familiar, 0.7f, knockback: 3f, damageType: DamageType.Lasting);
             whirlwind.GetComponent<CircleCollider2D>().enabled = false;

@@ -179,6 +179,24 @@ namespace Tests
         }
 
         [Fact]
+        public void TeddyLoboStopsShortOfAStandingPlayerSoHisJumpBackCarriesHimAwayFromThem()
+        {
+            StartStage(1);
+            GameplayManager.Services.IncrementInvincibilityCounter();
+            var boss = SkipToBoss("TeddyLobo");
+            var player = CharacterController.Services.transform;
+            float Distance() => Vector2.Distance(boss.transform.position, player.position);
+
+            Assert.True(RunUntil(() => State(boss) == nameof(TeddyLoboMovementState) && boss.AIPath.reachedEndOfPath, 10f));
+            float before = Distance();
+            Assert.InRange(before, 0.15f, 0.3f);
+            boss.TakeDamage(boss.InitialHP * 0.2f);
+            Assert.Equal(nameof(TeddyLoboJumpBackState), State(boss));
+            Assert.True(RunUntil(() => State(boss) != nameof(TeddyLoboJumpBackState), 2f));
+            Assert.True(Distance() > before + 0.4f, $"{before} -> {Distance()}");
+        }
+
+        [Fact]
         public void TheParadeFloatHurtsAPlayerInItsWayAndBelowHalfItsHpEntersItsSecondPhase()
         {
             StartStage(0);

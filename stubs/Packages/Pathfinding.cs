@@ -451,7 +451,8 @@ namespace Pathfinding
 
 namespace Pathfinding.RVO
 {
-    /// <summary>Local avoidance: with no other agents simulated, the step toward the target is the straight line at the target speed.</summary>
+    /// <summary>Local avoidance: with no other agents simulated, the step toward the target is the straight line at the target speed;
+    /// the agent stops within 0.2 of the target, as an AIPath does by default.</summary>
     public class RVOController : MonoBehaviour
     {
         public float radius = 0.5f;
@@ -476,7 +477,7 @@ namespace Pathfinding.RVO
             if (!isActiveAndEnabled || !m_HasTarget || deltaTime <= 0f) return Vector3.zero;
             Vector2 to = (Vector2)(m_Target - position);
             float dist = to.magnitude;
-            if (dist <= 0f) return Vector3.zero;
+            if (dist <= 0.2f) return Vector3.zero;
             Vector2 delta = to / dist * Mathf.Min(m_Speed * deltaTime, dist);
             m_Velocity = delta / deltaTime;
             return delta;
