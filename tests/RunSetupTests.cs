@@ -46,18 +46,16 @@ namespace Tests
         }
 
         [Fact]
-        public void ALockedStageRefusesAndAnOpenOneLoadsItsScene()
+        public void AnOwnedStageLoadsItsSceneTheRiverboatToo()
         {
             ToCharacterSelect();
             TestGame.Run("press Submit");
 
-            string riverboat = TestGame.Run("move 1 0", "move 0 0", "press Submit", "frames 5", "screen");
-            Assert.Contains("\"Riverboat\"", riverboat);
-            Assert.Contains("== scene MainMenu", riverboat);
-
-            string stage = TestGame.Run("move -1 0", "move 0 0", "press Submit", "frames 5", "screen");
-            Assert.Contains("== scene Level1", stage);
-            Assert.Equal(LevelId.LEVEL1, LevelManager.Services.Data.LevelId);
+            string riverboat = TestGame.Run("move 1 0", "move 0 0", "screen");
+            Assert.Contains("\"A paddle steamer on the Mississippi, where a vampire hunter has come aboard.\"", riverboat);
+            string stage = TestGame.Run("press Submit", "frames 5", "screen");
+            Assert.Contains("== scene Level8", stage);
+            Assert.Equal(LevelId.LEVEL8, LevelManager.Services.Data.LevelId);
             Assert.Equal(PlayableCharacter.RENFIELD, GameplayManager.Services._baseStatsData.CharacterID);
         }
 
