@@ -71,12 +71,14 @@ namespace Host
             return go;
         }
 
-        /// <summary>The camera that looks at a defeated boss for a few seconds (it outranks the follow camera).</summary>
+        /// <summary>The camera that looks at a defeated boss for a few seconds (it outranks the follow camera), with the stage
+        /// camera's size.</summary>
         static GameObject BossCamera()
         {
             var go = StandIn.Prefabs.Create("Boss Camera", typeof(CinemachineVirtualCamera), typeof(SpawnedBossCam));
             var camera = go.GetComponent<CinemachineVirtualCamera>();
             camera.m_Priority = 100;
+            camera.m_Lens.OrthographicSize = 6f;
             var spawned = go.GetComponent<SpawnedBossCam>();
             spawned.vCam = camera;
             spawned.killSecs = 4;

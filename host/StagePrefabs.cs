@@ -130,7 +130,8 @@ namespace Host
                 .Set("_zoomUpperValueLaugh", 6f).Set("_zoomLowerValueLaugh", 4f);
         }
 
-        /// <summary>Leaving Endless: bats swarm the player, who turns invisible, and the win screen follows.</summary>
+        /// <summary>Leaving Endless: bats swarm the player, who turns invisible, the view zooming in from 6 to 4, and the win
+        /// screen follows.</summary>
         static GameObject BatSwarm()
         {
             var go = StandIn.Prefabs.Create("Bat Swarm", typeof(SpriteRenderer), typeof(Animator));
@@ -139,7 +140,7 @@ namespace Host
                 ("AnimateCameraZoomTransform", 0f), ("TurnCharacterInvisible", 1.5f), ("DisplayWinScreen", 3f)
             })));
             go.AddComponent<BatSwarmOnEndlessModeExit>()
-                .Set("_cameraZoomCurveTransform", AnimationCurve.Linear(0f, 0f, 1f, 1f))
+                .Set("_cameraZoomCurveTransform", AnimationCurve.Linear(0f, 1f, 1f, 0f))
                 .Set("_zoomUpperValueTransform", 6f).Set("_zoomLowerValueTransform", 4f);
             return go;
         }

@@ -102,6 +102,7 @@ namespace Tests
             Kill(boss, seen);
             Assert.Contains(nameof(ApacheJoeDeathState), seen);
             Assert.Contains("~ BGM plays \"Renfield - Victory\"", TestGame.Run("wait 3", "screen"));
+            Assert.Equal(6f, Camera.main.orthographicSize, 2);
             Assert.True(CollectiblesManager.Services.activeArtifacts.Any() || CurrentRunTransientData.Get().artifactsCollected.Value > 0);
             Assert.Contains("<Win Screen", TestGame.Run("wait 7", "screen"));
         }

@@ -212,8 +212,12 @@ namespace Tests
             Assert.True(WaitFor(() => EnemyManager.Services.EnemiesAlive.Any(), 15f));
             Assert.Contains("\"Wave\"", TestGame.Run("screen"));
 
-            string win = TestGame.Run("press Pause", "wait 0.5", "click Quit", "wait 4", "screen");
-            Assert.Contains("<Endless Win Screen", win);
+            TestGame.Run("press Pause", "wait 0.5", "click Quit");
+            var sizes = new List<float>();
+            for (int i = 0; i < 16; i++, TestGame.Run("wait 0.25")) sizes.Add(Camera.main.orthographicSize);
+            Assert.Equal(sizes.OrderByDescending(size => size), sizes);
+            Assert.Equal(4f, sizes.Last(), 2);
+            Assert.Contains("<Endless Win Screen", TestGame.Run("screen"));
         }
     }
 }
