@@ -1,9 +1,9 @@
 // Stand-in for Unity's 2D physics: the colliders' shapes (circle, box, capsule, polygon, edge) in world space, Rigidbody2D moved by its
-// velocity (forces, drag, gravity scale and constraints) or MovePosition (within its constraints too), the trigger and collision messages
-// (Enter, Stay, Exit) between bodies by the layer matrix, and the overlap, ray and circle-cast queries. The collision response is the one the game's bodies need: a Dynamic
-// body's solid colliders are pushed out of the solid colliders of Static and Kinematic bodies (or of no body), a Kinematic body's first
-// (so that a body a Kinematic one pushes into a wall stays out of the wall), and its velocity into them is taken away; Dynamic bodies
-// pass through each other, and effectors are not applied.
+// velocity (forces, drag, gravity scale and constraints) or MovePosition (within its constraints too), the trigger and collision
+// messages (Enter, Stay, Exit) between bodies by the layer matrix, and the overlap, ray and circle-cast queries. The collision response
+// is the one the game's bodies need: a Dynamic body's solid colliders are pushed out of the solid colliders of Static and Kinematic
+// bodies (or of no body), a Kinematic body's first (so that a body a Kinematic one pushes into a wall stays out of the wall), and its
+// velocity into them is taken away; Dynamic bodies pass through each other, and effectors are not applied.
 using System;
 using System.Collections.Generic;
 using System.Linq;
