@@ -78,7 +78,7 @@ namespace Host
             var go = StandIn.Prefabs.Create("Boss Camera", typeof(CinemachineVirtualCamera), typeof(SpawnedBossCam));
             var camera = go.GetComponent<CinemachineVirtualCamera>();
             camera.m_Priority = 100;
-            camera.m_Lens.OrthographicSize = 6f;
+            camera.m_Lens.OrthographicSize = StageScene.CameraSize;
             var spawned = go.GetComponent<SpawnedBossCam>();
             spawned.vCam = camera;
             spawned.killSecs = 4;

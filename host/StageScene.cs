@@ -20,6 +20,9 @@ namespace Host
         /// <summary>The stage scenes of the build, after the menu scene, by the scene names the stages' LevelData point at.</summary>
         public static readonly string[] Names = { "Level1", "Level2", "Level3", "Level4", "Level5", "Level6", "Level7", "Level8", "Endless", "Debug" };
 
+        /// <summary>The stage camera's orthographic size, which its follow camera and the boss camera keep.</summary>
+        internal const float CameraSize = 6f;
+
         /// <summary>The project's layers (its tag manager) that the game's code names.</summary>
         static readonly (int layer, string name)[] Layers = { (8, "Player"), (9, "Enemy"), (10, "Environment"), (11, "Gate"), (12, "EnvironmentTrigger") };
 
@@ -47,7 +50,7 @@ namespace Host
             Camera camera = Scenes.BuildCommon();
             camera.gameObject.AddComponent<CinemachineBrain>();
             camera.orthographic = true;
-            camera.orthographicSize = 6f;
+            camera.orthographicSize = CameraSize;
             var followCamera = Go("Follow Camera", null, typeof(CinemachineVirtualCamera), typeof(CinemachineConfiner));
             followCamera.GetComponent<CinemachineVirtualCamera>().m_Lens.OrthographicSize = camera.orthographicSize;
 
