@@ -32,6 +32,8 @@ namespace Host
             // The layer collision matrix: an enemy's hurtbox (layer Enemy) passes walls and gates, which its feet meet.
             Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Enemy"), LayerMask.NameToLayer("Environment"));
             Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Enemy"), LayerMask.NameToLayer("Gate"));
+            // Dracula's familiars' orchestrator (Ignore Raycast) only holds their HP together: the weapons (Default) pass it.
+            Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Default"), LayerMask.NameToLayer("Ignore Raycast"));
             StagePrefabs.Register();
             for (int i = 0; i < Names.Length; i++)
             {

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using CalveDex.Managers;
 using CalveDex.StateMachine;
+using CalveDex.Weapons;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -177,6 +178,28 @@ namespace Tests
                 return whirled.Count == 2;
             }, 15f));
             Assert.True(RunUntil(() => !dodger.hasDodge && !jumper.hasDodge && Plays(jumper, "Walk"), 10f));
+        }
+
+        /// <summary>The familiars' orchestrator only holds their HP together: a weapon of the player's around its point hurts
+        /// the familiars it reaches, never the orchestrator itself, whose HP stays the familiars' total.</summary>
+        [Fact]
+        public void APlayersWeaponAtTheFamiliarsCenterHurtsTheFamiliarsButNeverTheirOrchestrator()
+        {
+            StartStage(1);
+            GameplayManager.Services.IncrementInvincibilityCounter();
+            var orchestrator = (DraculaFamiliarsBossOrchestrator)SkipToBoss("DraculaFamiliars");
+            var familiars = orchestrator.ActiveEnemies().ToList();
+            WeaponManager.Services.AddOrUpgradeWeapon(WeaponDataContainer.AllData.First(d => d.WeaponName == "Dark Aura"));
+            CharacterController.Services.transform.position = orchestrator.transform.position;
+
+            float apart = 0f;
+            for (float t = 0f; t < 6f; t += Time.deltaTime)
+            {
+                StandIn.Player.Frames(1);
+                apart = Mathf.Max(apart, Mathf.Abs(orchestrator.HP - familiars.Sum(f => f.HP)));
+            }
+            Assert.True(familiars.Sum(f => f.HP) < orchestrator.InitialHP);
+            Assert.Equal(0f, apart, 2);
         }
 
         [Fact]
