@@ -202,6 +202,28 @@ namespace Tests
             Assert.Equal(0f, apart, 2);
         }
 
+        /// <summary>The familiars' local avoidance keeps each clear of the others: spawned on one point, they part within a
+        /// second and close on a standing player side by side.</summary>
+        [Fact]
+        public void DraculasFamiliarsCloseOnAStandingPlayerSideBySide()
+        {
+            StartStage(1);
+            GameplayManager.Services.IncrementInvincibilityCounter();
+            var familiars = ((DraculaFamiliarsBossOrchestrator)SkipToBoss("DraculaFamiliars")).ActiveEnemies().ToList();
+            var player = CharacterController.Services.transform;
+
+            TestGame.Run("wait 1");
+            float nearest = float.PositiveInfinity;
+            for (float t = 0f; t < 6f; t += Time.deltaTime)
+            {
+                StandIn.Player.Frames(1);
+                for (int i = 0; i < 3; i++)
+                    nearest = Mathf.Min(nearest, Vector2.Distance(familiars[i].transform.position, familiars[(i + 1) % 3].transform.position));
+            }
+            Assert.True(nearest > 0.5f, $"two familiars {nearest} apart");
+            Assert.All(familiars, familiar => Assert.InRange(Vector2.Distance(familiar.transform.position, player.position), 0f, 3f));
+        }
+
         [Fact]
         public void TeddyLoboStopsShortOfAStandingPlayerSoHisJumpBackCarriesHimAwayFromThem()
         {

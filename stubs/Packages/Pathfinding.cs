@@ -1,5 +1,6 @@
 // Stand-in for the A* Pathfinding Project (Pathfinding, Pathfinding.RVO): no grid search — agents move straight toward their
-// destination at their speed; graphs keep their settings (read from the game's graph data) and answer nearest-node queries.
+// destination at their speed, local-avoidance agents keeping clear of each other; graphs keep their settings (read from the
+// game's graph data) and answer nearest-node queries.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -329,8 +330,9 @@ namespace Pathfinding
 
     /// <summary>
     /// The game's own copy of AIPath is driven by its managers: they call GameUpdate each frame and GameFixedUpdate each physics
-    /// step. The agent walks straight to its destination at maxSpeed and stops within endReachedDistance: it moves its
-    /// Rigidbody2D (MovePosition) in GameFixedUpdate if it has one, else its transform in GameUpdate.
+    /// step. The agent walks straight to its destination at maxSpeed (through the local avoidance of an enabled RVOController
+    /// on its object) and stops within endReachedDistance: it moves its Rigidbody2D (MovePosition) in GameFixedUpdate if it
+    /// has one, else its transform in GameUpdate.
     /// </summary>
     public class AIPath : MonoBehaviour
     {
@@ -350,6 +352,8 @@ namespace Pathfinding
         bool m_ReachedEnd;
         Rigidbody2D m_Body;
         bool m_BodyLooked;
+        Pathfinding.RVO.RVOController m_Rvo;
+        bool m_RvoLooked;
 
         public Vector3 destination { get => m_Destination; set => m_Destination = value; }
         public Vector3 position => transform.position;
@@ -368,6 +372,20 @@ namespace Pathfinding
         }
 
         bool HasDestination => !float.IsInfinity(m_Destination.x) && !float.IsNaN(m_Destination.x);
+
+        /// <summary>The local avoidance on the agent's object, if it has one.</summary>
+        Pathfinding.RVO.RVOController Rvo
+        {
+            get
+            {
+                if (!m_RvoLooked)
+                {
+                    m_Rvo = GetComponent<Pathfinding.RVO.RVOController>();
+                    m_RvoLooked = true;
+                }
+                return m_Rvo;
+            }
+        }
 
         Rigidbody2D Body
         {
@@ -416,9 +434,10 @@ namespace Pathfinding
             m_ReachedEnd = dist <= endReachedDistance;
             if (m_ReachedEnd || !canMove || isStopped || maxSpeed <= 0f || dt <= 0f) return;
             float step = Mathf.Min(maxSpeed * dt, dist);
-            Vector2 dir = to / dist;
-            Vector2 next = (Vector2)pos + dir * step;
-            m_Velocity = dir * (step / dt);
+            Vector2 delta = to / dist * step;
+            if (Rvo != null && Rvo.isActiveAndEnabled) delta = Rvo.Avoid(pos, delta, maxSpeed * dt);
+            Vector2 next = (Vector2)pos + delta;
+            m_Velocity = delta / dt;
             if (Body != null) Body.MovePosition(next);
             else transform.position = new Vector3(next.x, next.y, pos.z);
         }
@@ -451,11 +470,14 @@ namespace Pathfinding
 
 namespace Pathfinding.RVO
 {
-    /// <summary>Local avoidance: with no other agents simulated, the step toward the target is the straight line at the target speed;
-    /// the agent stops within 0.2 of the target, as an AIPath does by default.</summary>
+    /// <summary>Local avoidance: the step toward the target at the target speed (the agent stops within 0.2 of the target, as
+    /// an AIPath does by default), then out of the other enabled agents its end would overlap, by their radii, no farther than
+    /// the agent moves in the step's time. An AIPath on the same object moves through it.</summary>
     public class RVOController : MonoBehaviour
     {
         public float radius = 0.5f;
+
+        static readonly List<RVOController> s_Agents = new List<RVOController>();
 
         Vector3 m_Target;
         float m_Speed;
@@ -463,6 +485,10 @@ namespace Pathfinding.RVO
         Vector3 m_Velocity;
 
         public Vector3 velocity { get => m_Velocity; set => m_Velocity = value; }
+
+        void OnEnable() => s_Agents.Add(this);
+
+        void OnDisable() => s_Agents.Remove(this);
 
         public void SetTarget(Vector3 pos, float speed, float maxSpeed)
         {
@@ -477,10 +503,29 @@ namespace Pathfinding.RVO
             if (!isActiveAndEnabled || !m_HasTarget || deltaTime <= 0f) return Vector3.zero;
             Vector2 to = (Vector2)(m_Target - position);
             float dist = to.magnitude;
-            if (dist <= 0.2f) return Vector3.zero;
-            Vector2 delta = to / dist * Mathf.Min(m_Speed * deltaTime, dist);
+            Vector2 delta = dist <= 0.2f ? Vector2.zero : to / dist * Mathf.Min(m_Speed * deltaTime, dist);
+            delta = Avoid(position, delta, m_Speed * deltaTime);
             m_Velocity = delta / deltaTime;
             return delta;
+        }
+
+        /// <summary>The step from the position, its end moved out of the other agents it overlaps (apart along their agents'
+        /// order where two stand on one point), and the whole no longer than maxStep.</summary>
+        internal Vector2 Avoid(Vector2 position, Vector2 delta, float maxStep)
+        {
+            Vector2 next = position + delta;
+            int index = s_Agents.IndexOf(this);
+            for (int i = 0; i < s_Agents.Count; i++)
+            {
+                if (i == index) continue;
+                Vector2 away = next - (Vector2)s_Agents[i].transform.position;
+                float gap = radius + s_Agents[i].radius, distance = away.magnitude;
+                if (distance >= gap) continue;
+                if (distance < 1e-4f) away = new Vector2(Mathf.Cos(index - i), Mathf.Sin(index - i));
+                else away /= distance;
+                next += away * (gap - distance);
+            }
+            return Vector2.ClampMagnitude(next - position, maxStep);
         }
     }
 }
