@@ -218,6 +218,48 @@ namespace Tests
             Assert.Contains("* Gate Top (0.0, 7.5)", TestGame.Run("move 0 -1", "wait 1.5", "move 0 0", "screen"));
         }
 
+        /// <summary>A wall has the last word over a Kinematic body that pushes (an enemy in its chase, as Dracula's familiars):
+        /// a Dynamic body it keeps coming into in a corner stays inside both walls.</summary>
+        [Fact]
+        public void ABodyAKinematicOneKeepsPushingIntoACornerStaysInsideTheWalls()
+        {
+            StandIn.Player.Reset();
+            Rigidbody2D held = null, pusher = null;
+            Rigidbody2D Body(string name, Vector2 position, RigidbodyType2D type, float radius)
+            {
+                var go = new GameObject(name, typeof(Rigidbody2D), typeof(CircleCollider2D));
+                go.transform.position = position;
+                go.GetComponent<CircleCollider2D>().radius = radius;
+                var body = go.GetComponent<Rigidbody2D>();
+                body.bodyType = type;
+                body.gravityScale = 0f;
+                return body;
+            }
+            void Wall(string name, Vector2 position, Vector2 size)
+            {
+                var go = new GameObject(name, typeof(BoxCollider2D));
+                go.transform.position = position;
+                go.GetComponent<BoxCollider2D>().size = size;
+            }
+            StandIn.Player.RegisterScene(0, "Corner", () =>
+            {
+                Wall("Wall Right", new Vector2(12f, 0f), new Vector2(1f, 16f));
+                Wall("Wall Top", new Vector2(0f, 7f), new Vector2(26f, 1f));
+                held = Body("Player", new Vector2(11f, 6f), RigidbodyType2D.Dynamic, 0.4f);
+                pusher = Body("Familiar", new Vector2(10.8f, 4f), RigidbodyType2D.Kinematic, 0.8f);
+            });
+            StandIn.Player.LoadScene(0);
+
+            for (float t = 0f; t < 3f; t += Time.deltaTime)
+            {
+                Vector2 to = held.position - pusher.position;
+                if (to.magnitude > 0.2f) pusher.MovePosition(pusher.position + Vector2.ClampMagnitude(to, 3f * Time.deltaTime));
+                StandIn.Player.Frames(1);
+            }
+            Assert.InRange(held.position.x, 10f, 11.5f);
+            Assert.InRange(held.position.y, 5f, 6.5f);
+        }
+
         [Fact]
         public void TheViewFitsInTheRoomSoWhatTheGamePlacesOnScreenAppearsAndStaysInsideItWhereverThePlayerWalks()
         {

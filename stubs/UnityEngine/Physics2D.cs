@@ -2,8 +2,9 @@
 // velocity (forces, drag, gravity scale and constraints) or MovePosition (within its constraints too), the trigger and collision
 // messages (Enter, Stay, Exit) between bodies by the layer matrix, and the overlap, ray and circle-cast queries. The collision response
 // is the one the game's bodies need: a Dynamic body's solid colliders are pushed out of the solid colliders of Static and Kinematic
-// bodies (or of no body), a Kinematic body's first (so that a body a Kinematic one pushes into a wall stays out of the wall), and its
-// velocity into them is taken away; Dynamic bodies pass through each other, and effectors are not applied.
+// bodies (or of no body), a Kinematic body's first and in short steps, each followed by the walls' (so that a body a Kinematic one
+// pushes into a wall, in a corner too, stays on its side of the wall), and its velocity into them is taken away; Dynamic bodies pass
+// through each other, and effectors are not applied.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -847,9 +848,11 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Pushes the body's solid colliders out of the blockers they overlap, by the layer matrix; returns the normals
-        /// of the surfaces it was pushed from.</summary>
-        static List<Vector2> PushOut(Rigidbody2D body, List<Collider2D> own)
+        /// <summary>Pushes the body's solid colliders out of the blockers they overlap (of the walls only: the blockers of no
+        /// body or a Static one), by the layer matrix; returns the normals of the surfaces it was pushed from. A Kinematic
+        /// body's push goes in steps no longer than MaxStep, each followed by the push out of the walls, so that a body it
+        /// pushes into a wall, in a corner too, stays on its own side of the wall (left overlapping the Kinematic body).</summary>
+        static List<Vector2> PushOut(Rigidbody2D body, List<Collider2D> own, bool wallsOnly = false)
         {
             var normals = new List<Vector2>();
             for (int pass = 0; pass < 4; pass++)
@@ -862,13 +865,20 @@ namespace UnityEngine
                     Rect box = shape.Aabb;
                     foreach (var (blocker, blockerShape, blockerBox) in s_Blockers)
                     {
+                        bool kinematic = blocker.attachedRigidbody != null && blocker.attachedRigidbody.bodyType == RigidbodyType2D.Kinematic;
+                        if (wallsOnly && kinematic) continue;
                         if (!box.Overlaps(blockerBox) || blocker.m_Destroyed || !blocker.m_Live || blocker.isTrigger) continue;
                         if (GetIgnoreLayerCollision(c.gameObject.layer, blocker.gameObject.layer) || s_IgnoredPairs.Contains(Key(c, blocker))) continue;
                         Vector2 push = Geometry2D.Penetration(shape, blockerShape);
                         float depth = push.magnitude;
                         if (depth <= Slop) continue;
                         Vector2 normal = push / depth;
-                        body.position += normal * (depth - Slop);
+                        int steps = kinematic ? (int)Math.Ceiling((depth - Slop) / MaxStep) : 1;
+                        for (int i = 0; i < steps; i++)
+                        {
+                            body.position += normal * ((depth - Slop) / steps);
+                            if (kinematic) normals.AddRange(PushOut(body, own, wallsOnly: true));
+                        }
                         normals.Add(normal);
                         pushed = true;
                         shape = c.WorldShape();
