@@ -202,8 +202,8 @@ namespace Tests
             Assert.Equal(0f, apart, 2);
         }
 
-        /// <summary>The familiars' local avoidance keeps each clear of the others: spawned on one point, they part within a
-        /// second and close on a standing player side by side.</summary>
+        /// <summary>The familiars' local avoidance keeps each clear of the others: put on one point (as the spiral leaves
+        /// them), they part within a second and close on a standing player side by side.</summary>
         [Fact]
         public void DraculasFamiliarsCloseOnAStandingPlayerSideBySide()
         {
@@ -212,16 +212,21 @@ namespace Tests
             var familiars = ((DraculaFamiliarsBossOrchestrator)SkipToBoss("DraculaFamiliars")).ActiveEnemies().ToList();
             var player = CharacterController.Services.transform;
 
+            foreach (var familiar in familiars) familiar.transform.position = player.position + new Vector3(0f, 4f);
             TestGame.Run("wait 1");
             float nearest = float.PositiveInfinity;
+            var closest = new float[] { float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity };
             for (float t = 0f; t < 6f; t += Time.deltaTime)
             {
                 StandIn.Player.Frames(1);
                 for (int i = 0; i < 3; i++)
+                {
                     nearest = Mathf.Min(nearest, Vector2.Distance(familiars[i].transform.position, familiars[(i + 1) % 3].transform.position));
+                    closest[i] = Mathf.Min(closest[i], Vector2.Distance(familiars[i].transform.position, player.position));
+                }
             }
             Assert.True(nearest > 0.5f, $"two familiars {nearest} apart");
-            Assert.All(familiars, familiar => Assert.InRange(Vector2.Distance(familiar.transform.position, player.position), 0f, 3f));
+            Assert.All(closest, distance => Assert.InRange(distance, 0f, 2f));
         }
 
         [Fact]

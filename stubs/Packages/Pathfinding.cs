@@ -509,8 +509,8 @@ namespace Pathfinding.RVO
             return delta;
         }
 
-        /// <summary>The step from the position, its end moved out of the other agents it overlaps (apart along their agents'
-        /// order where two stand on one point), and the whole no longer than maxStep.</summary>
+        /// <summary>The step from the position, its end moved out of the other agents it overlaps (two that stand on one point
+        /// part in opposite ways, by their agents' order), and the whole no longer than maxStep.</summary>
         internal Vector2 Avoid(Vector2 position, Vector2 delta, float maxStep)
         {
             Vector2 next = position + delta;
@@ -518,10 +518,11 @@ namespace Pathfinding.RVO
             for (int i = 0; i < s_Agents.Count; i++)
             {
                 if (i == index) continue;
-                Vector2 away = next - (Vector2)s_Agents[i].transform.position;
+                Vector2 other = s_Agents[i].transform.position;
+                Vector2 away = (position - other).sqrMagnitude < 1e-8f ? Vector2.zero : next - other;
                 float gap = radius + s_Agents[i].radius, distance = away.magnitude;
                 if (distance >= gap) continue;
-                if (distance < 1e-4f) away = new Vector2(Mathf.Cos(index - i), Mathf.Sin(index - i));
+                if (distance < 1e-4f) away = new Vector2(Mathf.Cos(index + i), Mathf.Sin(index + i)) * (index < i ? 1f : -1f);
                 else away /= distance;
                 next += away * (gap - distance);
             }
