@@ -865,9 +865,9 @@ namespace UnityEngine
                     Rect box = shape.Aabb;
                     foreach (var (blocker, blockerShape, blockerBox) in s_Blockers)
                     {
+                        if (!box.Overlaps(blockerBox) || blocker.m_Destroyed || !blocker.m_Live || blocker.isTrigger) continue;
                         bool kinematic = blocker.attachedRigidbody != null && blocker.attachedRigidbody.bodyType == RigidbodyType2D.Kinematic;
                         if (wallsOnly && kinematic) continue;
-                        if (!box.Overlaps(blockerBox) || blocker.m_Destroyed || !blocker.m_Live || blocker.isTrigger) continue;
                         if (GetIgnoreLayerCollision(c.gameObject.layer, blocker.gameObject.layer) || s_IgnoredPairs.Contains(Key(c, blocker))) continue;
                         Vector2 push = Geometry2D.Penetration(shape, blockerShape);
                         float depth = push.magnitude;
