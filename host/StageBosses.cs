@@ -219,7 +219,7 @@ namespace Host
         static GameObject AreaIndicator(string name) => StandIn.Prefabs.Create(name, typeof(SpriteRenderer));
 
         /// <summary>A GameObject's "m_IsActive" curve: on from one time to the other of the clip.</summary>
-        static AnimationCurve Pulse(float on, float off) => new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(on, 1f), new Keyframe(off, 0f));
+        static AnimationCurve Pulse(float on, float off) => new AnimationCurve(new Keyframe(0f, 0f, 0f, float.PositiveInfinity), new Keyframe(on, 1f, float.PositiveInfinity, float.PositiveInfinity), new Keyframe(off, 0f, float.PositiveInfinity, 0f));
 
         /// <summary>A clip entered by a trigger (or played by name when trigger is null), back to the given state when it ends.</summary>
         static AnimatorStateDefinition Clip(string name, float length, string trigger, string next, params (string function, float time)[] events) =>
