@@ -1154,9 +1154,10 @@ namespace Host
         /// <summary>Skull Strike: skulls that arc onto the farthest enemies in front, then bounce on to the next one.</summary>
         static void SkullStrike()
         {
+            var weapon = Weapon<SkullStrikeWeapon>("SkullStrike", "Skull Strike");
             var skull = Lobbed<SkullStrikeProjectile>("Skull Strike Projectile");
             skull.Set("_targetIndicatorPrefab", Vfx("Skull Strike Target", 0.5f));
-            Weapon<SkullStrikeWeapon>("SkullStrike", "Skull Strike").Set("_skullStrikeProjectilePrefab", skull);
+            weapon.Set("_skullStrikeProjectilePrefab", skull);
         }
 
         /// <summary>A bat that follows the player at its origin point and spits bats at the closest enemy.</summary>

@@ -360,6 +360,23 @@ namespace Tests
             Assert.DoesNotContain(evolution, EvolutionManager.Services.FindPossibleEvolveCombinations());
         }
 
+        /// <summary>The weapons in the prefabs that a weapon's fields hold (its projectiles, which it instantiates).</summary>
+        static IEnumerable<Weapon> PartsHeld(Weapon weapon)
+        {
+            for (var type = weapon.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+            {
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    object value = field.GetValue(weapon);
+                    var held = value is Component component && component ? component.gameObject : value as GameObject;
+                    if (held != null)
+                    {
+                        foreach (var part in held.GetComponentsInChildren<Weapon>(true)) yield return part;
+                    }
+                }
+            }
+        }
+
         [Fact]
         public void EveryWeaponHasAPrefabWhosePartsReadItsDataAndEveryEvolutionLeadsToItsWeapon()
         {
@@ -369,6 +386,7 @@ namespace Tests
             {
                 Assert.NotNull(data.WeaponPrefab);
                 Assert.All(data.WeaponPrefab.GetComponentsInChildren<Weapon>(true), w => Assert.Same(data, w.Data));
+                Assert.All(data.WeaponPrefab.GetComponentsInChildren<Weapon>(true).SelectMany(PartsHeld), w => Assert.Same(data, w.Data));
                 Assert.Equal(data.IsEvolveWeapon, data.EvolutionData != null && data.EvolutionData.EvolvedWeapon == data);
             });
             Assert.Equal(23, EvolveDataContainer.AllData.Count);
