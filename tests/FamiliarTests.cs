@@ -35,7 +35,7 @@ namespace Tests
 
         /// <summary>A quiet room (the debug menu's own switches): no waves, no player weapon; then idle Baton Thugs where the test
         /// puts them (their centers at these points), as an idle room spawns them.</summary>
-        static Enemy[] QuietRoomWith(params Vector2[] centers)
+        internal static Enemy[] QuietRoomWith(params Vector2[] centers)
         {
             var enemies = EnemyManager.Services;
             enemies.ToggleSpawning(false);

@@ -100,6 +100,21 @@ namespace Tests
         }
 
         [Fact]
+        public void AnEnemyPooledWhileTouchingThePlayerHurtsThemAgainOnceItIsBack()
+        {
+            StartRun();
+            var gameplay = GameplayManager.Services;
+            var thug = FamiliarTests.QuietRoomWith(new Vector2(0f, 0.5f))[0];
+            Assert.True(WaitFor(() => gameplay.CurrentHP < 100f, 3f));
+            EnemyManager.Services.RemoveEnemy(thug, true);
+            EnemyManager.Services.ReturnToPool(thug);
+            TestGame.Run("wait 1");
+            float hp = gameplay.CurrentHP;
+            Assert.Same(thug, FamiliarTests.QuietRoomWith(new Vector2(0f, 0.5f))[0]);
+            Assert.True(WaitFor(() => gameplay.CurrentHP < hp, 3f));
+        }
+
+        [Fact]
         public void AWaveSpawnsAtItsHpRateUntilItsPoolIsSpentAndTheClearedRoomDrawsTheBugsToThePlayer()
         {
             StartRun();

@@ -360,6 +360,7 @@ public class Enemy : MonoBehaviour, IDamageable
         {
             EnvironmentCollider2D.enabled = true;
         }
+        TakeDamageAdditionalPercent = 0f;
         if (_data.IsBoss)
         {
             var nightmareData = CurrentRunNightmareModeData.Get();
@@ -374,6 +375,7 @@ public class Enemy : MonoBehaviour, IDamageable
 
         _invincibilityCounter = 0;
         _canRun = true;
+        _isImmobilized = false;
 
         IsIdle = false;
 
@@ -451,6 +453,8 @@ public class Enemy : MonoBehaviour, IDamageable
         UnapplyAllStatuses();
         
         StopAllCoroutines();
+        contactRoutine = null;
+        hurtAnimRoutine = null;
     }
 
     private void UpdatePlayerPosition()
@@ -655,6 +659,11 @@ public class Enemy : MonoBehaviour, IDamageable
                 return;
             }
             
+            if (_path == null || _currentPathWaypoint >= _path.vectorPath.Count)
+            {
+                return;
+            }
+            
             oneDirection = (Vector2)(_path.vectorPath[_currentPathWaypoint] - transform.position);
             if (oneDirection.magnitude < 0.3f)
             {
@@ -789,9 +798,9 @@ public class Enemy : MonoBehaviour, IDamageable
     // Turn around when running into an environment tileset
     private void HandleCollisionTurn()
     {
-        Rigidbody2D.velocity = transform.forward * finalSpeed;
+        Rigidbody2D.velocity = transform.right * finalSpeed;
 
-        var raycastForHit = Physics2D.Raycast(transform.position, transform.forward, _turnAroundDistance);
+        var raycastForHit = Physics2D.Raycast(transform.position, transform.right, _turnAroundDistance);
         if (raycastForHit.collider != null)
         {
             transform.Rotate(0, 180, 0);
