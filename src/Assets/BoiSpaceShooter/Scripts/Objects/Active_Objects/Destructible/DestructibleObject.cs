@@ -49,6 +49,7 @@ public class DestructibleObject : MonoBehaviour, IDamageable
 	#region Run-time Attributes
 
 	private float _currentHp = 0f;
+	private bool _isDead = false;
 
 	#endregion Run-time Attributes
 
@@ -124,8 +125,9 @@ public class DestructibleObject : MonoBehaviour, IDamageable
 		{
 			_tertiaryState?.Invoke();
 		}
-		if (_currentHp <= 0)
+		if (_currentHp <= 0 && _isDead == false)
 		{
+			_isDead = true;
 			DestroySelf();
 		}
 		return value;
