@@ -93,7 +93,7 @@ namespace CalveDex.Managers
             {
                 if (enemy.IsRifleButting || enemy.IsFiringRifle) continue;
 
-                Vector2 diff = enemy.CenterPosition - playerPos;
+                Vector2 diff = playerPos - enemy.CenterPosition;
                 Vector2 direction = diff.normalized;
                 float dist = diff.magnitude;
                 if (dist >= closestDistSq) 
