@@ -30,10 +30,10 @@ namespace CalveDex.FlowChart
         {
             if (_statusRoutine != null)
             {
-                _owner.StopCoroutine(Co_AbeAttackSpeedAffliciton());
+                _owner.StopCoroutine(_statusRoutine);
             }
 
-            _owner.StartCoroutine(Co_AbeAttackSpeedAffliciton());
+            _statusRoutine = _owner.StartCoroutine(Co_AbeAttackSpeedAffliciton());
         }
 
         public override void Reset()
