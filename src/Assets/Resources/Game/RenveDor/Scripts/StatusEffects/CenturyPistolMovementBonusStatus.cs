@@ -37,7 +37,7 @@ namespace CalveDex.FlowChart
         {
             if (_statusRoutine != null)
             {
-                _owner.StopCoroutine(Co_DuelingPistolMovementBonusStatus());
+                _owner.StopCoroutine(_statusRoutine);
             }
 
             _statusRoutine = _owner.StartCoroutine(Co_DuelingPistolMovementBonusStatus());
