@@ -40,7 +40,11 @@ namespace CalveDex.FlowChart
         {
             if (_statusRoutine != null)
             {
-                _owner.StopCoroutine(Co_EggheadStatus());
+                _owner.StopCoroutine(_statusRoutine);
+                if (_icon != null)
+                {
+                    Object.Destroy(_icon.gameObject);
+                }
             }
 
             _statusRoutine = _owner.StartCoroutine(Co_EggheadStatus());
