@@ -43,14 +43,18 @@ namespace CalveDex.FlowChart
                 fireflyEffect.Stop();
 
                 var mainModule = fireflyEffect.main;
-                mainModule.duration = mainModule.simulationSpeed * (_powerUpData.Duration + GameplayManager.Services.PowerUpDurationAddition);
+                mainModule.duration = mainModule.simulationSpeed * ((_powerUpData != null ? _powerUpData.Duration : Duration) + GameplayManager.Services.PowerUpDurationAddition);
 
                 fireflyEffect.Play();
             } 
 
             if (_statusRoutine != null)
             {
-                _owner.StopCoroutine(Co_FireflyStatus());
+                _owner.StopCoroutine(_statusRoutine);
+                if (_icon != null)
+                {
+                    Object.Destroy(_icon.gameObject);
+                }
             }
 
             _statusRoutine = _owner.StartCoroutine(Co_FireflyStatus());
