@@ -86,7 +86,7 @@ public class ClipBoardInfoPauseMenu : MonoBehaviour
         float maxhealth = MathHelper.RoundToDecimals(stats.MaxHealth, 1);
 
         chcPortrait.sprite = GameplayManager.Services._currentCostume.inGameIcon;
-        nameField.SetText(GameplayManager.CurrentCharacterData.CharacterName);
+        nameField.SetText(charData.CharacterName);
         specialEffectsTxt.SetText(charData.CharacterPassive.GetPassiveDescription());
         powerValue.SetText($"{power}%");
         attackSpeedValue.SetText($"{aps}%");
