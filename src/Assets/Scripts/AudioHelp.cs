@@ -1,6 +1,8 @@
 using DG.Tweening;
 using CalveDex.Managers;
+#if UNITY_EDITOR
 using UnityEditor;
+#endif
 using UnityEngine;
 using UnityEngine.Serialization;
 
