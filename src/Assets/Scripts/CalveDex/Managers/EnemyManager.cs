@@ -839,6 +839,7 @@ namespace CalveDex.Managers
                 if (!debugKill && !_calledRoomClear)
                 {
                     GameplayManager.Services.OnRoomClear();
+                    _calledRoomClear = true;
                 }
             }
         }
