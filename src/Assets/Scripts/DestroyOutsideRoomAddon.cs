@@ -39,7 +39,7 @@ public class DestroyOutsideRoomAddon : MonoBehaviour
     private Bounds GetBounds()
     {
         var size = new Vector3(_rect.width, _rect.height);
-        size.Scale(size);
+        size.Scale(transform.lossyScale);
         return new Bounds(transform.position, size);
     }
 
