@@ -269,6 +269,18 @@ namespace Tests
         }
 
         [Fact]
+        public void ChrisMarcosRunsAQuarterFasterBelowHalfHisHp()
+        {
+            StartStage(1);
+            GameplayManager.Services.IncrementInvincibilityCounter();
+            var boss = SkipToBoss("ChrisMarcos");
+            float speed = boss.finalSpeed;
+            boss.HP = boss.InitialHP * 0.49f;
+            TestGame.Run("frames 2");
+            Assert.Equal(speed * 1.25f, boss.finalSpeed, 3);
+        }
+
+        [Fact]
         public void EllaLobosBodyguardsHalveHerDamageAndFallingSendThemRunningThenRapidFiringUntilNoneLeft()
         {
             StartStage(1);

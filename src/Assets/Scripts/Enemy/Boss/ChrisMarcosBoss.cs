@@ -102,7 +102,7 @@ public class ChrisMarcosBoss : Enemy, IHaveBgmMusic
         if (!_secondPhase && HP < _secondPhaseHPThreshold)
         {
             _secondPhase = true;
-            finalSpeed *= (1 + _secondPhaseMoveSpeedIncrease * 0.1f);
+            finalSpeed *= (1 + _secondPhaseMoveSpeedIncrease * 0.01f);
             _fireRate *= (_initialFireRate / (_secondPhaseFireRate * 0.1f));
             EnemyManager.Services.OverrideEnemyWaveData(_enemyWaveSecondPhase);
         }
