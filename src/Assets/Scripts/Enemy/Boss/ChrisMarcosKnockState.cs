@@ -6,6 +6,7 @@ using UnityEngine;
 public class ChrisMarcosKnockState : IBossState
 {
     private readonly ChrisMarcosBoss _chrisMarcosBoss;
+    private float _stunWindowEndTime;
 
     public ChrisMarcosKnockState(ChrisMarcosBoss chrisMarcosBoss)
     {
@@ -39,6 +40,7 @@ public class ChrisMarcosKnockState : IBossState
 
     private IEnumerator Co_StunPlayerIfCollideWithAny()
     {
+        _stunWindowEndTime = Time.time + 0.5f;
         CharacterController.Services.CollidedWithOther += OnPlayerCollidedWithOther;
 
         yield return new WaitForSeconds(0.5f);
@@ -48,6 +50,13 @@ public class ChrisMarcosKnockState : IBossState
 
     private void OnPlayerCollidedWithOther(Collision2D collision)
     {
+        // Stop listening once the stun window has ended or the boss is gone
+        if (_chrisMarcosBoss == null || !_chrisMarcosBoss.isActiveAndEnabled || Time.time > _stunWindowEndTime)
+        {
+            CharacterController.Services.CollidedWithOther -= OnPlayerCollidedWithOther;
+            return;
+        }
+
         // Ignore if collided with boss
         if (collision.gameObject.GetComponentInParent<ChrisMarcosBoss>() != null)
         {
