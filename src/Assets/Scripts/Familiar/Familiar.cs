@@ -131,7 +131,7 @@ namespace CalveDex.Pawns
                 ? 0f
                 : armor / (armor + 120f);
 
-            float damage = Mathf.Max(value - damageReduction, 1f);
+            float damage = Mathf.Max(value * (1f - damageReduction), 1f);
 
             Hp -= damage;
             if (Hp <= 0f)
