@@ -39,6 +39,9 @@ namespace CalveDex.Pawns
         private static readonly int ANIMATOR_LAST_DIRECTION_Y = Animator.StringToHash("lastDirectionY");
         private static readonly int ANIMATOR_TAKE_DAMAGE = Animator.StringToHash("takeDamage");
         private static readonly int ANIMATOR_DEAD = Animator.StringToHash("dead");
+
+        private Coroutine _damageFlashCoroutine;
+        private Color _damageFlashOriginalColor;
         
         private void OnEnable()
         {
@@ -50,7 +53,7 @@ namespace CalveDex.Pawns
         {
             var currentSpeed = _familiarMovement.CurrentSpeed;
 
-            var velocity = _familiarMovement.CurrentVelocity / currentSpeed;
+            var velocity = _familiarMovement.CurrentVelocity / (currentSpeed > 0f ? currentSpeed : 1f);
 
             _animator.SetFloat(ANIMATOR_INPUT_MAGNITUDE, currentSpeed);
             _animator.SetFloat(ANIMATOR_INPUT_X, velocity.x);
@@ -73,12 +76,17 @@ namespace CalveDex.Pawns
         private void OnDamageTakenNoDeath()
         {
             _animator.SetTrigger(ANIMATOR_TAKE_DAMAGE);
-            StartCoroutine(Co_OnDamageTakenOnDeath());
+            if (_damageFlashCoroutine != null)
+            {
+                StopCoroutine(_damageFlashCoroutine);
+                _spriteRenderer.color = _damageFlashOriginalColor;
+            }
+            _damageFlashCoroutine = StartCoroutine(Co_OnDamageTakenOnDeath());
         }
 
         private IEnumerator Co_OnDamageTakenOnDeath()
         {
-            var originalColor = _spriteRenderer.color;
+            _damageFlashOriginalColor = _spriteRenderer.color;
 
             for (float elapsedTime = 0f; elapsedTime < _takeDamageWhiteFlashDuration; elapsedTime += Time.deltaTime)
             {
@@ -91,7 +99,8 @@ namespace CalveDex.Pawns
                 yield return null;
             }
 
-            _spriteRenderer.color = originalColor;
+            _spriteRenderer.color = _damageFlashOriginalColor;
+            _damageFlashCoroutine = null;
         }
 
         private void OnDeath()
