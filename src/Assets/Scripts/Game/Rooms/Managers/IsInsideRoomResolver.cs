@@ -70,7 +70,7 @@ public class IsInsideRoomResolver : MonoBehaviour
   private Bounds GetBounds()
   {
     Vector3 size = new(BoundingBox.width, BoundingBox.height);
-    size.Scale(size);
+    size.Scale(transform.lossyScale);
 
     return new Bounds(transform.position, size);
   }
