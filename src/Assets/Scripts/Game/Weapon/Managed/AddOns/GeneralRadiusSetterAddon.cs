@@ -20,7 +20,7 @@ public class GeneralRadiusSetterAddon : MonoBehaviour, IHaveRadius
 
     private void Start()
     {
-        _circleCollider2D.radius = RadiusOriginal;
+        _circleCollider2D.radius = Radius;
     }
 
     #region Inspector Helper Functions
