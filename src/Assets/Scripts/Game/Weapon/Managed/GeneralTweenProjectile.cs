@@ -117,6 +117,12 @@ public class GeneralTweenProjectile : MonoBehaviour, IDamageableHandler
                 enemy.CenterPosition,
                 Quaternion.identity);
 
+            GeneralDamageDealer followDamageDealer = generalProjectile.GetComponent<GeneralDamageDealer>();
+            if (followDamageDealer != null)
+            {
+                followDamageDealer.Familiar = _familiar;
+            }
+
             generalProjectile.Initialize(enemy, _managedObjectManager);
         }
 
