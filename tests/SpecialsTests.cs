@@ -167,6 +167,19 @@ namespace Tests
         }
 
         [Fact]
+        public void AFirePowerBulletDealsTheSameDamageToEachEnemyItPassesThrough()
+        {
+            StartRun(PlayableCharacter.REBECCAQ);
+            var firePower = (FirePower)SpecialAttackManager.Services.currentSpecialAttack;
+            var thugs = FamiliarTests.QuietRoomWith(new Vector2(2f, 0f), new Vector2(3f, 0f), new Vector2(4f, 0f));
+            var bullet = Object.Instantiate(firePower.machineGunPrefab.GetComponent<MachineGun>().bulletPrefab, new Vector3(1f, 0f, 0f), Quaternion.identity);
+            bullet.GetComponent<MachineGunBullet>().InIt(firePower, -100f, 1f, 1f, 0f);
+            TestGame.Run("wait 0.6");
+            Assert.True(thugs[0].HP < thugs[0].Data.HP);
+            Assert.All(thugs, thug => Assert.Equal(thugs[0].HP, thug.HP, 3));
+        }
+
+        [Fact]
         public void TheGaugeFillsFromKillsAndDecaysAfterItsDelay()
         {
             StartRun();

@@ -44,7 +44,7 @@ public class MachineGunBullet : MonoBehaviour
             {
                 knockBackBonus = 1;
             }
-            knockBackForce = knockBackForce * knockBackBonus;
+            float finalKnockBackForce = knockBackForce * knockBackBonus;
 
             if (finalCritRate > Random.Range(0f, 100f))
             {
@@ -54,16 +54,16 @@ public class MachineGunBullet : MonoBehaviour
             {
                 damageModifier = 1;
             }
-            damage = damage * 3;
+            float tripledDamage = damage * 3;
 
-            float finalDamage = damage * damageModifier;
+            float finalDamage = tripledDamage * damageModifier;
 
             var enemyTransform = enemy.transform;
             var damageEnemyInfo = new DamageEnemyInfo(enemy, finalDamage, enemyTransform.position,
                                                                             enemyTransform.rotation, false, null, specialAttack, null);
             enemy.TakeDamage(finalDamage, damageEnemyInfo);
             var impactVFX = Instantiate(impactVfx, enemy.transform);
-            Vector2 knockBackForceSize = ((Vector2)(enemy.CenterPosition - CharacterController.Services.transform.position)).normalized * knockBackForce;
+            Vector2 knockBackForceSize = ((Vector2)(enemy.CenterPosition - CharacterController.Services.transform.position)).normalized * finalKnockBackForce;
             enemy.Knockback(knockBackForceSize, 1);
 
             Destroy(impactVFX, 0.3f);
