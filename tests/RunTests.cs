@@ -45,6 +45,9 @@ namespace Tests
             gameplay.DecrementInvincibilityCounter();
             Assert.Equal(30f, player.TakeDamage(null, 30f), 3);
             Assert.Contains("[bar HP = 40%]", TestGame.Run("wait 1", "screen"));
+
+            gameplay.GetStatModifierData(CharacterDataType.StatModifierTalent).Armor += 120f;
+            Assert.Equal(15f, player.TakeDamage(null, 30f), 3);
         }
 
         [Fact]

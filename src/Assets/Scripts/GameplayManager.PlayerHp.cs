@@ -37,7 +37,7 @@ namespace CalveDex.Managers
 
             float armor = PlayerArmor;
             float damageReduction = ignoreArmor ? 0f : armor / (armor + 120f);
-            float damage = Mathf.Max(value - damageReduction, 1f);
+            float damage = Mathf.Max(value * (1f - damageReduction), 1f);
 
             _hp -= damage;
             hasBeenDamagedThisRoom = true;
