@@ -8,12 +8,12 @@ namespace Tests
     /// <summary>Setting up a run from the title: character and costume, stage, nightmare mode, partners, and the stage that starts.</summary>
     public class RunSetupTests
     {
-        /// <summary>A player who bought Rebecca and her costume and the Riverboat stage, finished a stage with Rebecca, and
+        /// <summary>A player who bought Rebecca and her costume, the Riverboat stage and Endless, finished a stage with Rebecca, and
         /// unlocked nightmare mode and the partners.</summary>
         const string Save = @"{
             ""characterUnlocked"": { ""REBECCAQ"": true },
             ""unlockCostume"": { ""SPECIALAGENTREBECCA"": true },
-            ""levelsUnlocked"": { ""LEVEL8"": true },
+            ""levelsUnlocked"": { ""LEVEL8"": true, ""ENDLESS"": true },
             ""characterBeatLevel"": { ""REBECCAQ"": { ""LEVEL1"": 1 } },
             ""isNightmareModeUnlocked"": true,
             ""isPartnerSystemUnlocked"": true }";
@@ -63,7 +63,8 @@ namespace Tests
         public void NightmareSettingsAndThePartnerChosenApplyToTheRun()
         {
             ToCharacterSelect();
-            TestGame.Run("press Submit", "press OpenNightmareMode", "press Submit");
+            TestGame.Run("press Submit", "move -1 0", "move 0 0", "press Cancel", "press Submit");
+            TestGame.Run("press OpenNightmareMode", "press Submit");
             for (int i = 0; i < 4; i++) TestGame.Run("move 0 -1", "move 0 0");
             TestGame.Run("move 1 0", "move 0 0", "press Cancel");
             var nightmare = CurrentRunNightmareModeData.Get();

@@ -28,6 +28,8 @@ public class LevelSelectScreen : MonoBehaviour
     {
         _currentLevelIndex = 0;
         _isLoadingScene = false;
+        _nightmareModeButton.gameObject.SetActive(true);
+        _partnerSystemButton.gameObject.SetActive(true);
         leftArrow.onClick.AddListener(() => NavigateLevel(-1));
         rightArrow.onClick.AddListener(() => NavigateLevel(1));
         levelAnim.SetInteger("levelSelected", 0);
