@@ -212,7 +212,7 @@ public class TutorialScreen : MonoBehaviour
 
     public void SetGamepadDefaultSelected()
     {
-        if (InputManager.Instance.UsingController == true)
+        if (InputManager.Instance.UsingController == true && _index >= 0 && _index < tutorialItemList.Count)
         {
             InputManager.Instance.SetEventsystemCurrent(tutorialItemList[_index].gameObject);
         }
