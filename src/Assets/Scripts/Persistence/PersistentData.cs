@@ -43,7 +43,7 @@ public class PersistentSettingsData
 
         //Resolution
         this.screenWidth = PlayerPrefs.GetInt("renfieldWidth", this.screenWidth);
-        this.screenHeight = PlayerPrefs.GetInt("renfieldWidth", this.screenHeight);
+        this.screenHeight = PlayerPrefs.GetInt("renfieldHeight", this.screenHeight);
         this.screenRefreshRate = PlayerPrefs.GetInt("renfieldRefresh", this.screenRefreshRate);
 
 
