@@ -19,7 +19,6 @@ internal class StarCrusherProjectile : MonoBehaviour
     [SerializeField]
     private float _startDelayDuration = 1f;
 
-    [Min(0f)]
     [SerializeField]
     private Vector2 _moveDisplacement = new Vector2(-8f, 0f);
 
