@@ -48,7 +48,11 @@ public class GrasshopperStatus : Status
     {
         if (_statusRoutine != null)
         {
-            _owner.StopCoroutine(Co_GrasshopperStatus());
+            _owner.StopCoroutine(_statusRoutine);
+            if (_icon != null)
+            {
+                Object.Destroy(_icon.gameObject);
+            }
         }
 
         _statusRoutine = _owner.StartCoroutine(Co_GrasshopperStatus());
