@@ -57,6 +57,10 @@ public class HellMarkedStatus : Status
         if (_statusRoutine != null)
         {
             _owner.StopCoroutine(_statusRoutine);
+            if (_isActive)
+            {
+                _enemy.TakeDamageAdditionalPercent -= _bonusDamageMultiplier;
+            }
         }
 
         _statusRoutine = null;
