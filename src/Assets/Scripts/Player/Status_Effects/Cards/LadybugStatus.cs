@@ -33,7 +33,12 @@ public class LadybugStatus : Status
     {
         if (_statusRoutine != null)
         {
-            _owner.StopCoroutine(Co_LadybugStatus());
+            _owner.StopCoroutine(_statusRoutine);
+
+            if (_icon != null)
+            {
+                Object.Destroy(_icon.gameObject);
+            }
         }
 
         _statusRoutine = _owner.StartCoroutine(Co_LadybugStatus());
