@@ -9,6 +9,7 @@ public class MistFormStatus : Status
     private float _cooldownDuration;
     private float _percent;
     private float _cdPercent;
+    private bool _buffApplied;
 
     private readonly float _powerBoost = 1.5f;
     private readonly float _attackSpeedBoost = 0.20f;
@@ -36,7 +37,7 @@ public class MistFormStatus : Status
     // Depends on its implementation
     public override void Start()
     {
-        if (_statusRoutine != null)
+        if (_statusRoutine != null && !_isActive)
         {
             _owner.StopCoroutine(_statusRoutine);
         }
@@ -75,7 +76,7 @@ public class MistFormStatus : Status
             _statusRoutine = null;
         }
 
-        if (GameplayManager.Services.IsInvincible)
+        if (_buffApplied)
         {
             CharacterAnimationController.Services.TurnTransparencyOff();
             GameplayManager.Services.DecrementInvincibilityCounter();
@@ -138,6 +139,7 @@ public class MistFormStatus : Status
 
         sharedCharacterData.Power += _powerBoost;
         sharedCharacterData.AttackSpeed += _attackSpeedBoost;
+        _buffApplied = true;
     }
 
     private void DebuffPlayer()
@@ -146,5 +148,6 @@ public class MistFormStatus : Status
 
         sharedCharacterData.Power -= _powerBoost;
         sharedCharacterData.AttackSpeed -= _attackSpeedBoost;
+        _buffApplied = false;
     }
 }
