@@ -74,7 +74,7 @@ public class RavenFlyStatus : Status
 
     public override void End()
     {
-        if (!_isActive || !_isFlying)
+        if (!_isActive)
         {
             return;
         }
@@ -85,6 +85,12 @@ public class RavenFlyStatus : Status
         }
 
         _statusRoutine = null;
+
+        if (!_isFlying)
+        {
+            _isActive = false;
+            return;
+        }
 
         if (!_enemy._isDead)
         {
