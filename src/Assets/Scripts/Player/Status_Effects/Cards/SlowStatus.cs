@@ -16,7 +16,7 @@ public class SlowStatus : Status
     {
         if (_statusRoutine != null)
         {
-            _owner.StopCoroutine(Co_SlowStatus());
+            _owner.StopCoroutine(_statusRoutine);
         }
 
         _statusRoutine = _owner.StartCoroutine(Co_SlowStatus());
