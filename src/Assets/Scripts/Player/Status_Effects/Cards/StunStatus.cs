@@ -39,7 +39,19 @@ public class StunStatus : Status
 
         if (_statusRoutine != null)
         {
-            _owner.StopCoroutine(Co_StunStatus());
+            _owner.StopCoroutine(_statusRoutine);
+
+            if (_stunVfx != null)
+            {
+                if (_isPlayer)
+                {
+                    DeactivatePlayerEffect();
+                }
+                else
+                {
+                    DeactivateEnemyEffect();
+                }
+            }
         }
 
         _statusRoutine = _owner.StartCoroutine(Co_StunStatus());
@@ -99,6 +111,7 @@ public class StunStatus : Status
         if (_stunVfx != null)
         {
             Object.Destroy(_stunVfx.gameObject);
+            _stunVfx = null;
         }
     }
 
@@ -115,6 +128,7 @@ public class StunStatus : Status
         if (_stunVfx != null)
         {
             Object.Destroy(_stunVfx.gameObject);
+            _stunVfx = null;
         }
     }
 }
