@@ -28,7 +28,12 @@ public class TeddyLoboDashPunchStatus : Status
 
         if (_statusRoutine != null)
         {
-            _owner.StopCoroutine(Co_StunStatus());
+            _owner.StopCoroutine(_statusRoutine);
+
+            if (_stunVfx != null)
+            {
+                DeactivatePlayerEffect();
+            }
         }
 
         _statusRoutine = _owner.StartCoroutine(Co_StunStatus());
@@ -74,6 +79,7 @@ public class TeddyLoboDashPunchStatus : Status
         if (_stunVfx != null)
         {
             Object.Destroy(_stunVfx.gameObject);
+            _stunVfx = null;
         }
     }
 }
