@@ -61,7 +61,7 @@ public class RareBugData : ScriptableObject, IShopItemUnlockable
     public int CurrentLevel => CalveDex.Managers.GameplayManager.GetPlayerPersistenceStats().characterRarebugCurrentLevel.TryGetValue(CharacterID, out var level) ? level : 0;
     public bool IsDisplayAsUnlockedEvenWhenNotBought => false;
     public bool CanReceiveRareBugs => CurrentLevel < LevelLimit;
-    public int LevelLimit => (int) (PowerBugBonusCapped/0.05f + ArmorBugBonusCapped/2.0f + CooldownBugBonusCapped/0.005f + CritDamageBugBonusCapped/0.05f + CritRateBugBonusCapped/0.01f + MaxHealthBugBonusCapped/5.0f + RangeBugBonusCapped/0.005f + MovementSpeedBugBonusCapped / 0.025f);
+    public int LevelLimit => (int) (PowerBugBonusCapped/0.05f + ArmorBugBonusCapped/2.0f + CooldownBugBonusCapped/0.005f + CritDamageBugBonusCapped/0.05f + CritRateBugBonusCapped/0.01f + MaxHealthBugBonusCapped/5.0f + RangeBugBonusCapped/0.005f + RadiusBugBonusCapped/0.005f + MovementSpeedBugBonusCapped / 0.025f);
     public float ArmorBugBonusCapped { get; private set; } = 100.0f;
     public float CooldownBugBonusCapped { get; private set; } = 0.25f;
     public float CritRateBugBonusCapped { get; private set; } = 0.5f;
