@@ -6,7 +6,9 @@ using CalveDex.Managers;
 using CalveDex.Utilities;
 using CalveDex.Weapons;
 using TMPro;
+#if UNITY_EDITOR
 using UnityEditor;
+#endif
 using UnityEngine.EventSystems;
 using UnityEngine;
 using UnityEngine.InputSystem;
