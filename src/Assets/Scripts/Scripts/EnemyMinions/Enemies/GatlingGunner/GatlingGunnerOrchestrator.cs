@@ -33,7 +33,7 @@ public class GatlingGunnerOrchestrator : MonoBehaviour
         _gatlingGunnerDatas = _gatlingGunnerDataAssets
             .Select(d => d.LoadAssetAsync())
             .ToList()
-            .Select(op => op.Result)
+            .Select(op => op.WaitForCompletion())
             .ToHashSet();
     }
 
