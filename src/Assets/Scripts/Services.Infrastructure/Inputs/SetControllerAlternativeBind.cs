@@ -35,6 +35,7 @@ public class SetControllerAlternativeBind : MonoBehaviour
     {
         void Rebind((InputAction action, int index) toOverride, InputAction overrider)
         {            
+            if (overrider.controls.Count == 0) return;
             int trueIndex = index < overrider.controls.Count ? index : overrider.controls.Count - 1;
             toOverride.action.ApplyBindingOverride(toOverride.index, overrider.controls[trueIndex].path);
         }
