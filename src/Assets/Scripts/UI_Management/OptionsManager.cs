@@ -182,7 +182,7 @@ public class OptionsManager : MonoBehaviour
         for (var i = 0; i < resolutions.Count; i++)
         {
             var res = resolutions[i];
-            if (IsCurrentResolutionEqualTo(res))
+            if (res.width == currentOptions.resWidth && res.height == currentOptions.resHeight)
             {
                 frameRates.Add(res.refreshRate);
             }
@@ -190,7 +190,7 @@ public class OptionsManager : MonoBehaviour
 
         for (int i = 0; i < frameRates.Count; i++)
         {
-            int currentRefreshRate = Screen.currentResolution.refreshRate;
+            int currentRefreshRate = currentOptions.resRefreshRate;
             if (frameRates[i] != currentRefreshRate) continue;
             if (!isSettingLoadFromSave || reinitialize)
             {
