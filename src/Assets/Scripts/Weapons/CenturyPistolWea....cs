@@ -72,7 +72,7 @@ namespace CalveDex.Weapons
 
 			for(int i = 0; i < _projectileCount; i++)
 			{
-				float angle = currZ;
+				float angle = currZ + 360f / _projectileCount * i;
 
 				// Calculate angle.
 
