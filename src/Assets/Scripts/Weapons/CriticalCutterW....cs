@@ -76,7 +76,7 @@ namespace CalveDex.Weapons
 			float deltaPulse = TAU * 0.5f * Time.deltaTime;
 
 			_timeElapsedInCurrentPulse += deltaPulse;
-			_timeElapsedInCurrentRevolution += deltaDistance;
+			_timeElapsedInCurrentRevolution += Time.deltaTime;
 
 			if (_timeElapsedInCurrentRevolution >= totalRevolutionTime)
 			{
