@@ -43,7 +43,7 @@ namespace CalveDex.Weapons
                     zOffset
                     );
 
-            if (screenEdgePosition.Equals(trackedPosition))
+            if (((Vector2)screenEdgePosition).Equals((Vector2)trackedPosition))
             {
                 transform.position = screenEdgePosition;
                 pointer.gameObject.SetActive(false);
