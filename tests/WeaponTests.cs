@@ -267,6 +267,24 @@ namespace Tests
         }
 
         [Fact]
+        public void SlashNHowlTakenAwayMidDashLeavesThePlayerMortalAndDashesAgainWhenGivenBack()
+        {
+            StartRun();
+            Spawn(new Vector3(3f, 0f, 0f));
+            WeaponManager.Services.RemoveAllEquippedWeapons();
+            RaiseTo("Slash N' Howl", 1);
+            var gameplay = GameplayManager.Services;
+            for (int i = 0; i < 300 && !gameplay.IsInvincible; i++) TestGame.Run("frames 1");
+            var weapon = WeaponManager.Services.DisableRandomActiveWeapon();
+            TestGame.Run("wait 1");
+            Assert.False(gameplay.IsInvincible);
+
+            WeaponManager.Services.EnableWeapon(weapon);
+            for (int i = 0; i < 300 && !gameplay.IsInvincible; i++) TestGame.Run("frames 1");
+            Assert.True(gameplay.IsInvincible);
+        }
+
+        [Fact]
         public void AHitPushesTheEnemyAwayFromThePlayer()
         {
             StartRun();

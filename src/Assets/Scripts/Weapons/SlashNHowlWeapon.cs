@@ -25,6 +25,7 @@ namespace CalveDex.Weapons
         private bool _isDashAttacking;
         private bool _isDoubleCast;
         private bool _doubleCastActive;
+        private int _pendingInvincibility;
 
         private void Awake()
         {
@@ -89,6 +90,9 @@ namespace CalveDex.Weapons
         private IEnumerator Co_StopInvulnerabilityAfterDelay(float duration)
         {
             yield return new WaitForSeconds(duration);
+            if (_pendingInvincibility <= 0)
+                yield break;
+            _pendingInvincibility--;
             if (GameplayManager.Services != null)
                 GameplayManager.Services.DecrementInvincibilityCounter();
         }
@@ -101,6 +105,7 @@ namespace CalveDex.Weapons
             _dashDamageDealingCollider.enabled = true;
             CharacterController.Services.EnableOverrideMovement(direction, false);
             GameplayManager.Services.IncrementInvincibilityCounter();
+            _pendingInvincibility++;
             _onDashAttack?.Invoke();
         }
 
@@ -144,10 +149,29 @@ namespace CalveDex.Weapons
             }
         }
 
+        private void ReleasePendingInvincibility()
+        {
+            while (_pendingInvincibility > 0)
+            {
+                _pendingInvincibility--;
+                if (GameplayManager.Services != null)
+                    GameplayManager.Services.DecrementInvincibilityCounter();
+            }
+        }
+
+        private void OnDisable()
+        {
+            if (_isDashAttacking)
+                StopDashAttack();
+            _isAttacking = false;
+            ReleasePendingInvincibility();
+        }
+
         private void OnDestroy()
         {
             if (_isDashAttacking)
                 StopDashAttack();
+            ReleasePendingInvincibility();
         }
 
         private void OnValidate()
