@@ -20,6 +20,7 @@ namespace CalveDex.Weapons
         [SerializeField, FormerlySerializedAs("_onAttack"), Header("Events")] private UnityEvent _onStart;
 
         private readonly List<WingedPlunderObject> _activeBats = new();
+        private readonly HashSet<WingedPlunderObject> _goldTargetingBats = new();
         private bool _isDoubleCastQueued;
         private bool _isDoubleCastActive;
         private float _projectileSpeedTimer;
@@ -103,7 +104,10 @@ namespace CalveDex.Weapons
 
                 if (FoundLoot() || FoundArtifact())
                 {
-                    StartCoroutine(_activeBats[i].TargetGold(goldPosition));
+                    if (_goldTargetingBats.Add(_activeBats[i]))
+                    {
+                        StartCoroutine(RunTargetGold(_activeBats[i], goldPosition));
+                    }
                 }
                 else if (CanChaseAttack(_activeBats[i]) && !_activeBats[i].isChasing)
                 {
@@ -222,6 +226,19 @@ namespace CalveDex.Weapons
             }
 
             _activeBats.RemoveAll(wingedPlunder => !wingedPlunder.IsActive);
+        }
+
+        private IEnumerator RunTargetGold(WingedPlunderObject bat, Vector3 position)
+        {
+            yield return bat.TargetGold(position);
+            while (bat != null && bat.carryingGoldBacktoPlayer)
+                yield return null;
+            _goldTargetingBats.Remove(bat);
+        }
+
+        private void OnDisable()
+        {
+            _goldTargetingBats.Clear();
         }
 
         private IEnumerator SpawnBonusBat()
