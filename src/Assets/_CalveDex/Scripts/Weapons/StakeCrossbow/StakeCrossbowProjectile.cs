@@ -124,8 +124,8 @@ namespace CalveDex.Weapons
             yield return tweenToLand.WaitForCompletion();
 
             var damageables = DamageableHelper.FindAllDamageablesInCircle(targetPosition, cachedRadiusSecondary)
-                .OrderBy(_ => UnityEngine.Random.value)
-                .ThenBy(d => d is not Enemy)
+                .OrderBy(d => d is not Enemy)
+                .ThenBy(_ => UnityEngine.Random.value)
                 .ToList();
 
             for (int i = 0; i < damageables.Count && i < cachedPierce; i++)
