@@ -33,6 +33,7 @@ public class EnemyWeapon : MonoBehaviour
     private void OnEnable()
     {
         _hitPlayer = false;
+        _dealDamageRoutine = null;
         _owner = transform.parent;
     }
 
