@@ -43,7 +43,7 @@ namespace CalveDex.Weapons
         {
             return _descriptionType switch
             {
-                DescriptionType.Default => $"= {evolutionData.EvolvedWeapon.ArcDegrees * 100f:0.##} degrees",
+                DescriptionType.Default => $"= {evolutionData.EvolvedWeapon.ArcDegrees:0.##} degrees",
                 DescriptionType.CustomOverride => string.Empty,
                 _ => throw new ArgumentOutOfRangeException()
             };
