@@ -40,6 +40,7 @@ namespace CalveDex.Weapons
             // Attempt to attack when cooldown is over
             if (CooldownCountdown >= CooldownCountdownMax)
             {
+                bool wasDoubleCast = _isDoubleCast;
                 if (_isDoubleCast)
                 {
                     CooldownCountdownMax = HitTimer;
@@ -56,6 +57,10 @@ namespace CalveDex.Weapons
                 {
                     CooldownCountdown = 0f;
                 }
+                else
+                {
+                    _isDoubleCast = wasDoubleCast;
+                }
             }
         }
 
@@ -64,14 +69,14 @@ namespace CalveDex.Weapons
         {
             Enemy targetEnemy = DamageableHelper.FindRandomEnemyInCircle((Vector2) transform.position, Radius);
 
-            if (SuccessfullyLandedProjectileBonus() && !_doubleCastActive)
-            {
-                _isDoubleCast = !_isDoubleCast;
-            }
-
             if (targetEnemy == null)
             {
                 return false;
+            }
+
+            if (SuccessfullyLandedProjectileBonus() && !_doubleCastActive)
+            {
+                _isDoubleCast = !_isDoubleCast;
             }
 
             Vector2 dir = targetEnemy.CenterPosition - transform.position;
