@@ -128,10 +128,10 @@ public class FamiliarStatsInjectorBinder : MonoBehaviour
                 returnValue = _weaponData.Duration;
                 break;
             case WeaponType.Secondary:
-                returnValue = _weaponData.RadiusSecondary;
+                returnValue = _weaponData.DurationSecondary;
                 break;
             case WeaponType.Tertiary:
-                returnValue = _weaponData.RadiusTertiary;
+                returnValue = _weaponData.DurationTertiary;
                 break;
             default:
                 throw new ArgumentOutOfRangeException();
