@@ -306,7 +306,7 @@ public class DraculaFamiliarBoss : Enemy {
                 {
                         return;
                 }
-                bool hasThreeQuartersOfHealthLost = HP <= ((75 * InitialHP) / 100);
+                bool hasThreeQuartersOfHealthLost = HP <= ((25 * InitialHP) / 100);
 
                 if (!_isBuffActiveFromQuarterHp && hasThreeQuartersOfHealthLost)
                 {
