@@ -33,6 +33,7 @@ public class BossArrowManager : MonoBehaviour
             Destroy(bossConnecter.gameObject);
         }
         _activeBossArrowConnector.Clear();
+        targets.Clear();
     }
 
     public void FixedUpdate()
