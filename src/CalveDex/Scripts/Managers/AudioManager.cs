@@ -276,8 +276,8 @@ namespace CalveDex.Managers
                 audioSource.loop = true;
                 audioSource.volume = sfxClip.Volume;
                 audioSource.Play();
+                _sfxLooping[sfxClip] = audioSource;
             }
-            _sfxLooping.Add(sfxClip, audioSource);
         }
 
         public void StopLoop(SFXClip sfxClip)
@@ -314,7 +314,7 @@ namespace CalveDex.Managers
 
         public void TransitionToBGM(string musicName, bool resumeFromLastTime = false)
         {
-            StartCoroutine(Co_TransitionToBGM(musicName));
+            StartCoroutine(Co_TransitionToBGM(musicName, resumeFromLastTime));
         }
 
         #region Fade Functions
@@ -376,11 +376,11 @@ namespace CalveDex.Managers
         }
         #endregion
 
-        private IEnumerator Co_TransitionToBGM(string musicName)
+        private IEnumerator Co_TransitionToBGM(string musicName, bool resumeFromLastTime)
         {
             yield return StartCoroutine(Co_FadeOutAudio(_fadeOutType, _fadeOutDuration, _fadeOutCurve, BGMAudioSource));
             yield return new WaitForSecondsRealtime(_pauseBufferBeforeBGMPlay);
-            ChangeBGM(musicName);
+            ChangeBGM(musicName, resumeFromLastTime);
             BGMAudioSource.pitch = 1f;
         }
         
