@@ -69,7 +69,7 @@ namespace CalveDex.Weapons
                 var spawnedObject = 
                     Instantiate(_ratSwarmProjectilePrefab, transform.position, Quaternion.identity);
 
-                var spawnPosition = Quaternion.Euler(0f, 0f, SHOOT_ANGLE_OFFSETS[i]) * transform.right;
+                var spawnPosition = Quaternion.Euler(0f, 0f, SHOOT_ANGLE_OFFSETS[i % SHOOT_ANGLE_OFFSETS.Length]) * transform.right;
                 spawnedObject.Initialize(spawnPosition, OnProjectileDestroyed);
                 spawnedObject.Owner = this;
                              
