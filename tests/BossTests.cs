@@ -125,6 +125,8 @@ namespace Tests
             Assert.True(RunUntilState(boss, attackState, 40f, seen), string.Join(", ", seen));
             Kill(boss, seen);
             Assert.Contains(deathState, seen);
+            StandIn.Player.Frames(2);
+            Assert.Equal(deathState, State(boss));
             Assert.True(WaitFor(() => LevelManager.Services.IsWin, 1f));
         }
 

@@ -191,7 +191,7 @@ public class TeddyLoboBoss : Enemy, IHaveBgmMusic
         GameplayManager gameplayManager = GameplayManager.Services;
         if (_isDead || gameplayManager.GameState == GameplayManager.GameplayState.GameOver)
         {
-            if (_stateMachine.CurrentlyRunningState != _movementState)
+            if (!_isDead && _stateMachine.CurrentlyRunningState != _movementState)
             {
                 _stateMachine.ChangeState(_movementState);
             }
@@ -340,7 +340,7 @@ public class TeddyLoboBoss : Enemy, IHaveBgmMusic
     public void Whistle()
     {
         EnemyManager enemyManager = EnemyManager.Services;
-        float spawnRateIncrease = _spawnRateIncrease * 0.01f;
+        float spawnRateIncrease = 1f + _spawnRateIncrease * 0.01f;
         enemyManager.ToggleSpawning(true);
         enemyManager.SpawnEnemys(_whistleSpawnAmount);
         enemyManager.SetOverrideSpawnPerSec(_baseEnemySpawnPerSec * spawnRateIncrease);
