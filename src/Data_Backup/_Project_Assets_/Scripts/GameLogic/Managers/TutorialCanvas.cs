@@ -270,6 +270,9 @@ public class TutorialCanvas : MonoBehaviour
 
     private void OnTutorialConfirmPressed(InputAction.CallbackContext context)
     {
+        GameplayManager.GameplayState gameState = GameplayManager.Services.GameState;
+        if (gameState == GameplayManager.GameplayState.LevelingUp || gameState == GameplayManager.GameplayState.GameOver) { return; }
+
         GameplayManager.Services.SetGameState(GameplayManager.GameplayState.Playing);
 
         CloseTutorialSecondPhase();
