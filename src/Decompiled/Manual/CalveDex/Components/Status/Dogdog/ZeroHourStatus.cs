@@ -5,6 +5,7 @@ public class ZeroHourStatus : Status
 {
     private readonly Enemy _enemy;
     private Coroutine _statusRoutine;
+    private GameObject _slowVFX;
     private float _percent;
     private float _percentageIncrement;
     private readonly float _slowEffect;
@@ -43,7 +44,7 @@ public class ZeroHourStatus : Status
         _enemy.finalSpeed -= _slowEffect;
         _enemy.Data.Slow = true;
         
-        GameObject _slowVFX = MonoBehaviour.Instantiate(_data.VfxPrefab, _enemy.transform, true);
+        _slowVFX = MonoBehaviour.Instantiate(_data.VfxPrefab, _enemy.transform, true);
         ActivateEnemyEffect(_slowVFX);
         
         _percent = 1;
@@ -88,7 +89,16 @@ public class ZeroHourStatus : Status
     public override void End()
     {
         if (_statusRoutine != null)
+        {
             _owner.StopCoroutine(_statusRoutine);
+            if (_isActive)
+            {
+                DeactivateEnemyEffect(_slowVFX);
+                _enemy.MovementSpeed += _slowEffect;
+                _enemy.finalSpeed += _slowEffect;
+                _enemy.Data.Slow = false;
+            }
+        }
             
         _statusRoutine = null;
         base.End();
