@@ -57,7 +57,11 @@ public class WolfClawMarkedStatus : Status
     public override void End()
     {
         if (_statusRoutine != null)
+        {
             _owner.StopCoroutine(_statusRoutine);
+            if (_isActive)
+                _enemy.TakeDamageAdditionalPercent -= _bonusDamageMultiplier;
+        }
 
         _statusRoutine = null;
         base.End();
