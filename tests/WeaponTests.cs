@@ -267,6 +267,16 @@ namespace Tests
         }
 
         [Fact]
+        public void SunlightFiresOneVolleyAtEachCooldown()
+        {
+            StartRun();
+            Spawn(new Vector3(3f, 0f, 0f));
+            RaiseTo("Sunlight", 1);
+            for (int i = 0; i < 200 && Object.FindObjectsOfType<SunlightProjectile>().Length == 0; i++) TestGame.Run("frames 1");
+            Assert.Single(Object.FindObjectsOfType<SunlightProjectile>());
+        }
+
+        [Fact]
         public void SlashNHowlTakenAwayMidDashLeavesThePlayerMortalAndDashesAgainWhenGivenBack()
         {
             StartRun();

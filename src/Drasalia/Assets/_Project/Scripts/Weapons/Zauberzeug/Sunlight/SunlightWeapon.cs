@@ -60,7 +60,7 @@ namespace CalveDex.Weapons
                 }
             }
             
-            if (TryAttack())
+            if (attackHappened)
             {
                 CooldownCountdown = 0;
             }
