@@ -147,6 +147,7 @@ public class CharacterSelectManager : MonoBehaviour
                 && !GameplayManager.CurrentCharacterData.CharacterCostume[i].unlockedByDefault)
             {
                 clothesUnlocked = true;
+                break;
             }
             else
             {
@@ -308,6 +309,7 @@ public class CharacterSelectManager : MonoBehaviour
         }
         if (charactersToShow[currentIndex].CharacterCostume.Count > 0 && costumeCounter > 1)
         {
+            do
             if (charactersToShow[currentIndex].costumeIndex < charactersToShow[currentIndex].CharacterCostume.Count - 1)
             {
                 charactersToShow[currentIndex].costumeIndex += 1;
@@ -316,6 +318,9 @@ public class CharacterSelectManager : MonoBehaviour
             {
                 charactersToShow[currentIndex].costumeIndex = 0;
             }
+            while (charactersToShow[currentIndex].costumeIndex != 0
+                && !charactersToShow[currentIndex].CharacterCostume[charactersToShow[currentIndex].costumeIndex].IsBought
+                && !charactersToShow[currentIndex].CharacterCostume[charactersToShow[currentIndex].costumeIndex].unlockedByDefault);
         }
         else
         {
