@@ -272,7 +272,7 @@ public class TalentData : ScriptableObject, IShopItemUnlockable, IShopItem
                 ));
                 stats.Add(new(
                     $"{words[1].Trim().Replace("<#>", $"{GrowthPerLevel3 * 100:0.##}")}",
-                    $"= {(GameplayManager.Services.PlayerAttackSpeedNoGlobalAndNoTemporary + GrowthPerLevel3) * 100:0.##}%",
+                    $"= {(GameplayManager.Services.PlayerAttackSpeedNoGlobalAndNoTemporary + GrowthPerLevel3) * 100 - 100:0.##}%",
                     LevelUpItemStatUpgradeTextInfo.ChangeType.Increase
                 ));
                 stats.Add(new(
