@@ -29,7 +29,7 @@ public class BatFrenzyCollision : MonoBehaviour
         }
 
         movementSequence = DOTween.Sequence();
-        movementSequence.Append(transform.DOMove(_direction, 2f));
+        movementSequence.Append(transform.DOMove(_direction * _speed * 2f, 2f).SetRelative(true));
         movementSequence.AppendCallback(() => RestartMovement());
         movementSequence.SetLoops(-1);
         movementSequence.Play();
