@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using CalveDex.Managers;
 using UnityEngine;
 
@@ -6,13 +7,21 @@ public class ScriptableCondition_BigBugsCollected : ScriptableCondition
 {
     [SerializeField] int _value = 100;
 
+    private readonly Dictionary<System.Action, Observable<int>.OnValueChanged> _progressHandlers = new Dictionary<System.Action, Observable<int>.OnValueChanged>();
+
     public override void AddSubscriberToOnProgressChanged(System.Action subscriber)
     {
-        CurrentRunTransientData.Get().bigExpBugsEaten.ValueChanged += OnProgressValueChanged(subscriber);
+        var handler = OnProgressValueChanged(subscriber);
+        _progressHandlers[subscriber] = handler;
+        CurrentRunTransientData.Get().bigExpBugsEaten.ValueChanged += handler;
     }
     public override void RemoveSubscriberToOnProgressChanged(System.Action subscriber)
     {
-        CurrentRunTransientData.Get().bigExpBugsEaten.ValueChanged -= OnProgressValueChanged(subscriber);
+        if (_progressHandlers.TryGetValue(subscriber, out var handler))
+        {
+            CurrentRunTransientData.Get().bigExpBugsEaten.ValueChanged -= handler;
+            _progressHandlers.Remove(subscriber);
+        }
     }
     private Observable<int>.OnValueChanged OnProgressValueChanged(System.Action subscriber)
     {
