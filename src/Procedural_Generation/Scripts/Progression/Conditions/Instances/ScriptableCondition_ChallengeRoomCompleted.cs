@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using CalveDex.Managers;
 using UnityEngine;
 
@@ -6,13 +7,21 @@ public class ScriptableCondition_ChallengeRoomCompleted : ScriptableCondition
 {
     [SerializeField] int _value;
 
+    private readonly Dictionary<System.Action, Observable<int>.OnValueChanged> _handlers = new Dictionary<System.Action, Observable<int>.OnValueChanged>();
+
     public override void AddSubscriberToOnProgressChanged(System.Action subscriber)
     {
-        CurrentRunTransientData.Get().challengeRoomsCompleted.ValueChanged += OnProgressValueChanged(subscriber);
+        Observable<int>.OnValueChanged handler = OnProgressValueChanged(subscriber);
+        _handlers[subscriber] = handler;
+        CurrentRunTransientData.Get().challengeRoomsCompleted.ValueChanged += handler;
     }
     public override void RemoveSubscriberToOnProgressChanged(System.Action subscriber)
     {
-        CurrentRunTransientData.Get().challengeRoomsCompleted.ValueChanged -= OnProgressValueChanged(subscriber);
+        if (subscriber != null && _handlers.TryGetValue(subscriber, out Observable<int>.OnValueChanged handler))
+        {
+            CurrentRunTransientData.Get().challengeRoomsCompleted.ValueChanged -= handler;
+            _handlers.Remove(subscriber);
+        }
     }
     private Observable<int>.OnValueChanged OnProgressValueChanged(System.Action subscriber)
     {
