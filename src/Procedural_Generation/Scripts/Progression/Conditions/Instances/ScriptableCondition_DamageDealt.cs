@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using CalveDex.Managers;
 using UnityEngine;
 
@@ -6,14 +7,21 @@ using UnityEngine;
 public class ScriptableCondition_DamageDealt : ScriptableCondition
 {
     [SerializeField] int _value;
+    private readonly Dictionary<System.Action, Observable<float>.OnValueChanged> _progressHandlers = new Dictionary<System.Action, Observable<float>.OnValueChanged>();
 
     public override void AddSubscriberToOnProgressChanged(System.Action subscriber)
     {
-        CurrentRunTransientData.Get().damageDealt.ValueChanged += OnProgressValueChanged(subscriber);
+        var handler = OnProgressValueChanged(subscriber);
+        _progressHandlers[subscriber] = handler;
+        CurrentRunTransientData.Get().damageDealt.ValueChanged += handler;
     }
     public override void RemoveSubscriberToOnProgressChanged(System.Action subscriber)
     {
-        CurrentRunTransientData.Get().damageDealt.ValueChanged -= OnProgressValueChanged(subscriber);
+        if (_progressHandlers.TryGetValue(subscriber, out var handler))
+        {
+            CurrentRunTransientData.Get().damageDealt.ValueChanged -= handler;
+            _progressHandlers.Remove(subscriber);
+        }
     }
     private Observable<float>.OnValueChanged OnProgressValueChanged(System.Action subscriber)
     {
