@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using CalveDex.Managers;
 using UnityEngine;
 
@@ -5,14 +6,21 @@ using UnityEngine;
 public class ScriptableCondition_DamageDealtUsingSpecialAttack : ScriptableCondition
 {
     [SerializeField] int _value;
+    readonly Dictionary<System.Action, Observable<float>.OnValueChanged> _progressHandlers = new Dictionary<System.Action, Observable<float>.OnValueChanged>();
 
     public override void AddSubscriberToOnProgressChanged(System.Action subscriber)
     {
-        CurrentRunTransientData.Get().damageDealtUsingSpecialAttack.ValueChanged += OnProgressValueChanged(subscriber);
+        Observable<float>.OnValueChanged handler = OnProgressValueChanged(subscriber);
+        _progressHandlers[subscriber] = handler;
+        CurrentRunTransientData.Get().damageDealtUsingSpecialAttack.ValueChanged += handler;
     }
     public override void RemoveSubscriberToOnProgressChanged(System.Action subscriber)
     {
-        CurrentRunTransientData.Get().damageDealtUsingSpecialAttack.ValueChanged -= OnProgressValueChanged(subscriber);
+        if (_progressHandlers.TryGetValue(subscriber, out Observable<float>.OnValueChanged handler))
+        {
+            CurrentRunTransientData.Get().damageDealtUsingSpecialAttack.ValueChanged -= handler;
+            _progressHandlers.Remove(subscriber);
+        }
     }
     private Observable<float>.OnValueChanged OnProgressValueChanged(System.Action subscriber)
     {
