@@ -1,4 +1,5 @@
 using CalveDex.Managers;
+using System.Collections.Generic;
 using UnityEngine;
 
 [CreateAssetMenu(menuName = "Scriptable Condition/Damage Received")]
@@ -6,13 +7,21 @@ public class ScriptableCondition_DamageReceived : ScriptableCondition
 {
     [SerializeField] float _value;
 
+    private readonly Dictionary<System.Action, Observable<float>.OnValueChanged> _subscriberHandlers = new Dictionary<System.Action, Observable<float>.OnValueChanged>();
+
     public override void AddSubscriberToOnProgressChanged(System.Action subscriber)
     {
-        CurrentRunTransientData.Get().damageReceived.ValueChanged += OnProgressValueChanged(subscriber);
+        Observable<float>.OnValueChanged handler = OnProgressValueChanged(subscriber);
+        _subscriberHandlers[subscriber] = handler;
+        CurrentRunTransientData.Get().damageReceived.ValueChanged += handler;
     }
     public override void RemoveSubscriberToOnProgressChanged(System.Action subscriber)
     {
-        CurrentRunTransientData.Get().damageReceived.ValueChanged -= OnProgressValueChanged(subscriber);
+        if (subscriber != null && _subscriberHandlers.TryGetValue(subscriber, out Observable<float>.OnValueChanged handler))
+        {
+            CurrentRunTransientData.Get().damageReceived.ValueChanged -= handler;
+            _subscriberHandlers.Remove(subscriber);
+        }
     }
     private Observable<float>.OnValueChanged OnProgressValueChanged(System.Action subscriber)
     {
