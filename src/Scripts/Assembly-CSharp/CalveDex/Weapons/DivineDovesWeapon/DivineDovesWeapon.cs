@@ -74,7 +74,7 @@ namespace CalveDex.Weapons
 
             for (var i = 0; i < projectileCount; ++i)
             {
-                var projectileT = (float)i / (projectileCount - 1);
+                var projectileT = projectileCount > 1 ? (float)i / (projectileCount - 1) : 0.5f;
                 var totalAngle = baseAngleDeg + Mathf.Lerp(-arcDegrees, arcDegrees, projectileT);
                 var angleRad = totalAngle * Mathf.Deg2Rad;
 
