@@ -615,7 +615,8 @@ namespace CalveDex.Managers
                 Destroy(PreviousRoom.gameObject);
             }
             
-            RemoveGeneratedRooms(newRoom);
+            foreach (RoomSegments roomSegment in _roomsGenerated)
+                Destroy(roomSegment.gameObject);
             _roomsGenerated.Clear();
 
             if (CurrentRoom != null)
@@ -713,8 +714,9 @@ namespace CalveDex.Managers
         
         public void DiscoverVictim()
         {
-            if (!GameplayManager.GetPlayerPersistenceStats().GetVictimHasDiscover(_levelData.Victim.victimId))
-                GameplayManager.GetPlayerPersistenceStats().SetEncounterVictimDiscover(_levelData.Victim.victimId);
+            var victimId = _spawnedVictim != null ? _spawnedVictim.VictimData.victimId : _levelData.Victim.victimId;
+            if (!GameplayManager.GetPlayerPersistenceStats().GetVictimHasDiscover(victimId))
+                GameplayManager.GetPlayerPersistenceStats().SetEncounterVictimDiscover(victimId);
         }
 
         #endregion
