@@ -70,7 +70,7 @@ namespace CalveDex.Weapons
             switch (_descriptionType)
             {
                 case DescriptionType.Default:
-                    text = string.Format("= {0:0.##}s", GetDurationNoModifiers(weapon) + _value);
+                    text = string.Format("= {0:0.##}s", GetDurationNoModifiers(weapon) * (1f + _value));
                     break;
                 case DescriptionType.CustomOverride:
                     text = string.Empty;
