@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using CalveDex.Managers;
 using UnityEngine;
 
@@ -7,16 +8,27 @@ public class ScriptableCondition_HighestEggheadsConsumedReached : ScriptableCond
 {
     [SerializeField] private int _value = 10;
 
+    private readonly Dictionary<Action, Observable<int>.OnValueChanged> _progressHandlers = new Dictionary<Action, Observable<int>.OnValueChanged>();
+
     public override void AddSubscriberToOnProgressChanged(Action subscriber)
     {
         CurrentRunTransientData data = CurrentRunTransientData.Get();
-        data.eggheadsConsumed.ValueChanged += OnProgressValueChanged(subscriber);
+        if (!_progressHandlers.TryGetValue(subscriber, out Observable<int>.OnValueChanged handler))
+        {
+            handler = OnProgressValueChanged(subscriber);
+            _progressHandlers[subscriber] = handler;
+        }
+        data.eggheadsConsumed.ValueChanged += handler;
     }
     
     public override void RemoveSubscriberToOnProgressChanged(Action subscriber)
     {
         CurrentRunTransientData data = CurrentRunTransientData.Get();
-        data.eggheadsConsumed.ValueChanged -= OnProgressValueChanged(subscriber);
+        if (_progressHandlers.TryGetValue(subscriber, out Observable<int>.OnValueChanged handler))
+        {
+            data.eggheadsConsumed.ValueChanged -= handler;
+            _progressHandlers.Remove(subscriber);
+        }
     }
 
     private Observable<int>.OnValueChanged OnProgressValueChanged(Action subscriber) => (_, _) => subscriber?.Invoke();
