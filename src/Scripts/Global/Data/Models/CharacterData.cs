@@ -561,6 +561,10 @@ public class CharacterData : ScriptableObject, IShopItemUnlockable
         statModifier.ProjectileBonusChanceChanged       += OnProjectileBonusChanceChanged;
         statModifier.EnemyInstantDeathOnSpawnChanged    += OnEnemyInstantDeathOnSpawnChanged;
         statModifier.StunChanceChanged+=OnStunChanceChanged;
+        statModifier.ProjectileCountChanged             += OnProjectileCountChanged;
+        statModifier.SpecialAttackBonusChanged          += OnSpecialAttackBonusChanged;
+        statModifier.InvincibleTimeFrameChanged         += OnInvincibleTimeFrameChanged;
+        statModifier.LifestealChanged                   += OnLifestealChanged;
     }
 
     private void OnMaxHealthChanged(float oldValue, float newValue)
@@ -669,6 +673,26 @@ public class CharacterData : ScriptableObject, IShopItemUnlockable
     private void OnStunChanceChanged(float oldValue, float newValue)
     {
         StunChance = _childStatsModifiers.Sum(sm => sm.StunChance);
+    }
+
+    private void OnProjectileCountChanged(int oldValue, int newValue)
+    {
+        ProjectileCount = _childStatsModifiers.Sum(sm => sm.ProjectileCount);
+    }
+
+    private void OnSpecialAttackBonusChanged(float oldValue, float newValue)
+    {
+        SpecialAttackBonus = _childStatsModifiers.Sum(sm => sm.SpecialAttackBonus);
+    }
+
+    private void OnInvincibleTimeFrameChanged(float oldValue, float newValue)
+    {
+        InvincibleTimeFrame = _childStatsModifiers.Sum(sm => sm.InvincibleTimeFrame);
+    }
+
+    private void OnLifestealChanged(float oldValue, float newValue)
+    {
+        Lifesteal = _childStatsModifiers.Sum(sm => sm.Lifesteal);
     }
 
     public IReadOnlyList<WeaponData> StartingWeapons => _startingWeapons;
