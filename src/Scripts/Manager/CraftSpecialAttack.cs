@@ -106,7 +106,7 @@ namespace CalveDex.Manager
                 }
             }
 
-            if (counter == hasClicked.Count - 1)
+            if (counter == hasClicked.Count)
             {
                 Checker();
                 return true;
