@@ -28,7 +28,10 @@ public class ScrollRectPosition : MonoBehaviour
 
     private void UpdateScrollToSelected(ScrollRect scrollRect)
     {
-        var scrollMouse = UnityEngine.InputSystem.Mouse.current.scroll.ReadValue();
+        var mouse = UnityEngine.InputSystem.Mouse.current;
+        if (mouse == null)
+            return;
+        var scrollMouse = mouse.scroll.ReadValue();
         var scrollAmount = scrollMouse.y;
         if (Mathf.Abs(scrollAmount) <= float.Epsilon)
             return;
