@@ -77,7 +77,6 @@ public class ShopItemSlotRow : MonoBehaviour, ISelectHandler
     public void ClickButton()
     {
         btn.onClick.Invoke();
-        secondaryButton.onClick.Invoke();
     }
 
     public void OnSelect(BaseEventData eventData)
