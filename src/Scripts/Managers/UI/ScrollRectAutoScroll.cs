@@ -142,13 +142,14 @@ public class ScrollRectAutoScroll : MonoBehaviour
             }
             else if (_scrollDirection == ScrollDirection.Horizontal)
             {
-                _nextScrollPosition = dir * (index / (float)(count - 1));
+                _nextScrollPosition = count > 1 ? dir * (index / (float)(count - 1)) : Vector2.zero;
             }
             else
             {
                 var columns = (float)_numberOfColumns;
 
-                _nextScrollPosition = dir * (1 - (index / columns * (1 / (((float)count / columns) - 1))));
+                var rowSpan = ((float)count / columns) - 1;
+                _nextScrollPosition = rowSpan != 0 ? dir * (1 - (index / columns * (1 / rowSpan))) : dir;
             }
         }
 
