@@ -113,7 +113,7 @@ namespace CalveDex.Managers
             {
                 return null;
             }
-            var rngClipIndex = Random.Range(0, voiceClipList.Count - 1);
+            var rngClipIndex = Random.Range(0, voiceClipList.Count);
 
             PlayVoice(voiceClipList[rngClipIndex]);
             return voiceClipList[rngClipIndex];
@@ -125,7 +125,7 @@ namespace CalveDex.Managers
             {
                 return null;
             }
-            var rngClipIndex = Random.Range(index, voiceClipList.Count - 1);
+            var rngClipIndex = Random.Range(index, voiceClipList.Count);
 
             PlayVoice(voiceClipList[rngClipIndex]);
             return voiceClipList[rngClipIndex];
@@ -140,7 +140,7 @@ namespace CalveDex.Managers
 
             yield return new WaitForSeconds(delay);
 
-            var rngClipIndex = Random.Range(0, voiceClipList.Count - 1);
+            var rngClipIndex = Random.Range(0, voiceClipList.Count);
             PlayVoice(voiceClipList[rngClipIndex]);
         }
 
