@@ -155,7 +155,7 @@ namespace Tests
         public void APackWolfDashesAtAnEnemyWithRichardsSlashNHowlAndHowlsOverIt()
         {
             StartRun();
-            var target = QuietRoomWith(new Vector2(3f, 0.8f))[0];
+            var target = QuietRoomWith(new Vector2(1.5f, -1.2f))[0];
             EquipSlashNHowl();
             var wolf = FamiliarManager.Services.SpawnFamiliar(Asset<FamiliarData>("Werelobo Pack Wolf"));
             Assert.True(WaitFor(() => Hurt(target), 3f));
@@ -169,7 +169,7 @@ namespace Tests
             var data = ScriptableObject.CreateInstance<WeaponData>()
                 .Set("_weaponName", "Slash N Howl").Set("_weaponPrefab", go.GetComponent<SlashNHowlWeapon>())
                 .Set("_damage", 10f).Set("_damageSecondary", 10f).Set("_rechargeTime", 100f).Set("_hitTimer", 0.2f)
-                .Set("_projectileSpeed", 1f).Set("_duration", 0.3f).Set("_durationSecondary", 0.3f).Set("_radius", 2f).Set("_arcDegrees", 360f);
+                .Set("_projectileSpeed", 1f).Set("_duration", 0.3f).Set("_durationSecondary", 0.3f).Set("_radius", 0.5f).Set("_arcDegrees", 360f);
             go.GetComponent<SlashNHowlWeapon>().Set("_data", data).Set("_playerWeapon", go.GetComponent<PlayerWeapon>())
                 .Set("_dashDamageDealingCollider", go.GetComponent<CircleCollider2D>())
                 .Set("_afterImageVfxPrefab", StandIn.Prefabs.Create("Test After Image"));

@@ -110,7 +110,7 @@ namespace CalveDex.Pawns
 
             if (_directionProvider is DirectionProvider_NearestEnemy nearestEnemyDirection)
             {
-                float overrideRadius = projectileSpeed / mainDuration;
+                float overrideRadius = projectileSpeed * mainDuration;
                 nearestEnemyDirection.Radius = overrideRadius;
                 nearestEnemyDirection.RadiusOriginal = overrideRadius;
             }
