@@ -102,6 +102,7 @@ namespace CalveDex.Weapons {
                 rot *= Quaternion.Euler(_projectileSpawnPointTransform.rotation.x, _projectileSpawnPointTransform.rotation.y, degreeAngle);
                 MinigunProjectile proj = Instantiate(_minigunProjectile, posZ, rot);
                 proj.Initialize(proj.transform.right);
+                proj.Owner = this;
                 _onProjectileShot?.Invoke(posZ, rot);
                 yield return new WaitForSeconds(0.2f);
             }
