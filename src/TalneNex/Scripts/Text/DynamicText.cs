@@ -70,13 +70,13 @@ public class DynamicText : MonoBehaviour
     public void SetString(string text)
     {
         myText = text;
-        Refresh();
+        RefreshInformations();
     }
 
     public void AppendText(string append)
     {
         myText += append;
-        Refresh();
+        RefreshInformations();
     }
 
     public void ResetText()
