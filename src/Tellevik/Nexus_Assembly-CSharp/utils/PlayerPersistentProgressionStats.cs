@@ -1057,7 +1057,7 @@ public class PlayerPersistentProgressionStats
     }
     public int GetTotalSaveVictim(PlayableCharacter _playableCharacter)
     {
-        characterDoomVictimCount.TryGetValue(_playableCharacter, out Dictionary<string, int> levelId);
+        characterRescueVictimCount.TryGetValue(_playableCharacter, out Dictionary<string, int> levelId);
         if (levelId == null)
             return 0;
         return levelId.Values.Sum();
@@ -1322,7 +1322,7 @@ public class PlayerPersistentProgressionStats
             levelIdToCount = new Dictionary<LevelId, int>();
             characterBeatLevel.Add(playableCharacter, levelIdToCount);
         }
-        int count = Mathf.Max(0, GetTotalLevelsBeatenWithCharacter(playableCharacter) - winCount);
+        int count = Mathf.Max(0, winCount - GetTotalLevelsBeatenWithCharacter(playableCharacter));
         if (levelIdToCount.TryAdd(LevelId.DEBUG, count) is false)
         {
             levelIdToCount[LevelId.DEBUG] += count;
