@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using CalveDex;
 using CalveDex.Managers;
 using UnityEngine;
@@ -8,14 +9,21 @@ public class ScriptableCondition_MoneyBagsCollected : ScriptableCondition
 {
     [SerializeField] private int _value = 100;
 
+    private readonly Dictionary<Action, Observable<int>.OnValueChanged> _progressHandlers = new Dictionary<Action, Observable<int>.OnValueChanged>();
+
     public override void AddSubscriberToOnProgressChanged(Action subscriber)
     {
-        CurrentRunTransientData.Get().moneyBagsCollected.ValueChanged += OnProgressValueChanged(subscriber);
+        if (subscriber == null) return;
+        Observable<int>.OnValueChanged handler = OnProgressValueChanged(subscriber);
+        _progressHandlers[subscriber] = handler;
+        CurrentRunTransientData.Get().moneyBagsCollected.ValueChanged += handler;
     }
 
     public override void RemoveSubscriberToOnProgressChanged(Action subscriber)
     {
-        CurrentRunTransientData.Get().moneyBagsCollected.ValueChanged -= OnProgressValueChanged(subscriber);
+        if (subscriber == null || !_progressHandlers.TryGetValue(subscriber, out Observable<int>.OnValueChanged handler)) return;
+        _progressHandlers.Remove(subscriber);
+        CurrentRunTransientData.Get().moneyBagsCollected.ValueChanged -= handler;
     }
 
     private Observable<int>.OnValueChanged OnProgressValueChanged(Action subscriber)
