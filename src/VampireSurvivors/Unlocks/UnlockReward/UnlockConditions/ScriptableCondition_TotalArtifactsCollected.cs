@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using CalveDex;
 using CalveDex.Managers;
 using UnityEngine;
@@ -7,15 +8,24 @@ using UnityEngine;
 public class ScriptableCondition_TotalArtifactsCollected : ScriptableCondition
 {
     [SerializeField] private int _value = 100;
+    private readonly Dictionary<Action, Observable<int>.OnValueChanged> _progressHandlers = new Dictionary<Action, Observable<int>.OnValueChanged>();
 
     public override void AddSubscriberToOnProgressChanged(Action subscriber)
     {
-        CurrentRunTransientData.Get().artifactsCollected.ValueChanged += OnProgressValueChanged(subscriber);
+        if (subscriber == null) return;
+        if (!_progressHandlers.TryGetValue(subscriber, out var handler))
+        {
+            handler = OnProgressValueChanged(subscriber);
+            _progressHandlers[subscriber] = handler;
+        }
+        CurrentRunTransientData.Get().artifactsCollected.ValueChanged += handler;
     }
 
     public override void RemoveSubscriberToOnProgressChanged(Action subscriber)
     {
-        CurrentRunTransientData.Get().artifactsCollected.ValueChanged -= OnProgressValueChanged(subscriber);
+        if (subscriber == null || !_progressHandlers.TryGetValue(subscriber, out var handler)) return;
+        CurrentRunTransientData.Get().artifactsCollected.ValueChanged -= handler;
+        _progressHandlers.Remove(subscriber);
     }
 
     private Observable<int>.OnValueChanged OnProgressValueChanged(Action subscriber)
