@@ -63,7 +63,7 @@ namespace CalveDex.Weapons
             
             CooldownCountdown += Time.deltaTime;
             if (!(CooldownCountdown >= CooldownCountdownMax)) return;
-            if (_count < ProjectileCount - 1)
+            if (_count == 0 || _count < ProjectileCount - 1)
 
             {
                 if (_count == 0)
@@ -108,8 +108,11 @@ namespace CalveDex.Weapons
 
         private bool Attack(bool forced = false)
         {
-            if (!HasATarget) 
+            if (!HasATarget)
+            {
+                _count = 0;
                 return false;
+            }
 
             if (forced)
             {
