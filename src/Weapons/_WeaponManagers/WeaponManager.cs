@@ -242,6 +242,11 @@ namespace CalveDex.Weapons
 
     public Weapon DisableRandomActiveWeapon()
     {
+      if (!_equippedWeapons.Any(w => w.gameObject.activeSelf))
+      {
+        return null;
+      }
+
       Weapon weapon;
       do
       {

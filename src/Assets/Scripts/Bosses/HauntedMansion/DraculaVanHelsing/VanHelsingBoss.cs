@@ -351,6 +351,7 @@ public class VanHelsingBoss : Enemy, IHaveBgmMusic
     public void StealWeapon()
     {
         var weapon = WeaponManager.Services.DisableRandomActiveWeapon();
+        if (weapon == null) return;
         _stolenWeapon = weapon;
         var vfx = Instantiate(StealWeaponVFX, CharacterController.Services.CenterPosition, Quaternion.identity);
         vfx.GetComponent<VanHelSingStealVFX>().SetSprite(_stolenWeapon.Data.WeaponIcon);
