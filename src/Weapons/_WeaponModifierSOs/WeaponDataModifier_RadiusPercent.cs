@@ -117,7 +117,7 @@ namespace CalveDex.Weapons
     public override string GetLocalizedNewEvolveValueDescription(EvolutionData evolutionData)
     {
       // This is just a dumb hack since the evolve data is already applied by this point
-      float percentMultiplier = 1f + (_value / 100f);
+      float percentMultiplier = 1f + _value;
       
       float radiusNeeded;
 
