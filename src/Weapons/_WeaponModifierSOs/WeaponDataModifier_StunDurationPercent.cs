@@ -34,7 +34,7 @@ namespace CalveDex.Weapons
 
     public override string GetLocalizedNewEvolveValueDescription(EvolutionData evolutionData)
     {
-      float val = evolutionData.EvolvedWeapon.WeaponPrefab.Data.Modifiers.StunDurationPercent * 100f;
+      float val = evolutionData.EvolvedWeapon.WeaponPrefab.StunDurationNoMultipliers * (1f + evolutionData.EvolvedWeapon.WeaponPrefab.Data.Modifiers.StunDurationPercent);
       return $"= {val:0.0}s";
     }
   }
