@@ -173,7 +173,7 @@ namespace CalveDex.Weapons
       float timer = 0;
       _targetPosition = CharacterController.Services.transform.position;
 
-      while (Vector3.Distance(startPos, CharacterController.Services.transform.position) > float.Epsilon)
+      while (timer < duration)
       {
         if (!carryingGoldBacktoPlayer)
         {
