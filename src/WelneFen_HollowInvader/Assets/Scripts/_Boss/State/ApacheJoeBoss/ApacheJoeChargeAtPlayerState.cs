@@ -196,7 +196,7 @@ public class ApacheJoeChargeAtPlayerState : IBossState
         }
         else
         {
-            newPos += (Vector3)(dir * targetDistance);
+            newPos = (Vector3)(currentPos + dir * targetDistance);
             _desiredVelocity = dir * (_apacheJoeBoss.finalSpeed * _chargeMovementModifier);
         }
         newPos.z = _apacheJoeBoss.TargetTransform.position.z;
