@@ -89,7 +89,10 @@ public class ApacheJoeChargeAwayFromPlayerState : IBossState
         _apacheJoeBoss.SetCharging(false);
         _apacheJoeBoss.ToggleChargeTrailVFX(false);
         _apacheJoeBoss.ToggleHurtReaction(true);
-        _apacheJoeBoss.AIPath.maxSpeed = _apacheJoeBoss.MovementSpeed;
+        if (_apacheJoeBoss.AIPath != null)
+        {
+            _apacheJoeBoss.AIPath.maxSpeed = _apacheJoeBoss.MovementSpeed;
+        }
 
         _apacheJoeBoss.IsChargingAwayFromPlayer = false;
 
