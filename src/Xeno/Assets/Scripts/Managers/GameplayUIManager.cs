@@ -642,6 +642,7 @@ namespace CalveDex.Managers
         public void RemoveFrontAdditionalHudElementsPanel(RectTransform panel)
         {
             _frontAdditionalHudElements.Remove(panel);
+            Destroy(panel.gameObject);
         }
 
         // Damage message type
