@@ -31,6 +31,7 @@ public class VictimArrowManager : MonoBehaviour
             Destroy(victim.gameObject);
         }
         _activeVictimArrowConnector.Clear();
+        targets.Clear();
     }
 
     public void FixedUpdate()
