@@ -160,6 +160,6 @@ public class LocalizationLoader
         }
         return CultureInfo.GetCultures(CultureTypes.AllCultures)
             .FirstOrDefault(c => c.EnglishName == lang.ToString())
-            .TwoLetterISOLanguageName;
+            ?.TwoLetterISOLanguageName;
     }
 }
