@@ -22,7 +22,7 @@ public class StupefyStatus : Status
     {
         if (_statusRoutine != null)
         {
-            _owner.StopCoroutine(Co_Stupefy());
+            _owner.StopCoroutine(_statusRoutine);
         }
 
         _effect = Duration;
