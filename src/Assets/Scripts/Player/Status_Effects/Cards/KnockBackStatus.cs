@@ -41,7 +41,7 @@ public class KnockBackStatus : Status
     {
         if (_statusRoutine != null)
         {
-            _owner.StopCoroutine(Co_Knockback());
+            _owner.StopCoroutine(_statusRoutine);
             _statusRoutine = null;
         }
 
