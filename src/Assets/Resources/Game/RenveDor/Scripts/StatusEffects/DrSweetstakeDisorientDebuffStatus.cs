@@ -30,10 +30,10 @@ namespace CalveDex.FlowChart
 
             if (_statusRoutine != null)
             {
-                _owner.StopCoroutine(Co_DrSweetStakeDisorientDebuff());
+                _owner.StopCoroutine(_statusRoutine);
             }
 
-            _owner.StartCoroutine(Co_DrSweetStakeDisorientDebuff());
+            _statusRoutine = _owner.StartCoroutine(Co_DrSweetStakeDisorientDebuff());
         }
 
         public override void Reset()
