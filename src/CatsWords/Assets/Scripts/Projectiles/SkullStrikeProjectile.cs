@@ -144,8 +144,8 @@ namespace CalveDex.Weapons
             var damageables = DamageableHelper.FindAllDamageablesInCircle(targetPosition, hitRadius);
 
             List<IDamageable> shuffledDamageables = damageables
-                .OrderBy(_ => UnityEngine.Random.value)
-                .ThenBy(d => d is not Enemy)
+                .OrderBy(d => d is not Enemy)
+                .ThenBy(_ => UnityEngine.Random.value)
                 .ToList();
             
             for (int j = 0; j < shuffledDamageables.Count; j++)
