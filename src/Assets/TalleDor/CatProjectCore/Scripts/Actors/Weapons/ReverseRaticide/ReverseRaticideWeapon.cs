@@ -65,7 +65,7 @@ namespace CalveDex.Weapons
             for (int i = 0; i < _projectileCount; i++)
             {
                 ReverseRaticideProjectile ratSwarmProjectile = Instantiate(_ratSwarmProjectilePrefab, transform.position, Quaternion.identity);
-                Vector2 angle = Quaternion.Euler(0, 0, SHOOT_ANGLE_OFFSETS[i]) * transform.right;
+                Vector2 angle = Quaternion.Euler(0, 0, SHOOT_ANGLE_OFFSETS[i % SHOOT_ANGLE_OFFSETS.Length]) * transform.right;
                 ratSwarmProjectile.Initialize(angle, OnProjectileDestroyed);
                 ratSwarmProjectile.Owner = this;
                 _activeProjectiles.Add(ratSwarmProjectile);
