@@ -32,6 +32,7 @@ namespace CalveDex.Weapons {
 
             CooldownCountdown += Time.deltaTime;
             if (CooldownCountdown >= CooldownCountdownMax) {
+                bool wasDoubleCast = _isDoubleCast;
                 if (_isDoubleCast)
                 {
                     CooldownCountdownMax = HitTimer;
@@ -47,19 +48,23 @@ namespace CalveDex.Weapons {
                 if (Attack()) {
                     CooldownCountdown = 0f;
                 }
+                else
+                {
+                    _isDoubleCast = wasDoubleCast;
+                }
             }
         }
 
         [ContextMenu("Force Attack")]
         private bool Attack() {
             var randomEnemy = DamageableHelper.FindRandomEnemyInCircle(transform.position, Radius);
+            if (randomEnemy == null) {
+                return false;
+            }
+
             if (SuccessfullyLandedProjectileBonus() && !_doubleCastActive)
             {
                 _isDoubleCast = !_isDoubleCast;
-            }
-            
-            if (randomEnemy == null) {
-                return false;
             }
 
             var dir = (Vector2)(randomEnemy.CenterPosition - transform.position);
