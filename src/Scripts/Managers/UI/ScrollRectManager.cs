@@ -9,9 +9,10 @@ public class ScrollRectInputManager : MonoBehaviour
     private bool mouseInput = false;
     private void Update()
     {
-        float deltaX = UnityEngine.InputSystem.Mouse.current.delta.x.ReadValue();
-        float deltaY = UnityEngine.InputSystem.Mouse.current.delta.y.ReadValue();
-        float scroll = UnityEngine.InputSystem.Mouse.current.scroll.EvaluateMagnitude();
+        var mouse = UnityEngine.InputSystem.Mouse.current;
+        float deltaX = mouse == null ? 0f : mouse.delta.x.ReadValue();
+        float deltaY = mouse == null ? 0f : mouse.delta.y.ReadValue();
+        float scroll = mouse == null ? 0f : mouse.scroll.EvaluateMagnitude();
         Vector2 mouseDelta = new Vector2(deltaX, deltaY); ;
 
 
@@ -21,7 +22,7 @@ public class ScrollRectInputManager : MonoBehaviour
         if (UnityEngine.InputSystem.Keyboard.current.anyKey.wasPressedThisFrame
            || InputManager.Instance.CurrentDevice == ControlDevice.Controller)
         {
-            if (!UnityEngine.InputSystem.Mouse.current.IsPressed())
+            if (mouse == null || !mouse.IsPressed())
                 mouseInput = false;
         }
 
