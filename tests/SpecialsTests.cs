@@ -28,8 +28,8 @@ namespace Tests
             TestGame.Run("press Submit", "press Submit", "frames 5");
         }
 
-        /// <summary>Fills the special gauge. Reaching the top asks the stage's TutorialCanvas to show its tutorial: until the
-        /// stage holds one (issue 12), that call fails after the gauge is full and can be released.</summary>
+        /// <summary>Fills the special gauge. Reaching the top asks the stage's TutorialCanvas to show its tutorial: where the
+        /// stage holds none, that call fails after the gauge is full and can be released.</summary>
         static void FillGauge(float value)
         {
             try
