@@ -218,9 +218,6 @@ namespace Host
         /// <summary>The circle marking where something will land.</summary>
         static GameObject AreaIndicator(string name) => StandIn.Prefabs.Create(name, typeof(SpriteRenderer));
 
-        /// <summary>A GameObject's "m_IsActive" curve: on from one time to the other of the clip.</summary>
-        static AnimationCurve Pulse(float on, float off) => new AnimationCurve(new Keyframe(0f, 0f, 0f, float.PositiveInfinity), new Keyframe(on, 1f, float.PositiveInfinity, float.PositiveInfinity), new Keyframe(off, 0f, float.PositiveInfinity, 0f));
-
         /// <summary>A clip entered by a trigger (or played by name when trigger is null), back to the given state when it ends.</summary>
         static AnimatorStateDefinition Clip(string name, float length, string trigger, string next, params (string function, float time)[] events) =>
             State(name, length, next: next, enteredBy: trigger != null ? new[] { trigger } : null, events: events);
@@ -354,7 +351,7 @@ namespace Host
         static void ChrisMarcos()
         {
             var knock = Clip("ChrisMarcos_Knock", 0.8f, "knock", "ChrisMarcos_Run", ("ChargeVFX", 0.1f), ("DashTowardsPlayer", 0.2f), ("OnKnockFinished", 0.8f));
-            knock.clip.SetCurve("WeaponHitboxPivot/KnockWeapon", typeof(GameObject), "m_IsActive", Pulse(0.2f, 0.5f));
+            knock.clip.SetCurve("WeaponHitboxPivot/KnockWeapon", typeof(GameObject), "m_IsActive", StageEnemies.Pulse(0.2f, 0.5f));
             var controller = Controller("ChrisMarcos Animator",
                 Loop("ChrisMarcos_Run"),
                 Clip("ChrisMarcos_Firing", 0.6f, "firing", "ChrisMarcos_Run", ("FireGun", 0.3f), ("OnAnimationFinished", 0.6f)),
@@ -453,7 +450,7 @@ namespace Host
             // The baton swing (BatonThugEnemy.Attack's "attack") comes only from walking or standing in the ring, not while shooting.
             var attack = State("LoboBodyguard_Attack", 0.6f, next: "LoboBodyguard_Idle", enteredBy: new[] { "LoboBodyguard_Idle:attack", "LoboBodyguard_WalkW:attack" },
                 events: new[] { ("PlayAttackAnimation", 0f), ("ShieldBashVFX", 0.2f), ("OnAnimationFinished", 0.6f) });
-            attack.clip.SetCurve("WeaponHitbox", typeof(GameObject), "m_IsActive", Pulse(0.2f, 0.4f));
+            attack.clip.SetCurve("WeaponHitbox", typeof(GameObject), "m_IsActive", StageEnemies.Pulse(0.2f, 0.4f));
             var controller = Controller("LoboBodyguard Animator",
                 Loop("LoboBodyguard_Idle"),
                 Loop("LoboBodyguard_WalkW"),
@@ -516,7 +513,7 @@ namespace Host
         static void VampireHunter()
         {
             var attack = Clip("VampireHunter_Attack", 0.9f, "VampireHunterAttack", "VampireHunter_Idle", ("LungeTowardsPlayer", 0.1f), ("BonkIndicatorVFX", 0.3f), ("OnAnimationFinished", 0.9f));
-            attack.clip.SetCurve("WeaponHitbox", typeof(GameObject), "m_IsActive", Pulse(0.2f, 0.5f));
+            attack.clip.SetCurve("WeaponHitbox", typeof(GameObject), "m_IsActive", StageEnemies.Pulse(0.2f, 0.5f));
             var kick = Loop("VampireHunter_FlyingKick", "VampireHunterFlyingKickStart");
             kick.clip.AddEvent(new AnimationEvent { functionName = "KickTrail", time = 0f });
             kick.clip.SetCurve("KickHitbox", typeof(GameObject), "m_IsActive", new AnimationCurve(new Keyframe(0f, 1f)));
@@ -629,13 +626,13 @@ namespace Host
         static void Dracula()
         {
             var feedBite = Clip("Dracula_FeedBite", 0.7f, "DraculaFeedBite", "Dracula_Idle", ("OnAnimationFinished", 0.7f));
-            feedBite.clip.SetCurve("BiteHitbox", typeof(GameObject), "m_IsActive", Pulse(0.2f, 0.5f));
+            feedBite.clip.SetCurve("BiteHitbox", typeof(GameObject), "m_IsActive", StageEnemies.Pulse(0.2f, 0.5f));
             var mistTransform = Clip("Dracula_MistTransform", 0.6f, "DraculaMistTransform", "Dracula_Mist", ("OnAnimationFinished", 0.6f));
             var mist = State("Dracula_Mist", 0.8f, loop: true);
             foreach (var clip in new[] { mistTransform.clip, mist.clip })
                 clip.SetCurve("SmokeTrail", typeof(GameObject), "m_IsActive", new AnimationCurve(new Keyframe(0f, 1f)));
             var untransform = Clip("Dracula_UntransformAttack", 0.8f, "DraculaUntransformAttack", "Dracula_Idle", ("OnAnimationFinished", 0.8f));
-            untransform.clip.SetCurve("BiteHitbox", typeof(GameObject), "m_IsActive", Pulse(0.2f, 0.5f));
+            untransform.clip.SetCurve("BiteHitbox", typeof(GameObject), "m_IsActive", StageEnemies.Pulse(0.2f, 0.5f));
             var controller = Controller("Dracula Animator",
                 Loop("Dracula_Idle"),
                 Loop("Dracula_Run", "Dracula_Idle:isRunning", "Dracula_FeedBite:isRunning", "Dracula_Mist:isRunning"),

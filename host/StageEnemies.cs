@@ -167,7 +167,7 @@ namespace Host
         }
 
         /// <summary>A GameObject's "m_IsActive" curve: on from one time to the other of the clip.</summary>
-        static AnimationCurve Pulse(float on, float off) => new AnimationCurve(new Keyframe(0f, 0f, 0f, float.PositiveInfinity), new Keyframe(on, 1f, float.PositiveInfinity, float.PositiveInfinity), new Keyframe(off, 0f, float.PositiveInfinity, 0f));
+        internal static AnimationCurve Pulse(float on, float off) => new AnimationCurve(new Keyframe(0f, 0f, 0f, float.PositiveInfinity), new Keyframe(on, 1f, float.PositiveInfinity, float.PositiveInfinity), new Keyframe(off, 0f, float.PositiveInfinity, 0f));
 
         // ---------------- melee ----------------
 
