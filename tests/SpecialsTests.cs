@@ -256,6 +256,20 @@ namespace Tests
         }
 
         [Fact]
+        public void FirefliesHurtAnEnemyAmongThemByThePlayersPower()
+        {
+            StartRun();
+            var thug = FamiliarTests.QuietRoomWith(new Vector2(8f, 8f))[0];
+            var prefab = (PowerUpCollectible)StandIn.Assets.Resolve("Firefly Collectible", typeof(PowerUpCollectible));
+            Object.Instantiate(prefab.gameObject, CharacterController.Services.transform.position + Vector3.right, Quaternion.identity);
+            TestGame.Run("move 1 0", "frames 20", "move 0 0", "frames 2");
+            float hp = thug.HP;
+            thug.transform.position = CharacterController.Services.transform.position + Vector3.right * 0.5f;
+            TestGame.Run("frames 3");
+            Assert.Equal(hp - Mathf.Max(GameplayManager.Services.PlayerPower - thug.Armor, 1f), thug.HP, 3);
+        }
+
+        [Fact]
         public void DropsComeFromTheStagesPowerUpListWhereTheCodeTakesTheKissingAndRareBugsByPlace()
         {
             StartRun();

@@ -952,7 +952,7 @@ public class Enemy : MonoBehaviour, IDamageable
         
         var previousHP = HP;
 
-        var bonusDamageMultiplier = 1f;
+        var bonusDamageMultiplier = 0f;
         if (damageInfo != null)
         {
             foreach (var modifier in _takeDamageModifiers)
