@@ -25,7 +25,7 @@ namespace Host
         static readonly Type[] Passives =
         {
             typeof(FamiliarPassive_AddCriticalRateOnRoomClear), typeof(FamiliarPassive_AddMovementSpeed), typeof(FamiliarPassive_AddPowerOnRoomClear),
-            typeof(FamiliarPassive_AddPowerUpDropRate), typeof(FamliarPassive_AddProjectileRangeOnRoomClear)
+            typeof(FamiliarPassive_AddPowerUpDropRate), typeof(FamiliarPassive_AddProjectileRangeOnRoomClear)
         };
 
         static GameObject s_SpawnVfx, s_DeathVfx;

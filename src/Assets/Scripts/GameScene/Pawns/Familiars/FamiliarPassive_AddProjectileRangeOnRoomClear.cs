@@ -4,7 +4,7 @@ using UnityEngine;
 namespace CalveDex.Pawns
 {
     [DisallowMultipleComponent]
-    public class FamliarPassive_AddProjectileRangeOnRoomClear : FamiliarPassive
+    public class FamiliarPassive_AddProjectileRangeOnRoomClear : FamiliarPassive
     {
         [Header("Settings")]
         [SerializeField] float _valueIncreasePerRoomClear = 0.07f;
