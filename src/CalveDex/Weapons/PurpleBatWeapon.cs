@@ -61,6 +61,9 @@ namespace CalveDex.Weapons
         protected virtual void Start()
         {
             SpawnBat();
+            _projectileCount = ProjectileCount;
+            _hitTimer = HitTimer;
+            _range = Radius;
         }
 
         private void SpawnBat()

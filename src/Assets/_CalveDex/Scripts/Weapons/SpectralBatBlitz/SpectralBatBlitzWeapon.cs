@@ -63,6 +63,9 @@ namespace CalveDex.Weapons
         {
             SpawnBat();
             ApplyEffect();
+            _projectileCount = ProjectileCount;
+            _hitTimer = HitTimer;
+            _range = Radius;
         }
 
         private void SpawnBat()
