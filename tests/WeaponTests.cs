@@ -277,6 +277,31 @@ namespace Tests
         }
 
         [Fact]
+        public void ThePurpleBatAndItsEvolutionSpitTheirFirstBatsAsSoonAsTheyAreTaken()
+        {
+            StartRun();
+            WeaponManager.Services.RemoveAllEquippedWeapons();
+            Spawn(new Vector3(3f, 0f, 0f));
+            RaiseTo("Purple Bat", 1);
+            RaiseTo("Spectral Bat Blitz", 1);
+            TestGame.Run("wait 0.5");
+            Assert.NotEmpty(Object.FindObjectsOfType<PurpleBatProjectile>());
+            Assert.NotEmpty(Object.FindObjectsOfType<SpectralBatBlitzProjectile>());
+        }
+
+        [Fact]
+        public void SkullStrikeSendsItsTwoSkullsAtTwoEnemies()
+        {
+            StartRun();
+            WeaponManager.Services.RemoveAllEquippedWeapons();
+            Spawn(new Vector3(0.5f, -3f, 0f));
+            Spawn(new Vector3(-0.5f, -3f, 0f));
+            RaiseTo("Skull Strike", 1);
+            for (int i = 0; i < 300 && Object.FindObjectsOfType<SkullStrikeProjectile>().Length == 0; i++) TestGame.Run("frames 1");
+            Assert.Equal(2, Object.FindObjectsOfType<SkullStrikeProjectile>().Length);
+        }
+
+        [Fact]
         public void SlashNHowlTakenAwayMidDashLeavesThePlayerMortalAndDashesAgainWhenGivenBack()
         {
             StartRun();

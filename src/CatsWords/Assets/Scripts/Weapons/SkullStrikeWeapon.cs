@@ -64,7 +64,7 @@ namespace CalveDex.Weapons
             {
                 Vector2 right = transform.right;
 
-                Enemy enemy = DamageableHelper.FindFarthestEnemyInCircle(position, Radius, ArcDegrees, right);
+                Enemy enemy = DamageableHelper.FindFarthestEnemyInCircle(position, Radius, ArcDegrees, right, targetedEnemies);
     
                 if (enemy == null)
                 {

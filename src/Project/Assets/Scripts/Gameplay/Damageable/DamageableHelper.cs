@@ -136,10 +136,12 @@ public static class DamageableHelper
             .FirstOrDefault();
     }
 
-    public static Enemy FindFarthestEnemyInCircle(Vector2 position, float radius, float arcDegrees, Vector2 direction)
+    public static Enemy FindFarthestEnemyInCircle(Vector2 position, float radius, float arcDegrees, Vector2 direction,
+        ISet<Enemy> excludedEnemies)
     {
         return FindAllDamageablesInCircle(position, radius, arcDegrees, direction)
             .OfType<Enemy>()
+            .Where(e => !excludedEnemies.Contains(e))
             .OrderBy(e => ((Vector2)e.CenterPosition - position).sqrMagnitude)
             .LastOrDefault();
     }
