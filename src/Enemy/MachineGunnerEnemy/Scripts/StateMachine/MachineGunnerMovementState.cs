@@ -45,7 +45,7 @@ public class MachineGunnerMovementState : IState
     {
         if(ShouldSwitchToIdleState())
         {
-            _machineGunnerEnemy.SetToRetreatState();
+            _machineGunnerEnemy.SetToIdleState();
         }
     }
 
