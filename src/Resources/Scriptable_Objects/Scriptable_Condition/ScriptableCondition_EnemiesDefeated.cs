@@ -3,7 +3,7 @@ using CalveDex.Managers;
 using UnityEngine;
 
 [CreateAssetMenu(menuName = "Scriptable Condition/Specific Enemies Killed")]
-public class ScriptableCondition_EnemiesAtLeastKilled : ScriptableCondition
+public class ScriptableCondition_EnemiesDefeated : ScriptableCondition
 {
     private enum DefeatEnemyCondID
     {
