@@ -34,7 +34,10 @@ public class ScriptableCondition_HasKillVictimUsingCharacter : ScriptableConditi
         
         
         //Check current run data
-        progress = CurrentRunTransientData.Get().victimsDoomed.Sum(x => x.Value);
+        if (CurrentRunTransientData.Get().currentlyUsedCharacter == _characterData.CharacterID)
+        {
+            progress = CurrentRunTransientData.Get().victimsDoomed.Sum(x => x.Value);
+        }
         //Check character persistence data
         if (persistenceStats.characterDoomVictimCount.TryGetValue(key: _characterData.CharacterID, value: out var characterProgress))
         {
