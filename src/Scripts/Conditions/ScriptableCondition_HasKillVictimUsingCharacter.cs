@@ -34,9 +34,10 @@ public class ScriptableCondition_HasKillVictimUsingCharacter : ScriptableConditi
         
         
         //Check current run data
-        if (CurrentRunTransientData.Get().currentlyUsedCharacter == _characterData.CharacterID)
+        CurrentRunTransientData currentRunData = CurrentRunTransientData.Get();
+        if (currentRunData.currentlyUsedCharacter == _characterData.CharacterID)
         {
-            progress = CurrentRunTransientData.Get().victimsDoomed.Sum(x => x.Value);
+            progress = currentRunData.victimsDoomed.Sum(x => x.Value);
         }
         //Check character persistence data
         if (persistenceStats.characterDoomVictimCount.TryGetValue(key: _characterData.CharacterID, value: out var characterProgress))
